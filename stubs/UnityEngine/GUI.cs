@@ -1,0 +1,28 @@
+// Stand-in for Unity's immediate-mode GUI and Gizmos: they draw nothing; controls return the value given (buttons: false).
+namespace UnityEngine
+{
+	public static class GUI
+	{
+		public static Color color { get; set; } = Color.white;
+		public static int depth { get; set; }
+		public static GUISkin skin { get; set; }
+
+		public static void Label(Rect position, string text) { }
+		public static bool Button(Rect position, string text) => false;
+		public static string TextField(Rect position, string text) => text;
+		public static void DrawTexture(Rect position, Texture image) { }
+	}
+
+	public class GUISkin : Object { }
+
+	public class GUITexture : Behaviour { }
+
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+		public static void DrawIcon(Vector3 center, string name) { }
+	}
+}

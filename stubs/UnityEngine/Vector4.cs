@@ -1,0 +1,15 @@
+// Stand-in for Unity's Vector4.
+namespace UnityEngine
+{
+	public struct Vector4
+	{
+		public float x, y, z, w;
+
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
+		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
+		public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0f, 0f);
+		public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
+	}
+}
