@@ -63,6 +63,7 @@ namespace UnityEngine
 				nextFixed += Time.fixedDeltaTime;
 				Time.inFixed = true;
 				Each("FixedUpdate");
+				Physics.Triggers();
 				Resume(1);
 				Time.inFixed = false;
 			}
@@ -242,6 +243,7 @@ namespace UnityEngine
 			foreach (var g in objects.ToArray()) if (g.transform.parent == null) Kill(g);
 			objects.Clear();
 			behaviours.Clear();
+			Network.Disconnect();
 			routines.Clear();
 			invokes.Clear();
 			destroys.Clear();

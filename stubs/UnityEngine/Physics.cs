@@ -160,6 +160,31 @@ namespace UnityEngine
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) =>
 			Raycast(start, end - start, (end - start).magnitude, layerMask);
 
+		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+		// Trigger messages, as the physics step sends them: a trigger collider and another collider whose
+		// bounds meet, one of the two carrying a Rigidbody or CharacterController, get OnTriggerEnter once.
+		internal static void Triggers()
+		{
+			var all = (Collider[])Object.FindObjectsOfType(typeof(Collider));
+			var now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = i + 1; j < all.Length; j++)
+				{
+					Collider a = all[i], b = all[j];
+					if (!a.enabled || !b.enabled || !(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject) continue;
+					if (!Moves(a) && !Moves(b) || !a.bounds.Intersects(b.bounds)) continue;
+					now.Add((a, b));
+					if (touching.Contains((a, b))) continue;
+					a.gameObject.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
+					if (a && b) b.gameObject.SendMessage("OnTriggerEnter", a, SendMessageOptions.DontRequireReceiver);
+				}
+			touching.Clear();
+			touching.UnionWith(now);
+		}
+
+		static bool Moves(Collider c) => c is CharacterController || c.GetComponent<Rigidbody>() != null;
+
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
 		{
 			var found = new List<Collider>();
