@@ -1036,7 +1036,7 @@ public class AchievementManager {
 		
 		// Eating Muffins Achivements
 		int currSlot = PrefsWriter.GetValue<int>("CharacterSlot", 0);
-		int currPlayMode = PrefsWriter.GetValueCS<int>("PlayerMode", currSlot);
+		int currPlayMode = PrefsWriter.GetValueCS<int>("PlayerMode", 0, currSlot);
 		
 		int calcTotalCountMA = PrefsWriter.GetValueCSPM<int>("TOTAL_COUNT", 0, currSlot, currPlayMode);
 		

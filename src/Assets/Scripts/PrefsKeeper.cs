@@ -6,7 +6,7 @@ public class PrefsKeeper
     public PrefsKeeper()
     {
         CharacterSlot = PrefsWriter.GetValue<int>("CharacterSlot", 0);
-        PlayerMode = PrefsWriter.GetValueCS<int>("PlayerMode", CharacterSlot);
+        PlayerMode = PrefsWriter.GetValueCS<int>("PlayerMode", 0, CharacterSlot);
         DiabloDead = PrefsWriter.GetValue<bool>("R.I.P.", false);
         ConnectionOrderIndex = PrefsWriter.GetValue<int>("ConnectionIndex", 0);
         FirstTimePlay = PrefsWriter.GetValueCS<bool>("noob at device", true);

@@ -1,6 +1,4 @@
 using UnityEngine;
-using LitJson;
-using JsonFx.Json;
 
 class iCloudPrefsManager
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using LitJson;
-using JsonFx;
 using System;
 
 /// <summary>
@@ -397,7 +395,7 @@ public class ToolsFun
     }
     public bool GetPlayerUnLock(PlayerType.CharacterType type)
     {
-        if(type<PlayerType.CharacterType.Rogue)
+        if(type<GConst.UNLOCK_ORDER[4])
             return true;
         string index = "CharacterUnlockednewUnLockRole" + type;
         bool unLock = PrefsWriter.GetValue<bool>(index,false);
@@ -406,7 +404,7 @@ public class ToolsFun
    
     public void UnLockAllChapters()
     {
-        for (int i = 0; i < (int)PlayerType.CharacterType.Count; ++i)
+        for (int i = 0; i < GConst.CHARACTER_NAMES.Length; ++i)
         {
             PlayerType.CharacterType type = (PlayerType.CharacterType)i;
             if (!type.Equals(PlayerType.CharacterType.Health) && 
