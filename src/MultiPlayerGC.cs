@@ -2725,10 +2725,10 @@ public class MultiPlayerGC : BaseGameMode
                 }
                 OnCharacterLevelUpdate(gc.UnlockedCharacterIndex, 0);
 
-                if ((int)GConst.UNLOCK_ORDER[i] < (int)PlayerType.CharacterType.Snowman)
+                if ((int)GConst.UNLOCK_ORDER[i] < (int)PlayerType.CharacterType.Yeti)
                 {
 
-                    Texture characterTexture = ResourceLoader.LoadCharacterTexture(GConst.UNLOCK_ORDER[i]);
+                    Texture characterTexture = ResourceLoader.LoadCharacterTexture(GConst.UNLOCK_ORDER[i], false);
                     Texture characterThumbTexture = ResourceLoader.LoadCharacterTexture(GConst.UNLOCK_ORDER[i], true);
 
                     if (characterThumbTexture == null || characterTexture == null)

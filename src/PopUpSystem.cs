@@ -158,7 +158,7 @@ public class PopUpSystem : MonoBehaviour
 		messageList.Add(thumbMessage);
 	}
 
-	public void AddSimpleMessage(string message, System.EventHandler onBackgroundButtonPressed, PopUpWindow window, bool showFairy)
+	public void AddSimpleMessage(string message, System.EventHandler onBackgroundButtonPressed, PopUpWindow window, bool showFairy = false)
 	{
 		AddSimpleMessage(message, onBackgroundButtonPressed, window, showFairy, null);
 	}
@@ -342,7 +342,7 @@ public class PopUpSystem : MonoBehaviour
 		backgroundGrey.gameObject.SetActive(true);
 	}
     
-	public void HideStatusMessage(bool restoreTimeScale)
+	public void HideStatusMessage(bool restoreTimeScale = true)
 	{
 		popupStatusMessage.SetActive(false);
 		backgroundGrey.gameObject.SetActive(false);

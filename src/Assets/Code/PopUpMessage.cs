@@ -14,7 +14,7 @@ public class PopUpMessage
 	public virtual void Show()
 	{
 		if (soundAppear) {
-			if (GamePlayController.Instance && GamePlayController.Instance.popUpSystem.tutorialGranny.activeInHierarchy) {
+			if (GamePlayController.Exists() && GamePlayController.Instance.popUpSystem.tutorialGranny.activeInHierarchy) {
 				VoiceManager.PlayLadyVoice(GamePlayController.Instance.oldLadyAudioSource, soundAppear);
 			} else {
 				AudioUtils.PlayClipAtPoint(soundAppear, popUpWindow.transform.position);

@@ -1,4 +1,5 @@
 using System.Collections;
+using MyUtils;
 using UnityEngine;
 
 public class Camera2D : MonoBehaviour

@@ -61,11 +61,12 @@ public static class TextMeshExtensions
 	}
 
 	/// <summary>
-	/// Shows a text that is already translated or made of translated parts.
+	/// Shows the text for a key, or a text already made of translated parts as it is; the callers pass
+	/// both with true, and a text that is no key comes back unchanged.
 	/// </summary>
 	public static void SetText(this TextMesh textMesh, string text, bool translated)
 	{
-		textMesh.text = translated ? text : Language.Instance.GetText(text);
+		textMesh.text = Language.Instance.GetText(text);
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using OuyaSDK;
+using static OuyaSDK;
 using UnityEngine;
 
 public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurchaseListener

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
-using OuyaSDK;
+using static OuyaSDK;
 using UnityEngine;
 
 public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurchaseListener {
@@ -51,7 +51,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 
     private void OnServerInitialized() {
         serverInitialized = true;
-        PrefsWriter.SetPlayerIDAndName(0, ConditionalCompile.DeviceName, PrefsWriter.GetValue("PrestigeMode", false), 10);
+        PrefsWriter.SetPlayerIDAndName(0, ConditionalCompile.DeviceName, PrefsWriter.GetValueCS("PrestigeMode", 0) > 0, 10);
     }
 
     private void OnPlayerDisconnected(NetworkPlayer player) {
@@ -85,7 +85,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
                         multiplayerVersionNumber,
                         Network.connections.Length,
                         Network.player.ipAddress,
-                        PrefsWriter.GetValue("PrestigeMode", false)
+                        PrefsWriter.GetValueCS("PrestigeMode", 0) > 0
                     });
                 netView.RPC(
                     "ScrollListIndexChangedRPC",
@@ -160,7 +160,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
             new object[] {
                 aConnectionOrderIndex,
                 ConditionalCompile.DeviceName + "^" + 10,
-                PrefsWriter.GetValue("PrestigeMode", false)
+                PrefsWriter.GetValueCS("PrestigeMode", 0) > 0
             });
     }
 

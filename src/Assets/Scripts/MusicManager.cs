@@ -10,6 +10,11 @@ public class MusicManager : MonoBehaviour
 	public static bool MusicOn = true;
 	public AudioSource gamePlayAudioSource;
 
+	void Awake()
+	{
+		MusicOn = PrefsWriter.GetValue<bool>("MusicOn", true);
+	}
+
 	public void StartMusic()
 	{
 		if (MusicOn)

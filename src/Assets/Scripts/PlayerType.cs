@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using System.Collections.Generic;
 

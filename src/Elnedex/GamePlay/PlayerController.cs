@@ -632,9 +632,9 @@ public class PlayerController : MonoBehaviour {
     }
 
     public void DetonateEggsAndMines() {
-       ((SnowMan)characters[(int)PlayerType.CharacterType.SnowMan]).ClearIceWalls();
-       characters[(int)PlayerType.CharacterType.Clumsy].DetonateEggs();
-       characters[(int)PlayerType.CharacterType.Trucker].DetonateMines();
+       ((SnowMan)characters[(int)PlayerType.CharacterType.Yeti]).ClearIceWalls();
+       characters[(int)PlayerType.CharacterType.Bird].DetonateEggs();
+       characters[(int)PlayerType.CharacterType.Unicorn].DetonateMines();
     }
 
     public void TouchedByEnemy(EnemyModel killerEnemy) { 
@@ -1164,7 +1164,7 @@ public class PlayerController : MonoBehaviour {
     }
 
     public void DetonateMine(int aPoolIndex) {
-        MineScript lMine = characters[(int)PlayerType.CharacterType.Trucker].weaponProjectiles[aPoolIndex].GetComponent<MineScript>();
+        MineScript lMine = characters[(int)PlayerType.CharacterType.Unicorn].weaponProjectiles[aPoolIndex].GetComponent<MineScript>();
         if (lMine.gameObject.activeInHierarchy) {
             lMine.StartExplosion();
         }

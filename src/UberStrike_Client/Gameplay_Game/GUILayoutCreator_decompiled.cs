@@ -1,5 +1,4 @@
 using System;
-using UberStrike.Core.ViewModel;
 using UnityEngine;
 
 public class GUILayoutCreator : MonoBehaviour
@@ -86,7 +85,7 @@ public class GUILayoutCreator : MonoBehaviour
 		((BoxCollider)attack.GetComponent<Collider>()).size = GConst.GUI_MIN_COL_SIZE;
 		((BoxCollider)jump.GetComponent<Collider>()).size = GConst.GUI_MIN_COL_SIZE;
 		((BoxCollider)slowDownperk.GetComponent<Collider>()).size = GConst.GUI_MIN_COL_SIZE;
-		if (PrefsWriter.GetValue<bool>("rebel at device", defValue: false))
+		if (PrefsWriter.GetValue<bool>("rebel at device", false))
 		{
 			LoadButtonFromPref(attack);
 			LoadButtonFromPref(jump);
@@ -204,7 +203,7 @@ public class GUILayoutCreator : MonoBehaviour
 		SaveButtonToPref(arrowLeft.transform);
 		SaveButtonToPref(arrowRight.transform);
 		SaveButtonToPref(slowDownperk.transform);
-		PrefsWriter.SetValue("rebel at device", value: true);
+		PrefsWriter.SetValue("rebel at device", true);
 	}
 
 	private void ReadDefaultColliders()

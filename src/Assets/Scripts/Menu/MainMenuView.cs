@@ -2,11 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Hugula.Update;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
-using JsonFx.Json;
-using LitJSON;
 
 public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener, OuyaSDK.IPurchaseListener
 {

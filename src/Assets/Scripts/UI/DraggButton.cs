@@ -173,7 +173,7 @@ public class DraggButton :MonoBehaviour
 	internal void CreateColliderAfterExtends(Vector3 originalLocalScale){
 		BoxCollider bCollider=(BoxCollider) this.GetComponent<Collider>();
 		var currentSize=bCollider.size;
-		var center=Vector3.zero,size=currentSize;
+		Vector3 center=Vector3.zero,size=currentSize;
 		//x
 		if(minExtends.x!=-999){
 			if(maxExtends.x!=999){

@@ -165,7 +165,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 
     public void OuyaGetProductsOnSuccess(List<OuyaSDK.Product> products)
     {
-        if (ouyaRequestType == OuyaRequestType.BuyPointsMenu)
+        if (ouyaRequestType == OuyaRequestType.BUY_POINTS)
         {
             ouyaProductsToBuy = new List<OuyaSDK.Product>(products);
             purchaseStatusMessage.SetText(string.Empty);
@@ -226,7 +226,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
         }
         else
         {
-            ShowTransactionStatusOuya(product.identifier);
+            ShowTransactionStatusOuya(product.identifier, true);
         }
     }
 

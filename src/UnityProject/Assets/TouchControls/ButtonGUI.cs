@@ -3,7 +3,7 @@ using System.Collections;
 
 using UnityEngine;
 
-public class Button1 : MonoBehaviour {
+public class GamePlayButton : MonoBehaviour {
 
 	#region Delegates and Events
 	public event EventHandler clicked;

@@ -199,7 +199,7 @@ public class ScrollListItem : MonoBehaviour
             else    //if it WAS selected
             {
                 SetTextEnabled(true);
-                StartCoroutine("MoveForward");
+                StartCoroutine("MoveForwardCR");
             }
         }
     }

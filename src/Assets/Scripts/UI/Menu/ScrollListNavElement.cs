@@ -69,7 +69,7 @@ public class ScrollListNavElement : Button
 
     public override void UpdateKeys()
     {
-        for (int k = 0, keysCnt = this.pollForKeys.Length; k < keysCnt; k++)
+        for (int k = 0, keysCnt = this.pollForKeys.Count; k < keysCnt; k++)
         {
             if (this.pollForKeys[k] == KeyCode.Return)
             {

@@ -12,6 +12,7 @@ public class LanBroadcastService : MonoBehaviour
     public delegate void delStartServer();
 
     public string port = "6767";
+    public string broadcastAddress = "127.0.0.1";
     private string strMessage = string.Empty;
     public string strToSend = "nomessagehere";
     private float intervalMessageSending = 0.2f;
@@ -56,7 +57,7 @@ public class LanBroadcastService : MonoBehaviour
                 try
                 {
                     byte[] objByteMessageToSend = Encoding.Unicode.GetBytes(strToSend);
-                    objUDPClient.Send(objByteMessageToSend, objByteMessageToSend.Length, new IPEndPoint(IPAddress.Broadcast, Convert.ToInt32(port)));
+                    objUDPClient.Send(objByteMessageToSend, objByteMessageToSend.Length, new IPEndPoint(IPAddress.Parse(broadcastAddress), Convert.ToInt32(port)));
                 }
                 catch (Exception e)
                 {
@@ -86,7 +87,7 @@ public class LanBroadcastService : MonoBehaviour
 
             if (objByteMessageReceived.Length > 0)
             {
-                if(!objReceiveIpEndPoint.Address.ToString().Equals(thisMachineIP))
+                if(!objReceiveIpEndPoint.Address.ToString().Equals(thisMachineIP) || objReceiveIpEndPoint.Port != ((IPEndPoint)objUDPClient.Client.LocalEndPoint).Port)
                 {
                 
                     string strMessag = Encoding.Unicode.GetString(objByteMessageReceived);
@@ -135,32 +136,32 @@ public class LanBroadcastService : MonoBehaviour
     public void StartSearchBroadCasting(delJoinServer connectToServer)
     {
         delWhenServerFound = connectToServer;
-        StartBroadcastingSession();
+        StartBroadcastingSession(Convert.ToInt32(port));
         StartSearching();
     }
 
     public void StartAnnounceBroadCasting()
     {
-        StartBroadcastingSession();
+        StartBroadcastingSession(0);
         StartAnnouncing();
     }
 #endregion
 
 #region Broadcasting
 
-    private void StartBroadcastingSession()
+    private void StartBroadcastingSession(int aPort)
     {
         if (currentState != enuState.NotActive)
             StopBroadCasting();
         try
         {
-            objUDPClient = new UdpClient(Convert.ToInt32(port));
+            objUDPClient = new UdpClient(aPort);
             objUDPClient.EnableBroadcast = true;
         }
         catch (Exception e)
         {
             // Called if the port is not available any more
-            objUDPClient = new UdpClient(Convert.ToInt32(port) + 1);
+            objUDPClient = new UdpClient(aPort + 1);
             objUDPClient.EnableBroadcast = true;
             
             DebugMuffin.LogWarning("creating UDPClient exception : " + e.Message);

@@ -82,14 +82,14 @@ public class TestGCWithRPC : MonoBehaviour
     /// <summary>
     /// Sends a string name/value pair to gameobject/script attached to the gamePlayController script on peer
     /// </summary>
-    public void SendMessageToAllPeersWithString(string methodToCall, string parameters, bool reliability)
+    public void SendMessageToAllPeersWithString(string methodToCall, string parameters, bool reliability = true)
     {
         GetComponent<NetworkView>().RPC("GCSendStringRPC", Network.isServer ? RPCMode.Others : RPCMode.Server, "GamePlayController", methodToCall, parameters);
     }
     /// <summary>
     /// Sends a byte array name/value pairs to gameobject/script attached to the gamePlayController script on peer
     /// </summary>
-    public void SendMessageToAllPeersWithBytes(string methodToCall, byte[] parameters, bool reliability)
+    public void SendMessageToAllPeersWithBytes(string methodToCall, byte[] parameters, bool reliability = true)
     {
         GetComponent<NetworkView>().RPC("GCSendByteRPC", Network.isServer ? RPCMode.Others : RPCMode.Server, "GamePlayController", methodToCall, parameters);
     }

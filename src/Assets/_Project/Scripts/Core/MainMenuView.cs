@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using JsonFx.Json;
-using LitJson;
-using OuyaSDK;
+using static OuyaSDK;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.Events;
 
 public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurchaseListener
@@ -167,7 +164,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
     }
     public virtual IEnumerator SendPlayerPrefs()
     {
-        this.iCloudPrefsManager.SetPlayerPrefs();
+        iCloudPrefsManager.SetPlayerPrefs();
         yield return null;
         yield break;
     }
@@ -265,7 +262,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
         {
             NearMeHandler.Instance.Initialize();
         }
-        this.iCloudPrefsManager.Synchronize();
+        iCloudPrefsManager.Synchronize();
         if (GConst.SteamBuild)
         {
             AchievementManager.ForceRepostAllAchievemnts();
@@ -458,7 +455,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
     }
     private void OnGoogleBillingSupported()
     {
-        this.google_billing_supported = true;
+        google_billing_supported = true;
     }
     public static void InitMarketWithProducts()
     {

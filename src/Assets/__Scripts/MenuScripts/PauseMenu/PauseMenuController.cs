@@ -2118,31 +2118,31 @@ public class PauseMenuController : MonoBehaviour
         bool mpOnline = PrefsWriter.PlayMode == PlayMode.MultiplayerCOOPOnline;
         switch (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED)
         {
-            case (int)GConst.Level.bridge:
+            case (int)GConst.Level.Level_Bridge:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelBridge, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.forest:
+            case (int)GConst.Level.Level_Forest:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelForest, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.graveyard:
+            case (int)GConst.Level.Level_Graveyard:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelGraveyard, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.winmill:
+            case (int)GConst.Level.Level_Windmill:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelWindMill, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.castle:
+            case (int)GConst.Level.Level_Castle:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelCastle, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.ghostTown:
+            case (int)GConst.Level.Level_GhostTown:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelGhostTown, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.lavaPit:
+            case (int)GConst.Level.Level_LavaPit:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelLavaPit, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.christmasLevel:
+            case (int)GConst.Level.Level_Christmas:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelChristmas, muffinsGathered, mpOnline);
                 break;
-            case (int)GConst.Level.beanstalkLevel:
+            case (int)GConst.Level.Level_Beanstalk:
                 Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffinsOnLevelBeanstalk, muffinsGathered, mpOnline);
                 break;
 

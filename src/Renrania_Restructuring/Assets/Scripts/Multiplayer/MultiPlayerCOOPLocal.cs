@@ -383,7 +383,7 @@ public class MultiPlayerCOOPLocal : MultiPlayerVersus
 
       string SAVED_DATA_KEY = "LocalCoopScore" + GamePlayController.Instance.LEVEL_ACTUALLY_LOADED;
       int score = muffinsPerPlayer[gc.playerController];
-      int savedScore = PrefsWriter.GetValue<int>(SAVED_DATA_KEY);
+      int savedScore = PrefsWriter.GetValue<int>(SAVED_DATA_KEY, 0);
       if (savedScore < score)
       {
          PrefsWriter.SetValue<int>(SAVED_DATA_KEY, score);

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using JsonFx.Json;
 using System;
-using LitJson;
 
 
 public class SinglePlayer : BaseGameMode
@@ -41,7 +39,7 @@ public class SinglePlayer : BaseGameMode
 	public override int MuffinsGatheredToChangeFormation { get{ return muffinsGathered; } }
 
 	public bool TutorialMode {
-		get{ return (gc.LEVEL_ACTUALLY_LOADED == 2 && prefsKeeper.FirstTimePlay ); }
+		get{ return (gc.LEVEL_ACTUALLY_LOADED == 2 && prefsKeeper.GetValueCS("noob at device", true) ); }
 		set
 		{
 			prefsKeeper.SetValueCS("noob at device", value);

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LoadAssetBundles : MonoBehaviour
+{
+	public static WWW Download;
+}

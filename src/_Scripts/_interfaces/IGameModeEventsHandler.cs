@@ -1,0 +1,7 @@
+public interface IGameMode
+{
+}
+
+public interface IGameModeEventsHandler
+{
+}
