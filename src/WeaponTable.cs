@@ -27,7 +27,7 @@ public static class WeaponTable
 		public PlayerType.CharacterType weaponType;
 	}
 
-	// indexed by PlayerType.CharacterType (the Panda's and Yeti's match the 50 and the frost push in their scripts)
+	// indexed by PlayerType.CharacterType; the Panda's 50 as its slam pushes in PandaSlamTrigger
 	public static readonly float[] PUSHBACK = {
 		10, 30, 5, 10, 0, 10, 5, 15, 40, 5, 30, 30, 10, 50, 50, 30, 50, 20, 0, 0, 10
 	};

@@ -18,7 +18,7 @@ public class NetworkPlayerSyncGC : MonoBehaviour
 	PlayerController pc;
 	public PlayerController PC { get { return pc; } }
 
-	public bool lerp = true;
+	private bool lerp = true;
 
 	private Vector2 oldPosition = Vector2.zero;
 	private Vector2 newPosition = Vector2.zero;

@@ -226,8 +226,8 @@ public class CoreTests : IDisposable
 		Assert.Equal("Wait for the transaction to finish.", text.text);
 		text.SetText("12");
 		Assert.Equal("12", text.text);
-		text.SetText("SCORE", true);
-		Assert.Equal("SCORE", text.text);
+		text.SetText("NO_SERVER_CREATE_ONE", true);
+		Assert.NotEqual("NO_SERVER_CREATE_ONE", text.text);
 		Assert.Equal("Level 3", Language.LevelNumberLanguageOrder(Language.Instance.GetText("LEVEL"), " ", "3"));
 	}
 

@@ -174,8 +174,9 @@ public class LanBroadcastService : MonoBehaviour
         {
             if (objUDPClient != null)
             {
-                objUDPClient.Close();
+                UdpClient closing = objUDPClient;
                 objUDPClient = null;
+                closing.Close();
             }
         }
         catch (Exception e)

@@ -1,0 +1,94 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The character cards of the pause menu's upgrade screen, in the GamePlay scene. A card's object is named after
+// its upgrade (the timer is kept under that name), as in the scene.
+public partial class CharacterTests
+{
+	CharacterCard Card(PlayerType.CharacterType type, string objectName)
+	{
+		gc = GamePlayScene.Boot(2);
+		// past the first-run guide to the extra life's card
+		ToolsFun.GetInstance().SetGuideLifeState(0);
+		CharacterCard card = gc.pauseMenuController.characterUpgradeMenus[(int)type];
+		card.gameObject.name = objectName;
+		card.m_levelUpIndex = (int)type;
+		card.pointsRequiredPerLevelUpgrade = new[] { 2, 4 };
+		card.m_levelUpTipObj.AddComponent<LevelUptip>();
+		card.gameObject.SetActive(false);
+		card.gameObject.SetActive(true);
+		return card;
+	}
+
+	[Fact]
+	public void ALockedCardShowsItsLockAndTellsWhenClicked()
+	{
+		CharacterCard card = Card(PlayerType.CharacterType.Zombie, "Character Upgrade Menu_10__Zombie");
+		Assert.True(gc.PrefKeeper.MuffinCount < card.muffinsRequiredToUnlock);
+		object told = null;
+		card.clickedWhenLocked += (sender, args) => told = sender;
+
+		card.buttonSlot.ButtonClicked();
+		Engine.Run(5);
+
+		Assert.Same(card.thumbLockedMaterial, card.thumbImageZoomedOut.sharedMaterial);
+		Assert.False(card.star1.gameObject.activeSelf);
+		Assert.Same(card, told);
+		Assert.Equal(CharacterCard.UpgradeMenuState.ZoomedOut, card.CurrentState);
+	}
+
+	[Fact]
+	public void UpgradingSpendsItsPointsAndStartsTheTimedUpgradeWhichSavesTheLevelWhenDone()
+	{
+		CharacterCard card = Card(PlayerType.CharacterType.Gnome, "Character Upgrade Menu_02__Gnome");
+		ToolsFun tools = ToolsFun.GetInstance();
+
+		tools.SetSongBing(1);
+		card.buttonUpgrade.ButtonClicked();
+		Assert.Equal(1, tools.GetSongBing());
+		Assert.Equal(0, tools.GetCurrentLevelUpState(card.name));
+		Assert.True(gc.pauseMenuController.ShowSongBingTipEnable);
+		gc.pauseMenuController.ShowSongBingTipEnable = false;
+
+		tools.SetSongBing(5);
+		card.buttonUpgrade.ButtonClicked();
+		Assert.Equal(3, tools.GetSongBing());
+		Assert.Equal(1, tools.GetCurrentLevelUpState(card.name));
+		Assert.Matches("^(1:00:00|0:59:5[0-9])$", card.m_levelUpTimeText.text);
+
+		// the hour has passed
+		tools.SetAddSecondNewTime(card.name, -3601);
+		Engine.Run(70);
+		Assert.Equal(1, card.CurrentLevel);
+		Assert.Equal(0, tools.GetCurrentLevelUpState(card.name));
+		Assert.Equal(1, gc.PrefKeeper.GetValueCSPM("Gnome", 0));
+		Assert.Equal("3:00:00", card.m_levelUpTimeText.text);
+	}
+
+	[Fact]
+	public void SpeedingUpAnUpgradeCostsTenPointsAndNeedsThem()
+	{
+		CharacterCard card = Card(PlayerType.CharacterType.Mage, "Character Upgrade Menu_03__Mage");
+		ToolsFun tools = ToolsFun.GetInstance();
+		tools.SetSongBing(2);
+		card.buttonUpgrade.ButtonClicked();
+		Assert.Equal(1, tools.GetCurrentLevelUpState(card.name));
+
+		// a click on the card in its upgrade offers the speed-up
+		card.buttonSlot.ButtonClicked();
+		Assert.True(card.m_levelUpTipObj.activeSelf);
+		gc.PrefKeeper.SetValueCS("L.U.P.", 9);
+		card.m_buttonLevelUpOk.ButtonClicked();
+		Assert.Equal(0, card.CurrentLevel);
+		Assert.True(card.m_shopTipObj.activeSelf);
+		card.m_buttonShopTipCancel.ButtonClicked();
+
+		gc.PrefKeeper.SetValueCS("L.U.P.", 12);
+		card.m_buttonLevelUpOk.ButtonClicked();
+		Assert.Equal(1, card.CurrentLevel);
+		Assert.Equal(2, tools.GetPointCount());
+		Assert.Equal(1, gc.PrefKeeper.GetValueCSPM("Mage", 0));
+		Assert.False(card.m_levelUpTipObj.activeSelf);
+	}
+}

@@ -1,0 +1,422 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The gameplay's jobs (issue 6), run in the GamePlay scene and a level scene through the engine stand-in.
+[Collection("Engine")]
+public class GameplayTests : IDisposable
+{
+	readonly List<string> exceptions = new List<string>();
+
+	public GameplayTests()
+	{
+		Application.logMessageReceived += OnLog;
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= OnLog;
+		Engine.Reset();
+	}
+
+	void OnLog(string condition, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception)
+			exceptions.Add(condition + "\n" + stackTrace);
+	}
+
+	static SinglePlayer Mode
+	{
+		get { return (SinglePlayer)GamePlayController.Handler; }
+	}
+
+	// the player walks into the muffin, once it has landed
+	static void Touch(PlayerController pc, MuffinScript muffin)
+	{
+		RunUntil(() => !muffin.GetComponent<MuffinObjectDrop>().enabled, 2);
+		pc.transform.position = new Vector3(muffin.transform.position.x, 1, 0);
+		Engine.Run(2);
+	}
+
+	// the unlock and score messages, each closed
+	static void DismissPopUps(GamePlayController gc)
+	{
+		while (gc.popUpSystem.IsShowingMessage)
+		{
+			gc.popUpSystem.HidePopUpMessage();
+			Engine.Run(60);
+		}
+	}
+
+	// frames until the condition holds (at most the seconds given); the player kept from harm when immune
+	static void RunUntil(Func<bool> condition, float seconds, PlayerController immune = null)
+	{
+		for (int i = 0; i < seconds * 60 && !condition(); i++)
+		{
+			if (immune)
+				immune.InjuryTime = Time.time;
+			Engine.Step();
+		}
+	}
+
+	[Theory]
+	[InlineData(PlayMode.NotSet, 2, "SinglePlayer")]
+	[InlineData(PlayMode.SinglePlayer, 3, "SinglePlayer")]
+	[InlineData(PlayMode.SinglePlayer, 11, "SinglePlayerBeanstalk")]
+	[InlineData(PlayMode.MultiplayerVSLocal, 2, "MultiPlayerVersus")]
+	[InlineData(PlayMode.MultiplayerVSLocal, 11, "MultiPlayerVersusBeanstalk")]
+	[InlineData(PlayMode.MultiplayerCOOPLocal, 2, "MultiPlayerCOOPLocal")]
+	[InlineData(PlayMode.MultiplayerCOOPLocal, 11, "MultiPlayerCOOPLocalBeanstalk")]
+	[InlineData(PlayMode.MultiplayerVSOnline, 2, "MultiPlayerGC")]
+	[InlineData(PlayMode.MultiplayerVSOnline, 11, "MultiPlayerGCBeanstalk")]
+	[InlineData(PlayMode.MultiplayerCOOPOnline, 2, "MultiPlayerCOOPGC")]
+	[InlineData(PlayMode.MultiplayerCOOPOnline, 11, "MultiPlayerCOOPGCBeanstalk")]
+	[InlineData(PlayMode.MultiplayerVSSteam, 2, "MultiplayerSTEAM")]
+	[InlineData(PlayMode.MultiplayerVSSteam, 11, "MultiplayerSTEAMBeanstalk")]
+	[InlineData(PlayMode.MultiplayerCOOPSteam, 2, "MultiplayerCOOPSTEAM")]
+	[InlineData(PlayMode.MultiplayerCOOPSteam, 11, "MultiPlayerCOOPSTEAMBeanstalk")]
+	public void EachPlayModePutsItsGameModeOnTheController(PlayMode mode, int level, string gameMode)
+	{
+		GamePlayController gc = GamePlayScene.Boot(level, mode);
+
+		Assert.Equal(gameMode, gc.eventsHandler.GetType().Name);
+		Assert.Same(gc.eventsHandler, gc.GetComponent<BaseGameMode>());
+		Assert.Equal(level, gc.LEVEL_ACTUALLY_LOADED);
+	}
+
+	[Fact]
+	public void ARoundStartsWithThePlayerTheFirstMuffinAndTheEnemies()
+	{
+		GamePlayController gc = GamePlayScene.Boot(2);
+		Instantiator inst = Instantiator.Instance;
+
+		// the level set up: the pools built from its LevelSetUp, the player made from the prefab, the death screen first
+		Assert.Equal(new[] { 4, 2, 2 }, new[] { inst.enemyPools[0].Items.Count, inst.enemyPools[1].Items.Count, inst.enemyPools[2].Items.Count });
+		Assert.NotSame(GamePlayScene.Child("assets/prefabs/player").GetComponent<PlayerController>(), gc.playerController);
+		Assert.True(gc.InPauseMenu);
+		Assert.True(inst.StartedSpawningEnemies);
+		Assert.Null(GamePlayScene.ActiveMuffin());
+		// the Bridge's tutorial, after the pref it writes
+		Mode.TutorialMode = true;
+		Assert.True(Mode.TutorialMode);
+		Mode.TutorialMode = false;
+		Assert.False(Mode.TutorialMode);
+
+		GamePlayController.Handler.OnButtonRestartPressed();
+		Engine.Run(60);
+
+		Assert.False(gc.InPauseMenu);
+		Assert.True(gc.playerController.Alive);
+		MuffinScript muffin = GamePlayScene.ActiveMuffin();
+		Assert.True(inst.muffinSpawnPositions.Items.Exists(p => Mathf.Abs(p.transform.position.x - muffin.transform.position.x) <= p.spawnPointRadius));
+
+		RunUntil(() => inst.activeEnemies.Count > 0, 5);
+		EnemyModel enemy = inst.activeEnemies[0];
+		Assert.IsType<EnemySmall>(enemy);
+		Assert.Contains(enemy, inst.enemyPools[0].Items);
+		// at a spawner, walking away from its side
+		Assert.InRange(Mathf.Abs(enemy.transform.position.x), 7.5f, 8.5f);
+		Assert.Equal(-Math.Sign(enemy.transform.position.x), enemy.MovementDirectionSign);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void TouchingTheMuffinScoresChangesTheCharacterAndSpawnsTheNextUntilTheUnlocks()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(2, 0);
+		PlayerController pc = gc.playerController;
+		MuffinScript muffin = GamePlayScene.ActiveMuffin();
+		PlayerType.CharacterType before = pc.CurrentPlayerCharacterType;
+
+		Touch(pc, muffin);
+
+		Assert.Equal(1, Mode.MuffinsGathered);
+		Assert.Equal(30, Mode.XpGathered);
+		Assert.Equal("1", gc.inGameMuffinCount.text);
+		Assert.NotEqual(before, pc.CurrentPlayerCharacterType);
+		Assert.False(muffin.gameObject.activeSelf);
+		MuffinScript next = GamePlayScene.ActiveMuffin();
+		MuffinSpawnPoint point = Instantiator.Instance.CurrentMuffinSpawnPoint;
+		Assert.Contains(point, Instantiator.Instance.muffinSpawnPositions.Items);
+		Assert.InRange(next.transform.position.x, point.transform.position.x - point.spawnPointRadius, point.transform.position.x + point.spawnPointRadius);
+
+		// the stop item running: the character stays
+		gc.StopCount = 2;
+		before = pc.CurrentPlayerCharacterType;
+		Touch(pc, next);
+		Assert.Equal(2, Mode.MuffinsGathered);
+		// away from the muffins, in the enemies' way
+		pc.transform.position = new Vector3(-10, 1, 0);
+		Assert.Equal(before, pc.CurrentPlayerCharacterType);
+		Assert.Equal(1, gc.StopCount);
+
+		// ten muffins on the Bridge open the Forest, and the character asking ten muffins
+		Mode.MuffinsGathered = 9;
+		Touch(pc, GamePlayScene.ActiveMuffin());
+		Assert.True(PrefsWriter.GetValueCSPM("LevelUnlockedForest", false));
+		Assert.True(PrefsWriter.GetValueCSPM("CharacterUnlockedNinjaKitty", false));
+		Assert.Contains(PlayerType.CharacterType.NinjaKitty, pc.unlockedCharacters);
+		Assert.True(gc.popUpSystem.MessageList.Count >= 2);
+		Assert.True(gc.popUpSystem.IsShowingMessage);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void TheDifficultyRisesWithTheMuffinsAndThePrestigeAndTheWavesFollowIt()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(2);
+		PlayerController pc = gc.playerController;
+
+		Assert.Equal(new[] { 0, 1, 2, 7 }, Array.ConvertAll(new[] { 0, 5, 12, 100 }, DifficultyManager.GetCurrentDifficulty));
+		Assert.Equal(10, DifficultyManager.MuffinsRequierdToUnlockLevel(3));
+		Assert.Equal(2, DifficultyManager.StarsToShowBasedOnLevelHighscore(2, 12));
+		Assert.Equal(5, DifficultyManager.StarsToShowBasedOnLevelHighscore(2, 50));
+		Assert.True(DifficultyManager.PlayerLevelUpAt(10) > DifficultyManager.PlayerLevelUpAt(2));
+		// five poor runs give the next one more time between the waves
+		for (int i = 0; i < 5; i++)
+			DifficultyManager.LastRunMuffinsCollected = 20;
+		Assert.Equal(0f, DifficultyManager.HandicapTimeBetweenFormations(0));
+		for (int i = 0; i < 5; i++)
+			DifficultyManager.LastRunMuffinsCollected = 0;
+		Assert.Equal(1.5f, DifficultyManager.HandicapTimeBetweenFormations(0));
+		for (int i = 0; i < 5; i++)
+			DifficultyManager.LastRunMuffinsCollected = 20;
+
+		// the first waves: small ones, three at most
+		var seen = new HashSet<Type>();
+		int most = 0;
+		RunUntil(() => { Instantiator.Instance.activeEnemies.ForEach(e => seen.Add(e.GetType())); most = Math.Max(most, Instantiator.Instance.activeEnemies.Count); return false; }, 10, pc);
+		Assert.Equal(new HashSet<Type> { typeof(EnemySmall) }, seen);
+		Assert.Equal(GConst.MAX_ENEMIES_ON_SCREEN_PER_DIFFICULTY[0], most);
+
+		// forty muffins on, the enemies killed as they come: large and flying ones follow
+		Mode.MuffinsGathered = 40;
+		for (int i = 0; i < 8 && seen.Count < 3; i++)
+		{
+			GamePlayController.Handler.KillAllEnemies();
+			RunUntil(() => { Instantiator.Instance.activeEnemies.ForEach(e => seen.Add(e.GetType())); return seen.Count == 3; }, 4, pc);
+		}
+		Assert.Contains(typeof(EnemyLarge), seen);
+		Assert.Contains(typeof(EnemyFlying), seen);
+
+		// a prestige mode starts a tier higher and asks five muffins more per unlock
+		gc.PrefKeeper.PlayerMode = 1;
+		PrefsWriter.SetValueCS("PlayerMode", 1);
+		Assert.Equal(1, DifficultyManager.GetCurrentDifficulty(0));
+		Assert.Equal(15, DifficultyManager.MuffinsRequierdToUnlockLevel(3));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void DeathRecordsTheRunShowsTheDeathScreenAndRestartPlaysAgainInTheSameScene()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(2);
+		PlayerController pc = gc.playerController;
+		Touch(pc, GamePlayScene.ActiveMuffin());
+		Touch(pc, GamePlayScene.ActiveMuffin());
+		Assert.Equal(2, Mode.MuffinsGathered);
+		// away from the muffins, in the enemies' way
+		pc.transform.position = new Vector3(-10, 1, 0);
+
+		// the enemies come for him
+		RunUntil(() => !pc.Alive, 30);
+		Engine.Run(180);
+
+		Assert.Equal(2, PlayerPrefs.GetInt("rebornMuffins", 0));
+		Assert.Equal(2, PrefsWriter.GetValueCSPM("TOTAL_COUNT", 0));
+		Assert.Equal(2, PrefsWriter.GetValueCSPM("LevelHighScore_Bridge", 0));
+		Assert.True(gc.InPauseMenu);
+		Assert.Empty(Instantiator.Instance.activeEnemies);
+		Assert.NotEmpty(gc.popUpSystem.MessageList);
+
+		DismissPopUps(gc);
+		GamePlayController.Handler.OnButtonRestartPressed();
+		Engine.Run(60);
+
+		Assert.Same(gc, GamePlayController.Instance);
+		Assert.True(pc.Alive);
+		Assert.Equal(0, Mode.MuffinsGathered);
+		Assert.NotNull(GamePlayScene.ActiveMuffin());
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void ThirtyMuffinsWithoutAKillTriggerTheFailSafeThatReloadsTheLevel()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(2, 0);
+		for (int i = 0; i < 30; i++)
+			GamePlayController.Handler.OnPlayerTouchedMuffin(gc.playerController, GamePlayScene.ActiveMuffin());
+
+		PopUpMessage failSafe = gc.popUpSystem.MessageList.Find(m => m.description == Language.Instance.GetText("FAILSAFE_TRIGGERED"));
+		Assert.NotNull(failSafe);
+		failSafe.onBackgroundButtonPressed(gc.popUpSystem, EventArgs.Empty);
+		Engine.Run(2);
+
+		Assert.True(gc == null);
+		Assert.Equal("GamePlay", Application.loadedLevelName);
+		Assert.Equal(2, GamePlayController.Instance.LEVEL_ACTUALLY_LOADED);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void OnTheBeanstalkTheHeightIsTheScoreModulesSpawnAsThePlayerClimbsAndTheBestIsKept()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(11, 0);
+		PlayerController pc = gc.playerController;
+		LevelModuleController modules = gc.LevelModuleController;
+		int platforms = modules.PlatformCount;
+		// a jump starts the climb
+		Engine.SetKey(KeyCode.UpArrow, true);
+		Engine.Run(5);
+		Engine.SetKey(KeyCode.UpArrow, false);
+		Assert.True(pc.HadFirstJumped);
+
+		// up past the middle of the next platform, below its muffin
+		float climb = modules.SpawnHeight + 0.5f;
+		pc.transform.position = new Vector3(-3, climb, 0);
+		Engine.Run(1);
+		float height = GamePlayController.Handler.HeightReached;
+
+		Assert.Equal(platforms + 1, modules.PlatformCount);
+		Assert.InRange(height, climb - 1, climb);
+		Assert.Equal(height.ToString("0.0") + " m", gc.inGameMuffinCount.text);
+
+		// off the side into the fire: the best height is the run's score
+		height = GamePlayController.Handler.HeightReached;
+		pc.transform.position = new Vector3(30, 1, 0);
+		RunUntil(() => !pc.Alive, 10);
+		Engine.Run(120);
+		Assert.Equal(Mathf.RoundToInt(height), PrefsWriter.GetValueCSPM("LevelHighScore_Beanstalk", 0));
+
+		// a lower climb keeps the best
+		DismissPopUps(gc);
+		GamePlayController.Handler.OnButtonRestartPressed();
+		Engine.Run(60);
+		pc.transform.position = new Vector3(30, 1, 0);
+		RunUntil(() => !pc.Alive, 10);
+		Engine.Run(120);
+		Assert.Equal(Mathf.RoundToInt(height), PrefsWriter.GetValueCSPM("LevelHighScore_Beanstalk", 0));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void TheLavaBossSpitsBallsAtEachMuffinAndDiesOfThoseThatFallInThePit()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(10, 0);
+		PlayerController pc = gc.playerController;
+		LavaBoss boss = gc.Diablo;
+		// three balls for his eighteen points
+		boss.ballDamage = 6;
+		ObjectPool<EnemyModel> lavaBalls = Instantiator.Instance.enemyPools[3];
+
+		GamePlayController.Handler.OnPlayerTouchedMuffin(pc, GamePlayScene.ActiveMuffin());
+		RunUntil(() => lavaBalls.Items.Exists(b => b.gameObject.activeSelf), 5, pc);
+		Assert.Contains(lavaBalls.Items.Find(b => b.gameObject.activeSelf), Instantiator.Instance.activeEnemies);
+
+		// the balls roll off the floor into the pit, onto his head
+		for (int i = 0; i < 10 && !PrefsWriter.GetValue("R.I.P.", false); i++)
+		{
+			RunUntil(() => !lavaBalls.Items.Exists(b => b.gameObject.activeSelf), 20, pc);
+			DismissPopUps(gc);
+			GamePlayController.Handler.OnPlayerTouchedMuffin(pc, GamePlayScene.ActiveMuffin());
+			RunUntil(() => PrefsWriter.GetValue("R.I.P.", false), 3, pc);
+		}
+
+		Assert.True(PrefsWriter.GetValue("R.I.P.", false));
+		Assert.True(gc.PrefKeeper.DiabloDead);
+		Assert.Empty(Instantiator.Instance.activeEnemies);
+		Assert.Contains(gc.popUpSystem.MessageList, m => m.description.StartsWith(Language.Instance.GetText("STORY_END_TEXT")));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void PauseStopsTimeAndResumeCountsThreeTwoOneInRealTime()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(2, 0);
+
+		gc.OnButtonPausePressed(gc, EventArgs.Empty);
+		float paused = Time.time;
+		Engine.Run(60);
+
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(paused, Time.time);
+		Assert.True(gc.InPauseMenu);
+
+		gc.pauseMenuController.buttonResumeGame.ButtonClicked();
+		Assert.False(gc.InPauseMenu);
+		Assert.Equal("3", gc.inGameMessageTextCentered.text);
+		Engine.Run(70);
+		Assert.Equal("2", gc.inGameMessageTextCentered.text);
+		Assert.Equal(0f, Time.timeScale);
+		Engine.Run(130);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(gc.playerController.controllable);
+		Assert.False(gc.inGameMessageTextCentered.gameObject.activeSelf);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void EachPaidItemUseTakesOneAndAtZeroThePurchaseScreenOpensUnpaid()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(2, 0);
+		PlayerController pc = gc.playerController;
+		Assert.Equal(3, gc.GetItemCount(1));
+
+		for (int left = 2; left >= 0; left--)
+		{
+			PlayerType.CharacterType before = pc.CurrentPlayerCharacterType;
+			gc.onChangeRoleButtonPressed();
+			Assert.Equal(left, gc.GetItemCount(1));
+			Assert.Equal(left.ToString(), gc.m_changeRoleText.text);
+			Assert.NotEqual(before, pc.CurrentPlayerCharacterType);
+		}
+
+		gc.onChangeRoleButtonPressed();
+		Assert.True(gc.m_panel.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Engine.Run(60);
+		Assert.Equal(0, gc.GetItemCount(1));
+
+		gc.CloseItemPurchase();
+		Engine.Run(200);
+		Assert.False(gc.m_panel.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		gc.onStopChangeRoleButtonPressed();
+		Assert.Equal(2, gc.GetItemCount(2));
+		Assert.Equal(2, gc.StopCount);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void PopUpsShowOneAtATimeStoppingTimeAndControlUntilTheLastCloses()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(2, 0);
+		PopUpSystem popUps = gc.popUpSystem;
+		PlayerController pc = gc.playerController;
+		Assert.True(pc.controllable);
+
+		popUps.AddSimpleMessage("first", GamePlayController.Handler.OnPopUpHideOnClickClicked, popUps.popupSimple, false);
+		popUps.AddSimpleMessage("second", GamePlayController.Handler.OnPopUpHideOnClickClicked, popUps.popupSimple, false);
+		popUps.ShowAllMessages();
+
+		Assert.True(popUps.IsShowingMessage);
+		Assert.False(popUps.AllMessagesShown());
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(pc.controllable);
+
+		popUps.MessageList[0].onBackgroundButtonPressed(popUps, EventArgs.Empty);
+		Engine.Run(120);
+		Assert.True(popUps.IsShowingMessage);
+		Assert.True(popUps.AllMessagesShown());
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(pc.controllable);
+
+		popUps.MessageList[1].onBackgroundButtonPressed(popUps, EventArgs.Empty);
+		Engine.Run(120);
+		Assert.False(popUps.IsShowingMessage);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(pc.controllable);
+		Assert.Empty(exceptions);
+	}
+}
