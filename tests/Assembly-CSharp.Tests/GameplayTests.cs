@@ -93,7 +93,7 @@ public class GameplayTests : IDisposable
 
 		// the level set up: the pools built from its LevelSetUp, the player made from the prefab, the death screen first
 		Assert.Equal(new[] { 4, 2, 2 }, new[] { inst.enemyPools[0].Items.Count, inst.enemyPools[1].Items.Count, inst.enemyPools[2].Items.Count });
-		Assert.NotSame(GamePlayScene.Child("assets/prefabs/player").GetComponent<PlayerController>(), gc.playerController);
+		Assert.NotSame(Scenes.Child("assets/prefabs/player").GetComponent<PlayerController>(), gc.playerController);
 		Assert.True(gc.InPauseMenu);
 		Assert.True(inst.StartedSpawningEnemies);
 		Assert.Null(GamePlayScene.ActiveMuffin());

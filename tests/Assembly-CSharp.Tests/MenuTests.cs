@@ -27,15 +27,6 @@ public class MenuTests : IDisposable
 			exceptions.Add(condition + "\n" + stackTrace);
 	}
 
-	// The MainMenu scene: its art, then the menu on the camera with the components it takes from its own object.
-	public static SceneObject[] MainMenuScene()
-	{
-		return new[] {
-			new SceneObject("art", null, typeof(MainMenuArt)),
-			new SceneObject("MainMenu", "MainCamera", typeof(Camera), typeof(MainMenuView), typeof(LanBroadcastService), typeof(NetworkView), typeof(AudioSource))
-		};
-	}
-
 	MainMenuView Boot(bool firstRun = false, Action prefs = null)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
@@ -46,7 +37,7 @@ public class MenuTests : IDisposable
 			PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
 		if (prefs != null)
 			prefs();
-		Engine.RegisterScene("MainMenu", MainMenuScene());
+		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
 		Engine.RegisterScene("GamePlay");
 		Application.LoadLevel("MainMenu");
 		Engine.Run(2);
@@ -380,97 +371,5 @@ public class MenuTests : IDisposable
 		message.Hide();
 		Assert.False(many.activeSelf);
 		Assert.Empty(exceptions);
-	}
-}
-
-// The MainMenu scene's serialized contents: the engine fills the menu's references with blanks; the art, awake
-// before them, gives them the parts the menu reaches into and puts each on a panel of a group.
-public class MainMenuArt : MonoBehaviour
-{
-	static readonly string[] HIDDEN = { "m_qqLoginObj", "m_firstLoginTip", "m_exchangeCodeUI", "confirmGraphicsSettingsParent", "groupBuyPointsMenu", "checkmarkLoadingAnimation" };
-
-	void Awake()
-	{
-		MainMenuView menu = FindObjectOfType<MainMenuView>();
-		foreach (Button button in FindObjectsOfType<Button>())
-			Dress(button);
-		foreach (UIScrollList list in new[] { menu.levelSelectScrollList, menu.levelSelectScrollListWL, menu.levelSelectScrollListGC, menu.levelSelectScrollListSTEAM })
-		{
-			list.gameObject.AddComponent<BoxCollider>();
-			list.sceneItems = new GameObject[11];
-			for (int i = 0; i < list.sceneItems.Length; i++)
-				list.sceneItems[i] = LevelItem(i);
-		}
-		menu.levelMaterials = new Material[10];
-		for (int i = 0; i < menu.levelMaterials.Length; i++)
-			menu.levelMaterials[i] = new GameObject("material").AddComponent<MeshRenderer>().material;
-		menu.textFieldIp.gameObject.AddComponent<BoxCollider>();
-		menu.customizeControlsMenu.gameObject.AddComponent<UICamera>();
-		menu.buttonBackFromBuyPoint.AddComponent<UnityEngine.UI.Button>();
-		new GameObject("layout").transform.parent = menu.buttonPostionCamera.transform;
-		Pool(menu.characterSlotsPool, 3, typeof(Button), true);
-		Pool(menu.playerModesPool, 5, typeof(Button), true);
-		Pool(menu.hostButtonPool, 4, typeof(HostButton), false);
-		Pool(menu.hostButtonPoolSteam, 4, typeof(SteamHostButton), false);
-		foreach (string name in HIDDEN)
-			((GameObject)typeof(MainMenuView).GetField(name).GetValue(menu)).SetActive(false);
-		// last, as putting a blank on a panel wakes it
-		OnPanels(menu.popupBuyAllLevelsPrefab);
-		OnPanels(menu);
-	}
-
-	static void OnPanels(Component owner)
-	{
-		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-		{
-			object v = f.GetValue(owner);
-			GameObject g = v is Component c ? c.gameObject : v as GameObject;
-			if (g && !g.transform.parent && g != owner.gameObject)
-			{
-				Transform panel = new GameObject(f.Name + "Panel").transform;
-				panel.parent = new GameObject(f.Name + "Group").transform;
-				g.transform.parent = panel;
-			}
-		}
-	}
-
-	// A button: its renderer, its checkmark (with its tick) first, then its text.
-	static void Dress(Button button)
-	{
-		button.gameObject.AddComponent<MeshRenderer>();
-		GameObject checkmark = new GameObject("checkmark");
-		checkmark.AddComponent<MeshRenderer>();
-		checkmark.transform.parent = button.transform;
-		new GameObject("tick").AddComponent<MeshRenderer>().transform.parent = checkmark.transform;
-		new GameObject("text").AddComponent<TextMesh>().transform.parent = button.transform;
-	}
-
-	// The buttons of a pool, named by their number; host buttons show only for the hosts found.
-	static void Pool(Transform pool, int count, Type type, bool active)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			GameObject g = new GameObject(i.ToString());
-			g.SetActive(active);
-			g.transform.parent = pool;
-			Dress((Button)g.AddComponent(type));
-		}
-	}
-
-	// A level of the lists: its thumbnail and five stars.
-	static GameObject LevelItem(int index)
-	{
-		GameObject g = new GameObject("level" + index);
-		g.AddComponent<BoxCollider>();
-		MeshRenderer[] stars = new MeshRenderer[5];
-		for (int i = 0; i < stars.Length; i++)
-		{
-			stars[i] = new GameObject("star" + i).AddComponent<MeshRenderer>();
-			stars[i].transform.parent = g.transform;
-		}
-		LevelScrollListitem item = g.AddComponent<LevelScrollListitem>();
-		item.thumbImage = g.AddComponent<MeshRenderer>();
-		item.starMeshes = stars;
-		return g;
 	}
 }

@@ -52,7 +52,7 @@ public class MultiplayerTests : IDisposable
 		PrefsWriter.goingSoloMessage = string.Empty;
 		PrefsWriter.SetValue("LevelToLoad", level);
 		PrefsWriter.SetValueCSPM("LevelUnlockedBridge", true);
-		GamePlayScene.Register();
+		Scenes.Register();
 		new GameObject("TestGCWithRPC", typeof(NetworkView), typeof(TestGCWithRPC));
 		Application.LoadLevel("GamePlay");
 		Engine.Run(frames);
@@ -81,7 +81,7 @@ public class MultiplayerTests : IDisposable
 		}
 		foreach (GameObject icon in new[] { gc.inGameMuffinIcon, gc.inGameMuffinIconBlue, gc.highscoreMuffinIcon })
 			icon.AddComponent<MeshRenderer>();
-		gc.muffinIconMaterials = GamePlayScene.Blanks(9, i => GamePlayScene.NewMaterial());
+		gc.muffinIconMaterials = Scenes.Blanks(9, i => Scenes.NewMaterial());
 		Instantiator inst = Instantiator.Instance;
 		foreach (Transform pool in new[] { inst.silverMuffinsPool, inst.goldMuffinsPool })
 		{

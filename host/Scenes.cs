@@ -1,0 +1,470 @@
+// The game's scenes, as the Unity scene files would hold them (the files and the art are not here): the engine
+// builds each scene's roots and fills their unset references with blanks; the art, the first root of a scene and
+// awake before the others, then gives them what the scene file holds: arrays, colliders, the player prefab,
+// pools with their contents. The host registers them; the tests start the same scenes.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	public const int CHARACTERS = 18;
+
+	// the level's LevelSetUp.maxEnemiesAtATime
+	public static int MaxEnemies = 5;
+
+	// The MainMenu scene: its art, then the menu on the camera with the components it takes from its own object.
+	public static SceneObject[] MainMenu()
+	{
+		return new[] {
+			new SceneObject("art", null, typeof(MainMenuArt)),
+			new SceneObject("MainMenu", "MainCamera", typeof(Camera), typeof(MainMenuView), typeof(LanBroadcastService), typeof(NetworkView), typeof(AudioSource))
+		};
+	}
+
+	// The GamePlay scene and the level scenes.
+	public static void Register()
+	{
+		var cards = Objects(CHARACTERS + 2, i => new SceneObject("card" + i, null, typeof(CharacterCard)));
+		var characters = Objects(CHARACTERS + 3, i => new SceneObject(((PlayerType.CharacterType)i).ToString(), null, CharacterClass((PlayerType.CharacterType)i)));
+		foreach (var emitter in EMITTERS)
+			characters[(int)emitter.Key].Children = new[] { new SceneObject("emitter", null, typeof(ParticleEmitter), typeof(MeshRenderer), emitter.Value) };
+		var muffins = Objects(3, i => new SceneObject("muffin" + i, null, typeof(MuffinScript), typeof(MuffinObjectDrop), typeof(BoxCollider)) { Active = false });
+		Engine.RegisterScene("GamePlay",
+			new SceneObject("art", null, typeof(GamePlayArt)),
+			new SceneObject("Main Camera", "MainCamera", typeof(Camera), typeof(AudioSource)),
+			new SceneObject("LoadingScreen", "LoadingScreen", typeof(LoadingScreen)),
+			new SceneObject("Amanager", "Amanager", typeof(GamePlayController), typeof(TutorialGUI), typeof(Instantiator), typeof(NetworkView)),
+			new SceneObject("cards", null) { Children = cards },
+			new SceneObject("muffins", null) { Children = muffins },
+			// prefabs: active themselves, out of the scene under an inactive holder, as Unity's prefabs are
+			new SceneObject("assets", null) { Children = new[] { new SceneObject("prefabs", null) { Active = false, Children = new[] {
+				new SceneObject("player", null, typeof(PlayerController), typeof(CharacterController), typeof(AudioSource)) { Children = characters } } } } });
+		foreach (var level in GConst.levelInfo)
+			if (level.Key >= GConst.Level.Level_Bridge)
+				Engine.RegisterScene(level.Value.sceneName, LevelScene(level.Key));
+	}
+
+	// the characters whose weapon is a particle emitter
+	static readonly Dictionary<PlayerType.CharacterType, Type> EMITTERS = new Dictionary<PlayerType.CharacterType, Type> {
+		{ PlayerType.CharacterType.Mage, typeof(ElectricityEmitter) }, { PlayerType.CharacterType.Cyclops, typeof(WeaponEmitter) },
+		{ PlayerType.CharacterType.Dragon, typeof(FlamethrowerEmitter) }, { PlayerType.CharacterType.Zombie, typeof(PukeEmitter) },
+		{ PlayerType.CharacterType.Yeti, typeof(FrostBreath) } };
+
+	static Type CharacterClass(PlayerType.CharacterType type)
+	{
+		switch (type)
+		{
+			case PlayerType.CharacterType.RainbowMan: return typeof(MrRainbow);
+			case PlayerType.CharacterType.Grizzly: return typeof(Grizzly);
+			case PlayerType.CharacterType.Bull: return typeof(Bull);
+			case PlayerType.CharacterType.PumpKing: return typeof(PumpKing);
+			case PlayerType.CharacterType.Panda: return typeof(Panda);
+			case PlayerType.CharacterType.Unicorn: return typeof(Unicorn);
+			case PlayerType.CharacterType.Yeti: return typeof(SnowMan);
+			default: return typeof(PlayerType);
+		}
+	}
+
+	// A floor over a fire pit, two enemy spawners above it, three muffin spawn points; the lava boss and his balls
+	// on the lava pit, the climbing modules on the beanstalk.
+	static SceneObject[] LevelScene(GConst.Level level)
+	{
+		var roots = new List<SceneObject> {
+			new SceneObject("art", null, typeof(LevelArt)),
+			Pool("smallEnemies", 4, typeof(EnemySmall)),
+			Pool("bigEnemies", 2, typeof(EnemyLarge)),
+			Pool("flyingEnemies", 2, typeof(EnemyFlying)),
+			new SceneObject("enemySpawnPositions", null) { Children = Objects(2, i => new SceneObject("spawner" + i, null)) },
+			new SceneObject("muffinSpawnPoints", null) { Children = Objects(3, i => new SceneObject("MuffinSpawnPoint_" + (i + 1), null, typeof(MuffinSpawnPoint))) },
+			new SceneObject("playerSpawnPoints", null) { Children = new[] { new SceneObject("spawn", null) } },
+			new SceneObject("floor", null, typeof(BoxCollider)),
+			new SceneObject("pit", null, typeof(FallOffTrigger))
+		};
+		if (level == GConst.Level.Level_LavaPit)
+		{
+			roots.Add(Pool("lavaBalls", 3, typeof(EnemyLavaBall)));
+			roots.Add(new SceneObject("boss", null, typeof(LavaBoss), typeof(Animation)) { Children = new[] {
+				new SceneObject("ballsToSpit", null) { Children = Objects(3, i => new SceneObject("ball" + i, null) { Active = false, Children = new[] { new SceneObject("flames", null, typeof(ParticleEmitter)) } }) } } });
+		}
+		if (level == GConst.Level.Level_Beanstalk)
+			roots.Add(new SceneObject("modules", null, typeof(LevelModuleController)) { Children = Objects(3, i => new SceneObject("module" + i, null, typeof(LevelModule)) {
+				Children = new[] { new SceneObject("player", null), new SceneObject("enemy", null), new SceneObject("platform", null, typeof(BoxCollider)) }
+					.Concat(Objects(3, j => new SceneObject("muffin" + j, null, typeof(MuffinSpawnPoint)))) }) });
+		roots.Add(new SceneObject("level", null, typeof(LevelSetUp)));
+		return roots.ToArray();
+	}
+
+	static SceneObject[] Concat(this SceneObject[] a, SceneObject[] b)
+	{
+		var all = new List<SceneObject>(a);
+		all.AddRange(b);
+		return all.ToArray();
+	}
+
+	static SceneObject Pool(string name, int count, Type enemy)
+	{
+		return new SceneObject(name, null) { Children = Objects(count, i => new SceneObject(name + i, null, enemy, typeof(CharacterController), typeof(AudioSource)) { Active = false }) };
+	}
+
+	static SceneObject[] Objects(int count, Func<int, SceneObject> make)
+	{
+		return Blanks(count, make);
+	}
+
+	public static T[] Blanks<T>(int count, Func<int, T> make)
+	{
+		var a = new T[count];
+		for (int i = 0; i < count; i++)
+			a[i] = make(i);
+		return a;
+	}
+
+	// The value of every serialized field of the type that is still unset or the engine's blank: made by make.
+	public static void Dress<T>(Component c, Func<string, T> make)
+	{
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			object v = f.GetValue(c);
+			if (f.FieldType == typeof(T) && (v == null || v is UnityEngine.Object o && o.name == f.Name))
+				f.SetValue(c, make(f.Name));
+		}
+	}
+
+	public static Material NewMaterial()
+	{
+		return new GameObject("material").AddComponent<MeshRenderer>().material;
+	}
+
+	public static Transform Child(string path)
+	{
+		string[] parts = path.Split('/', 2);
+		return GameObject.Find(parts[0]).transform.Find(parts[1]);
+	}
+}
+
+// The GamePlay scene's serialized contents.
+public class GamePlayArt : MonoBehaviour
+{
+	static readonly string[] SCENE_ROOTS = { "art", "Main Camera", "LoadingScreen", "Amanager", "cards", "muffins", "assets" };
+
+	void Awake()
+	{
+		// the engine's blanks stand for objects that sit on a panel of a group
+		var blanks = new List<Transform>();
+		foreach (Transform t in FindObjectsOfType<Transform>())
+			if (!t.parent && Array.IndexOf(SCENE_ROOTS, t.name) < 0)
+				blanks.Add(t);
+
+		GamePlayController gc = GameObject.FindGameObjectWithTag("Amanager").GetComponent<GamePlayController>();
+		Transform lives = new GameObject("lives").transform;
+		gc.playerLivesUI = Scenes.Blanks(3, i => { var g = new GameObject("life" + i); g.transform.parent = lives; return g; });
+		gc.muffinIconMaterials = Scenes.Blanks(7, i => Scenes.NewMaterial());
+		gc.levelThumbsMaterials = new List<Material>(Scenes.Blanks(10, i => Scenes.NewMaterial()));
+		gc.playersColors = new[] { Color.red, Color.blue };
+		gc.inGameMuffinIcon.AddComponent<MeshRenderer>();
+		gc.highscoreMuffinIcon.AddComponent<MeshRenderer>();
+
+		PlayerController prefab = Scenes.Child("assets/prefabs/player").GetComponent<PlayerController>();
+		DestroyImmediate(gc.playerController.gameObject);
+		gc.playerController = prefab;
+		prefab.gameObject.layer = 10;
+		prefab.characters = prefab.GetComponentsInChildren<PlayerType>(true);
+		foreach (PlayerType character in prefab.characters)
+		{
+			character.playerMesh.AddComponent<MeshRenderer>();
+			character.meshParentTransform.gameObject.AddComponent<Animation>();
+			if (character.transform.Find("emitter"))
+				character.weaponParticleBaseWeaponEmitter = character.transform.Find("emitter").GetComponent<BaseWeaponEmitter>();
+		}
+		prefab.GetComponentsInChildren<PumpKing>(true)[0].headTransform.gameObject.AddComponent<MeshRenderer>();
+
+		PauseMenuController pause = gc.pauseMenuController;
+		pause.gameObject.AddComponent<AudioSource>();
+		pause.nextUnlockText = Scenes.Blanks(2, i => OnPanel("nextUnlockText" + i).AddComponent<TextMesh>());
+		pause.nextUnlockThumb = Scenes.Blanks(2, i => (Renderer)OnPanel("nextUnlockThumb" + i).AddComponent<MeshRenderer>());
+		pause.buttonsCharactersPool = GameObject.Find("cards").transform;
+		CharacterCard[] cards = pause.buttonsCharactersPool.GetComponentsInChildren<CharacterCard>();
+		for (int i = 0; i < cards.Length; i++)
+		{
+			cards[i].playerType = (PlayerType.CharacterType)i;
+			// the free four, then one more each five muffins
+			cards[i].muffinsRequiredToUnlock = i < 4 ? 0 : (i - 3) * 5;
+			cards[i].pointsRequiredPerLevelUpgrade = new[] { 1, 2, 3 };
+			cards[i].propertyValues = Scenes.Blanks(4, p => new CharacterCard.ValueWRTLevelArray { percentActiveByLevel = new[] { 0, 50, 100 } });
+			cards[i].minMaxValuesPerProperty = Scenes.Blanks(4, p => new CharacterCard.MinMaxValuePair { minValue = 1, maxValue = 2 });
+		}
+
+		Instantiator inst = gc.GetComponent<Instantiator>();
+		inst.normalMuffinsPool = GameObject.Find("muffins").transform;
+		foreach (MuffinScript muffin in inst.normalMuffinsPool.GetComponentsInChildren<MuffinScript>(true))
+		{
+			muffin.gameObject.layer = 13;
+			muffin.GetComponent<Collider>().isTrigger = true;
+		}
+
+		foreach (Component c in FindObjectsOfType(typeof(Component)))
+		{
+			// a button with its collider and text
+			if (c is Button && !c.GetComponent<Collider>())
+			{
+				c.gameObject.AddComponent<BoxCollider>();
+				new GameObject("text").AddComponent<TextMesh>().transform.parent = c.transform;
+			}
+			if (c is LevelStars && ((LevelStars)c).stars == null)
+				((LevelStars)c).stars = Scenes.Blanks(5, i => new GameObject("star" + i));
+			if (c is ParticleEmitter && !c.GetComponent<Renderer>())
+				c.gameObject.AddComponent<MeshRenderer>();
+			if (c is GrizzlyClawTrigger)
+				c.gameObject.AddComponent<SphereCollider>();
+			if (c is UIScrollList && !c.GetComponent<Collider>())
+				c.gameObject.AddComponent<BoxCollider>();
+			if (c is ProgressBar && !c.GetComponent<MeshFilter>())
+				c.gameObject.AddComponent<MeshFilter>();
+			if (c is Camera2D && !c.GetComponentInChildren<Camera>())
+			{
+				new GameObject("camera").AddComponent<Camera>().transform.parent = c.transform;
+				c.gameObject.AddComponent<AudioSource>();
+			}
+			if (c is InputController)
+			{
+				// the phone and tablet layouts
+				((InputController)c).mainGUILayouts = Scenes.Blanks(2, i => Layout(i));
+				Scenes.Dress(c, name => { var g = OnPanel(name); g.AddComponent<BoxCollider>(); return g.transform; });
+			}
+		}
+		// last, the engine waking what it puts on a panel: the blanks made last (the fields of the others) first
+		blanks.Reverse();
+		foreach (Transform t in blanks)
+		{
+			t.parent = Panel(t.name);
+			t.localPosition = Vector3.zero;
+		}
+	}
+
+	static MainGUILayout Layout(int i)
+	{
+		var g = new GameObject("layout" + i);
+		g.SetActive(false);
+		MainGUILayout layout = g.AddComponent<MainGUILayout>();
+		layout.tempGUIParent = new GameObject("tempGUIParent");
+		Scenes.Dress(layout, name => { var t = OnPanel(name); t.AddComponent<BoxCollider>(); return t.transform; });
+		return layout;
+	}
+
+	static GameObject OnPanel(string name)
+	{
+		var g = new GameObject(name);
+		g.transform.parent = Panel(name);
+		g.transform.localPosition = Vector3.zero;
+		return g;
+	}
+
+	// the menus and the HUD, away from the level
+	static Transform Panel(string name)
+	{
+		Transform group = new GameObject(name + "Group").transform;
+		group.position = new Vector3(0, 1000, 0);
+		Transform panel = new GameObject(name + "Panel").transform;
+		panel.parent = group;
+		panel.localPosition = Vector3.zero;
+		return panel;
+	}
+}
+
+// A level scene's serialized contents: the LevelSetUp's pools and points, and none of the other levels' parts.
+public class LevelArt : MonoBehaviour
+{
+	void Awake()
+	{
+		LevelSetUp level = FindObjectOfType<LevelSetUp>();
+		level.maxEnemiesAtATime = Scenes.MaxEnemies;
+		level.smallEnemiesPool = GameObject.Find("smallEnemies").transform;
+		level.bigEnemiesPool = GameObject.Find("bigEnemies").transform;
+		level.flyingEnemiesPool = GameObject.Find("flyingEnemies").transform;
+		foreach (Transform pool in new[] { level.smallEnemiesPool, level.bigEnemiesPool, level.flyingEnemiesPool })
+			foreach (Transform enemy in pool)
+			{
+				enemy.gameObject.layer = 9;
+				enemy.GetComponent<EnemyModel>().gravity = 40;
+				enemy.GetComponent<EnemyModel>().transformTween.AddComponent<Animation>();
+			}
+		level.enemySpawnPositionsPool = GameObject.Find("enemySpawnPositions").transform;
+		level.enemySpawnPositionsPool.GetChild(0).position = new Vector3(-8, 8, 0);
+		level.enemySpawnPositionsPool.GetChild(1).position = new Vector3(8, 8, 0);
+		level.playerSpawnPointsPool = GameObject.Find("playerSpawnPoints").transform;
+		level.playerSpawnPointsPool.GetChild(0).position = new Vector3(0, 1, 0);
+		level.muffinSpawnPointsPool = GameObject.Find("muffinSpawnPoints").transform;
+		MuffinSpawnPoint[] points = level.muffinSpawnPointsPool.GetComponentsInChildren<MuffinSpawnPoint>();
+		for (int i = 0; i < points.Length; i++)
+		{
+			points[i].transform.position = new Vector3(6 * i - 6, 2, 0);
+			points[i].nextMuffinSpawnPoints = new[] { points[(i + 1) % points.Length], points[(i + 2) % points.Length] };
+		}
+		// the floor, 24 wide, over the fire pit
+		GameObject floor = GameObject.Find("floor");
+		floor.layer = 8;
+		floor.GetComponent<BoxCollider>().size = new Vector3(24, 1, 1);
+		floor.transform.position = new Vector3(0, -0.5f, 0);
+		GameObject pit = GameObject.Find("pit");
+		pit.GetComponent<BoxCollider>().isTrigger = true;
+		pit.GetComponent<BoxCollider>().size = new Vector3(100, 2, 10);
+		pit.transform.position = new Vector3(0, -8, 0);
+
+		Unset(ref level.lavaBoss);
+		Unset(ref level.lavaBallsPool);
+		Unset(ref level.moduleController);
+		Unset(ref level.doubleRainbow);
+		Unset(ref level.santaIsComingAnime);
+		Unset(ref level.spawnerParticleEmitter1);
+		Unset(ref level.spawnerParticleEmitter2);
+		Unset(ref level.playerTeleportPoint);
+		Unset(ref level.doorAnimation);
+		Unset(ref level.XmasGiftPool);
+		Unset(ref level.GoldXmasGiftPool);
+		Unset(ref level.SilverXmasGiftPool);
+		foreach (GameObject part in new[] { level.ropeOverPit, level.easyLevelLayout, level.hardLevelLayout, level.ChimneyOFF, level.ChimneyON })
+			DestroyImmediate(part);
+
+		if (GameObject.Find("boss"))
+		{
+			level.lavaBoss = GameObject.Find("boss").GetComponent<LavaBoss>();
+			level.lavaBoss.ballsToSpitPool = level.lavaBoss.transform.Find("ballsToSpit");
+			level.lavaBallsPool = GameObject.Find("lavaBalls").transform;
+			foreach (Transform ball in level.lavaBallsPool)
+			{
+				ball.gameObject.layer = 9;
+				ball.GetComponent<EnemyModel>().gravity = 40;
+			}
+		}
+		if (GameObject.Find("modules"))
+			Modules(level, points);
+	}
+
+	// The beanstalk: three platforms 6 high, each compatible with the others, each with its own spawn points.
+	static void Modules(LevelSetUp level, MuffinSpawnPoint[] points)
+	{
+		LevelModuleController controller = GameObject.Find("modules").GetComponent<LevelModuleController>();
+		level.moduleController = controller;
+		controller.modules = new List<LevelModule>(controller.GetComponentsInChildren<LevelModule>());
+		foreach (LevelModule module in controller.modules)
+		{
+			module.height = 6;
+			module.muffinSpawnPoints = module.GetComponentsInChildren<MuffinSpawnPoint>();
+			// its platform up at 4, the muffins on it
+			Transform platform = module.transform.Find("platform");
+			platform.gameObject.layer = 8;
+			platform.GetComponent<BoxCollider>().size = new Vector3(24, 1, 1);
+			platform.localPosition = new Vector3(0, 3.5f, 0);
+			for (int i = 0; i < module.muffinSpawnPoints.Length; i++)
+				module.muffinSpawnPoints[i].transform.localPosition = new Vector3(6 * i - 6, 5, 0);
+			module.playerSpawnPoints = new[] { module.transform.Find("player") };
+			module.enemySpawnPoint = module.transform.Find("enemy");
+			module.gameObject.SetActive(false);
+		}
+		controller.compatibilities = new List<LevelModuleController.Compatible>(Scenes.Blanks(3, i => new LevelModuleController.Compatible { compatible = new List<bool> { true, true, true } }));
+		controller.propGroups = new List<GameObject> { new GameObject("props") };
+		controller.changePropsAtHeights = 20;
+		controller.muffinSpawnPoints = points;
+	}
+
+	// a part this level hasn't: the engine's blank goes
+	static void Unset<T>(ref T part) where T : Component
+	{
+		DestroyImmediate(part.gameObject);
+		part = null;
+	}
+}
+
+// The MainMenu scene's serialized contents: the engine fills the menu's references with blanks; the art, awake
+// before them, gives them the parts the menu reaches into and puts each on a panel of a group.
+public class MainMenuArt : MonoBehaviour
+{
+	static readonly string[] HIDDEN = { "m_qqLoginObj", "m_firstLoginTip", "m_exchangeCodeUI", "confirmGraphicsSettingsParent", "groupBuyPointsMenu", "checkmarkLoadingAnimation" };
+
+	void Awake()
+	{
+		MainMenuView menu = FindObjectOfType<MainMenuView>();
+		foreach (Button button in FindObjectsOfType<Button>())
+			Dress(button);
+		foreach (UIScrollList list in new[] { menu.levelSelectScrollList, menu.levelSelectScrollListWL, menu.levelSelectScrollListGC, menu.levelSelectScrollListSTEAM })
+		{
+			list.gameObject.AddComponent<BoxCollider>();
+			list.sceneItems = new GameObject[11];
+			for (int i = 0; i < list.sceneItems.Length; i++)
+				list.sceneItems[i] = LevelItem(i);
+		}
+		menu.levelMaterials = new Material[10];
+		for (int i = 0; i < menu.levelMaterials.Length; i++)
+			menu.levelMaterials[i] = new GameObject("material").AddComponent<MeshRenderer>().material;
+		menu.textFieldIp.gameObject.AddComponent<BoxCollider>();
+		menu.customizeControlsMenu.gameObject.AddComponent<UICamera>();
+		menu.buttonBackFromBuyPoint.AddComponent<UnityEngine.UI.Button>();
+		new GameObject("layout").transform.parent = menu.buttonPostionCamera.transform;
+		Pool(menu.characterSlotsPool, 3, typeof(Button), true);
+		Pool(menu.playerModesPool, 5, typeof(Button), true);
+		Pool(menu.hostButtonPool, 4, typeof(HostButton), false);
+		Pool(menu.hostButtonPoolSteam, 4, typeof(SteamHostButton), false);
+		foreach (string name in HIDDEN)
+			((GameObject)typeof(MainMenuView).GetField(name).GetValue(menu)).SetActive(false);
+		// last, as putting a blank on a panel wakes it
+		OnPanels(menu.popupBuyAllLevelsPrefab);
+		OnPanels(menu);
+	}
+
+	static void OnPanels(Component owner)
+	{
+		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			object v = f.GetValue(owner);
+			GameObject g = v is Component c ? c.gameObject : v as GameObject;
+			if (g && !g.transform.parent && g != owner.gameObject)
+			{
+				Transform panel = new GameObject(f.Name + "Panel").transform;
+				panel.parent = new GameObject(f.Name + "Group").transform;
+				g.transform.parent = panel;
+			}
+		}
+	}
+
+	// A button: its renderer, its checkmark (with its tick) first, then its text.
+	static void Dress(Button button)
+	{
+		button.gameObject.AddComponent<MeshRenderer>();
+		GameObject checkmark = new GameObject("checkmark");
+		checkmark.AddComponent<MeshRenderer>();
+		checkmark.transform.parent = button.transform;
+		new GameObject("tick").AddComponent<MeshRenderer>().transform.parent = checkmark.transform;
+		new GameObject("text").AddComponent<TextMesh>().transform.parent = button.transform;
+	}
+
+	// The buttons of a pool, named by their number; host buttons show only for the hosts found.
+	static void Pool(Transform pool, int count, Type type, bool active)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			GameObject g = new GameObject(i.ToString());
+			g.SetActive(active);
+			g.transform.parent = pool;
+			Dress((Button)g.AddComponent(type));
+		}
+	}
+
+	// A level of the lists: its thumbnail and five stars.
+	static GameObject LevelItem(int index)
+	{
+		GameObject g = new GameObject("level" + index);
+		g.AddComponent<BoxCollider>();
+		MeshRenderer[] stars = new MeshRenderer[5];
+		for (int i = 0; i < stars.Length; i++)
+		{
+			stars[i] = new GameObject("star" + i).AddComponent<MeshRenderer>();
+			stars[i].transform.parent = g.transform;
+		}
+		LevelScrollListitem item = g.AddComponent<LevelScrollListitem>();
+		item.thumbImage = g.AddComponent<MeshRenderer>();
+		item.starMeshes = stars;
+		return g;
+	}
+}
