@@ -352,13 +352,13 @@ public class LevelArt : MonoBehaviour
 		{
 			module.height = 6;
 			module.muffinSpawnPoints = module.GetComponentsInChildren<MuffinSpawnPoint>();
-			// its platform up at 4, the muffins on it
+			// its platform up at 4, the muffins over it by more than their spawn radius (1.3): they land on it
 			Transform platform = module.transform.Find("platform");
 			platform.gameObject.layer = 8;
 			platform.GetComponent<BoxCollider>().size = new Vector3(24, 1, 1);
 			platform.localPosition = new Vector3(0, 3.5f, 0);
 			for (int i = 0; i < module.muffinSpawnPoints.Length; i++)
-				module.muffinSpawnPoints[i].transform.localPosition = new Vector3(6 * i - 6, 5, 0);
+				module.muffinSpawnPoints[i].transform.localPosition = new Vector3(6 * i - 6, 5.5f, 0);
 			module.playerSpawnPoints = new[] { module.transform.Find("player") };
 			module.enemySpawnPoint = module.transform.Find("enemy");
 			module.gameObject.SetActive(false);

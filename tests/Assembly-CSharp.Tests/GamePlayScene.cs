@@ -18,6 +18,8 @@ public static class GamePlayScene
 		PrefsWriter.SetValueCS("noob at device", false);
 		PrefsWriter.SetValueCSPM("LevelUnlockedBridge", true);
 		PlayerPrefs.SetInt("itemGuide0", 0);
+		// the default controls, whatever other tests bound
+		JoyStickInputHelper.SetupGenericController();
 		Scenes.MaxEnemies = maxEnemies;
 		Scenes.Register();
 		Application.LoadLevel("GamePlay");

@@ -33,6 +33,8 @@ public class MenuTests : IDisposable
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
 		PrefsWriter.PlayMode = PlayMode.NotSet;
+		// a fresh start: no scene change asked the menu to skip ahead
+		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = GeneralPurposeVariables.skipToPrestigeModeSelectInMainMenu = false;
 		if (!firstRun)
 			PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
 		if (prefs != null)

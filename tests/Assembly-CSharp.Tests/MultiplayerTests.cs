@@ -456,9 +456,8 @@ public class MultiplayerTests : IDisposable
 		announcer.StartAnnounceBroadCasting();
 		for (int i = 0; i < 100 && !found.Wait(50); i++)
 			Engine.Step();
-		// the searcher stays listening on its free port: closed under its pending receive, its callback would throw
-		// on another thread, which ends a .NET process
 		announcer.StopBroadCasting();
+		searcher.StopBroadCasting();
 
 		Assert.True(found.IsSet);
 		Assert.Equal("127.0.0.1", foundIP);

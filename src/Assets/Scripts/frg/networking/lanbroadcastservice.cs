@@ -98,7 +98,7 @@ public class LanBroadcastService : MonoBehaviour
             }
         }
         
-        if (currentState == enuState.Searching)
+        if (currentState == enuState.Searching && objUDPClient != null)
             BeginAsyncReceive();
     }
 
