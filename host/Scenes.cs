@@ -19,7 +19,9 @@ public static class Scenes
 	{
 		return new[] {
 			new SceneObject("art", null, typeof(MainMenuArt)),
-			new SceneObject("MainMenu", "MainCamera", typeof(Camera), typeof(MainMenuView), typeof(LanBroadcastService), typeof(NetworkView), typeof(AudioSource))
+			new SceneObject("MainMenu", "MainCamera", typeof(Camera), typeof(MainMenuView), typeof(LanBroadcastService), typeof(NetworkView), typeof(AudioSource)),
+			// the online games' messenger, kept across scene loads
+			new SceneObject("TestGC", null, typeof(TestGCWithRPC), typeof(NetworkView))
 		};
 	}
 
