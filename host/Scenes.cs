@@ -243,6 +243,14 @@ public class GamePlayArt : MonoBehaviour
 			t.parent = Panel(t.name);
 			t.localPosition = Vector3.zero;
 		}
+		// what the game shows only when it needs it
+		foreach (GameObject hidden in new[] { pause.m_levelUpGudieObj, pause.m_levelUpGudieObj1, gc.m_choiceRoleLayer })
+			hidden.SetActive(false);
+		foreach (CharacterCard card in cards)
+		{
+			card.m_levelUpTipObj.SetActive(false);
+			card.m_shopTipObj.SetActive(false);
+		}
 	}
 
 	static MainGUILayout Layout(int i)

@@ -207,8 +207,9 @@ namespace UnityEngine
 			foreach (var child in s.Children) Build(child, g.transform);
 		}
 
-		// Engine scenes are not written: null serialized fields get what Unity's serializer would leave or a blank placeholder.
-		static void Fill(Component c, int depth)
+		// Engine scenes are not written: null serialized fields get what Unity's serializer would leave (empty strings,
+		// arrays and lists at any depth) or, three references deep from the scene, a blank placeholder.
+		internal static void Fill(Component c, int depth)
 		{
 			for (var t = c.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -217,10 +218,10 @@ namespace UnityEngine
 					var ft = f.FieldType;
 					object v = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
 						: ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft)
-						: typeof(Object).IsAssignableFrom(ft) ? Blank(ft, f.Name) : null;
+						: typeof(Object).IsAssignableFrom(ft) && depth < 3 ? Blank(ft, f.Name) : null;
 					if (v == null) continue;
 					f.SetValue(c, v);
-					if (depth < 2 && v is Component p) Fill(p, depth + 1);
+					if (v is Component p) Fill(p, depth + 1);
 				}
 		}
 

@@ -56,6 +56,7 @@ namespace UnityEngine
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in r.types) if (GetComponent(t) == null) AddComponent(t);
 			var c = Add((Component)Activator.CreateInstance(componentType, true));
+			Engine.Fill(c, 3);
 			if (c is MonoBehaviour m && !Engine.building) m.Wake();
 			return c;
 		}
