@@ -28,24 +28,40 @@ public static class Scenes
 	// The GamePlay scene and the level scenes.
 	public static void Register()
 	{
-		var cards = Objects(CHARACTERS + 2, i => new SceneObject("card" + i, null, typeof(CharacterCard)));
+		var cards = Objects(CHARACTERS + 2, i => new SceneObject(CardName(i), null, i == CHARACTERS + 1 ? typeof(PerksCharacterCard) : typeof(CharacterCard)));
 		var characters = Objects(CHARACTERS + 3, i => new SceneObject(((PlayerType.CharacterType)i).ToString(), null, CharacterClass((PlayerType.CharacterType)i)));
 		foreach (var emitter in EMITTERS)
 			characters[(int)emitter.Key].Children = new[] { new SceneObject("emitter", null, typeof(ParticleEmitter), typeof(MeshRenderer), emitter.Value) };
-		var muffins = Objects(3, i => new SceneObject("muffin" + i, null, typeof(MuffinScript), typeof(MuffinObjectDrop), typeof(BoxCollider)) { Active = false });
 		Engine.RegisterScene("GamePlay",
 			new SceneObject("art", null, typeof(GamePlayArt)),
-			new SceneObject("Main Camera", "MainCamera", typeof(Camera), typeof(AudioSource)),
+			new SceneObject("Camera2D", null, typeof(Camera2D), typeof(AudioSource)) { Children = new[] {
+				new SceneObject("Main Camera", "MainCamera", typeof(Camera), typeof(AudioSource), typeof(CameraFade)) } },
 			new SceneObject("LoadingScreen", "LoadingScreen", typeof(LoadingScreen)),
 			new SceneObject("Amanager", "Amanager", typeof(GamePlayController), typeof(TutorialGUI), typeof(Instantiator), typeof(NetworkView)),
-			new SceneObject("cards", null) { Children = cards },
-			new SceneObject("muffins", null) { Children = muffins },
+			// the upgrade menu with its cards
+			new SceneObject("upgradeMenu", null) { Children = new[] { new SceneObject("cards", null) { Children = cards } } },
+			Muffins("muffins"),
+			Muffins("silverMuffins"),
+			Muffins("goldMuffins"),
 			// prefabs: active themselves, out of the scene under an inactive holder, as Unity's prefabs are
 			new SceneObject("assets", null) { Children = new[] { new SceneObject("prefabs", null) { Active = false, Children = new[] {
-				new SceneObject("player", null, typeof(PlayerController), typeof(CharacterController), typeof(AudioSource)) { Children = characters } } } } });
+				new SceneObject("player", null, typeof(PlayerController), typeof(CharacterController), typeof(AudioSource), typeof(NetworkPlayerSyncGC)) { Children = characters },
+				new SceneObject("perkItem", null, typeof(BoxCollider), typeof(MeshRenderer), typeof(ScrollListItem)) { Children = new[] { new SceneObject("text", null, typeof(TextMesh)) } } } } } });
 		foreach (var level in GConst.levelInfo)
 			if (level.Key >= GConst.Level.Level_Bridge)
 				Engine.RegisterScene(level.Value.sceneName, LevelScene(level.Key));
+	}
+
+	// an upgrade card is named after its upgrade, as the game keeps the upgrade's timer under that name
+	static string CardName(int i)
+	{
+		string upgrade = i < CHARACTERS ? ((PlayerType.CharacterType)i).ToString() : i == CHARACTERS ? "ExtraLife" : "ExtraPerk";
+		return "Character Upgrade Menu_" + (i + 1).ToString("00") + "__" + upgrade;
+	}
+
+	static SceneObject Muffins(string name)
+	{
+		return new SceneObject(name, null) { Children = Objects(3, i => new SceneObject(name + i, null, typeof(MuffinScript), typeof(MuffinObjectDrop), typeof(BoxCollider)) { Active = false }) };
 	}
 
 	// the characters whose weapon is a particle emitter
@@ -69,8 +85,8 @@ public static class Scenes
 		}
 	}
 
-	// A floor over a fire pit, two enemy spawners above it, three muffin spawn points; the lava boss and his balls
-	// on the lava pit, the climbing modules on the beanstalk.
+	// A floor over a fire pit, two enemy spawners above it, three muffin spawn points, two player spawn points; the lava
+	// boss and his balls on the lava pit, the climbing modules on the beanstalk, Santa's gifts and chimneys at Christmas.
 	static SceneObject[] LevelScene(GConst.Level level)
 	{
 		var roots = new List<SceneObject> {
@@ -80,7 +96,8 @@ public static class Scenes
 			Pool("flyingEnemies", 2, typeof(EnemyFlying)),
 			new SceneObject("enemySpawnPositions", null) { Children = Objects(2, i => new SceneObject("spawner" + i, null)) },
 			new SceneObject("muffinSpawnPoints", null) { Children = Objects(3, i => new SceneObject("MuffinSpawnPoint_" + (i + 1), null, typeof(MuffinSpawnPoint))) },
-			new SceneObject("playerSpawnPoints", null) { Children = new[] { new SceneObject("spawn", null) } },
+			new SceneObject("playerSpawnPoints", null) { Children = Objects(2, i => new SceneObject("spawn" + i, null)) },
+			new SceneObject("camera", null) { Children = Objects(4, i => new SceneObject(CAMERA_POINTS[i], null)) },
 			new SceneObject("floor", null, typeof(BoxCollider)),
 			new SceneObject("pit", null, typeof(FallOffTrigger))
 		};
@@ -92,11 +109,26 @@ public static class Scenes
 		}
 		if (level == GConst.Level.Level_Beanstalk)
 			roots.Add(new SceneObject("modules", null, typeof(LevelModuleController)) { Children = Objects(3, i => new SceneObject("module" + i, null, typeof(LevelModule)) {
-				Children = new[] { new SceneObject("player", null), new SceneObject("enemy", null), new SceneObject("platform", null, typeof(BoxCollider)) }
+				Children = new[] { new SceneObject("player0", null), new SceneObject("player1", null), new SceneObject("enemy", null),
+					new SceneObject("platformLeft", null, typeof(BoxCollider)), new SceneObject("platformRight", null, typeof(BoxCollider)) }
 					.Concat(Objects(3, j => new SceneObject("muffin" + j, null, typeof(MuffinSpawnPoint)))) }) });
+		if (level == GConst.Level.Level_Christmas)
+		{
+			foreach (string pool in new[] { "gifts", "silverGifts", "goldGifts" })
+				roots.Add(new SceneObject(pool, null) { Children = Objects(3, i => new SceneObject(pool + i, null, typeof(SantaGiftScript), typeof(ObjectDrop), typeof(BoxCollider), typeof(AudioSource)) {
+					Active = false, Children = new[] { new SceneObject("gift", null, typeof(MeshRenderer)) } }) });
+			roots.Add(new SceneObject("chimneyON", null, typeof(BoxCollider)));
+			roots.Add(new SceneObject("chimneyOFF", null, typeof(BoxCollider)));
+			roots.Add(new SceneObject("santa", null, typeof(Animation)));
+			roots.Add(new SceneObject("door", null, typeof(Animation), typeof(AudioSource)));
+			roots.Add(new SceneObject("teleport", null));
+		}
 		roots.Add(new SceneObject("level", null, typeof(LevelSetUp)));
 		return roots.ToArray();
 	}
+
+	// the camera's limits and its view of the whole level
+	static readonly string[] CAMERA_POINTS = { "left", "down", "up", "zoomOut" };
 
 	static SceneObject[] Concat(this SceneObject[] a, SceneObject[] b)
 	{
@@ -134,6 +166,77 @@ public static class Scenes
 		}
 	}
 
+	// The touch buttons' layout of a device (its buttons placed and sized under a parent that the layout reads them from,
+	// scaled for a larger screen), as the phone, tablet and custom layout prefabs hold it.
+	public static T Layout<T>(Transform parent, float scale) where T : MainGUILayout
+	{
+		var g = new GameObject(typeof(T).Name + scale);
+		g.SetActive(false);
+		g.transform.parent = parent;
+		T layout = g.AddComponent<T>();
+		Transform temp = Under("tempGUIParent", layout.transform, Vector3.zero);
+		layout.tempGUIParent = temp.gameObject;
+		layout.arrowLeft = Box("ArrowLeft", temp, new Vector3(-9.4f, -3.5f, 0)).transform;
+		layout.arrowRight = Box("ArrowRight", temp, new Vector3(-6, -3.5f, 0)).transform;
+		layout.attackButton = Box("Attack", temp, new Vector3(3, -3.5f, 0)).transform;
+		layout.jumpButton = Box("Jump", temp, new Vector3(5, -3.5f, 0)).transform;
+		layout.perkButton = Box("Perk", temp, new Vector3(7, -1, 0)).transform;
+		layout.pauseButton = Box("Pause", temp, new Vector3(8, 3.5f, 0)).transform;
+		layout.topLeftUI = Under("TopLeft", temp, Vector3.zero);
+		layout.rageMeter = Under("RageMeter", temp, Vector3.zero);
+		foreach (Transform t in new[] { layout.arrowLeft, layout.arrowRight, layout.attackButton, layout.jumpButton, layout.perkButton, layout.pauseButton })
+		{
+			t.localScale = Vector3.one * scale;
+			t.GetComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+		}
+		return layout;
+	}
+
+	// The layout editor: a draggable copy of the touch buttons, its + and - buttons and the zone kept free (hidden until
+	// it is opened).
+	public static GUILayoutCreator LayoutEditor(Transform parent, params MainGUILayout[] layouts)
+	{
+		parent.gameObject.SetActive(false);
+		GUILayoutCreator editor = parent.gameObject.AddComponent<GUILayoutCreator>();
+		editor.guilayouts = layouts;
+		editor.arrowLeft = Box("ArrowLeft", parent, Vector3.zero).AddComponent<DraggButton>();
+		editor.arrowRight = Box("ArrowRight", parent, Vector3.zero).AddComponent<DraggButton>();
+		editor.attack = Box("Attack", parent, Vector3.zero).AddComponent<DraggButton>();
+		editor.jump = Box("Jump", parent, Vector3.zero).AddComponent<DraggButton>();
+		editor.slowDownperk = Box("Perk", parent, Vector3.zero).AddComponent<DraggButton>();
+		editor.illegalZone = Box("IllegalZone", parent, new Vector3(0, 3, 0)).AddComponent<DraggButton>();
+		editor.centerPoint = Under("centerPoint", parent, Vector3.zero);
+		editor.buttonPlusSize = Box("Plus", parent, new Vector3(-2, 1, 0)).AddComponent<Button>();
+		editor.buttonMinusSize = Box("Minus", parent, new Vector3(2, 1, 0)).AddComponent<Button>();
+		foreach (Button button in new[] { editor.buttonPlusSize, editor.buttonMinusSize })
+			new GameObject("text").AddComponent<TextMesh>().transform.parent = button.transform;
+		return editor;
+	}
+
+	// A plane of touch buttons just in front of a camera, a tenth of their size, so that a button 10 from the camera's
+	// middle sits at its screen edge and nothing of the level touches them.
+	public static Transform Lens(string name, Transform camera)
+	{
+		Transform t = Under(name, camera, new Vector3(0, 0, 1));
+		t.localScale = Vector3.one * 0.1f;
+		return t;
+	}
+
+	public static Transform Under(string name, Transform parent, Vector3 localPosition)
+	{
+		Transform t = new GameObject(name).transform;
+		t.parent = parent;
+		t.localPosition = localPosition;
+		return t;
+	}
+
+	public static GameObject Box(string name, Transform parent, Vector3 localPosition)
+	{
+		GameObject g = Under(name, parent, localPosition).gameObject;
+		g.AddComponent<BoxCollider>();
+		return g;
+	}
+
 	public static Material NewMaterial()
 	{
 		return new GameObject("material").AddComponent<MeshRenderer>().material;
@@ -149,24 +252,38 @@ public static class Scenes
 // The GamePlay scene's serialized contents.
 public class GamePlayArt : MonoBehaviour
 {
-	static readonly string[] SCENE_ROOTS = { "art", "Main Camera", "LoadingScreen", "Amanager", "cards", "muffins", "assets" };
+	static readonly string[] SCENE_ROOTS = { "art", "Camera2D", "LoadingScreen", "Amanager", "upgradeMenu", "muffins", "silverMuffins", "goldMuffins", "assets" };
 
 	void Awake()
 	{
-		// the engine's blanks stand for objects that sit on a panel of a group
+		// the engine's blanks stand for objects that sit on a panel of a group; what an earlier scene kept (made before
+		// the art) stays as it is
 		var blanks = new List<Transform>();
+		bool ours = false;
 		foreach (Transform t in FindObjectsOfType<Transform>())
-			if (!t.parent && Array.IndexOf(SCENE_ROOTS, t.name) < 0)
+		{
+			ours |= t == transform;
+			if (ours && !t.parent && Array.IndexOf(SCENE_ROOTS, t.name) < 0)
 				blanks.Add(t);
+		}
 
 		GamePlayController gc = GameObject.FindGameObjectWithTag("Amanager").GetComponent<GamePlayController>();
 		Transform lives = new GameObject("lives").transform;
 		gc.playerLivesUI = Scenes.Blanks(3, i => { var g = new GameObject("life" + i); g.transform.parent = lives; return g; });
-		gc.muffinIconMaterials = Scenes.Blanks(7, i => Scenes.NewMaterial());
+		gc.muffinIconMaterials = Scenes.Blanks(9, i => Scenes.NewMaterial());
 		gc.levelThumbsMaterials = new List<Material>(Scenes.Blanks(10, i => Scenes.NewMaterial()));
 		gc.playersColors = new[] { Color.red, Color.blue };
-		gc.inGameMuffinIcon.AddComponent<MeshRenderer>();
-		gc.highscoreMuffinIcon.AddComponent<MeshRenderer>();
+		foreach (GameObject icon in new[] { gc.inGameMuffinIcon, gc.inGameMuffinIconBlue, gc.highscoreMuffinIcon })
+			icon.AddComponent<MeshRenderer>();
+
+		// the camera rig: it follows the player, the Main Camera under it
+		DestroyImmediate(gc.currCamera.gameObject);
+		gc.currCamera = GameObject.Find("Camera2D").GetComponent<Camera2D>();
+		gc.currCamera.transform.position = new Vector3(0, 2, -8);
+		gc.currCamera.springiness = 1;
+		gc.currCamera.shakeSpeed = 10;
+		Transform camera = gc.currCamera.transform.Find("Main Camera");
+		gc.currCamera.cameraFader = camera.GetComponent<CameraFade>();
 
 		PlayerController prefab = Scenes.Child("assets/prefabs/player").GetComponent<PlayerController>();
 		DestroyImmediate(gc.playerController.gameObject);
@@ -175,7 +292,8 @@ public class GamePlayArt : MonoBehaviour
 		prefab.characters = prefab.GetComponentsInChildren<PlayerType>(true);
 		foreach (PlayerType character in prefab.characters)
 		{
-			character.playerMesh.AddComponent<MeshRenderer>();
+			foreach (GameObject mesh in new[] { character.playerMesh, character.capeMesh, character.santaBagMesh })
+				mesh.AddComponent<MeshRenderer>();
 			character.meshParentTransform.gameObject.AddComponent<Animation>();
 			if (character.transform.Find("emitter"))
 				character.weaponParticleBaseWeaponEmitter = character.transform.Find("emitter").GetComponent<BaseWeaponEmitter>();
@@ -186,25 +304,36 @@ public class GamePlayArt : MonoBehaviour
 		pause.gameObject.AddComponent<AudioSource>();
 		pause.nextUnlockText = Scenes.Blanks(2, i => OnPanel("nextUnlockText" + i).AddComponent<TextMesh>());
 		pause.nextUnlockThumb = Scenes.Blanks(2, i => (Renderer)OnPanel("nextUnlockThumb" + i).AddComponent<MeshRenderer>());
-		pause.buttonsCharactersPool = GameObject.Find("cards").transform;
+		pause.thumbsPerks = Scenes.Blanks(7, i => Scenes.NewMaterial());
+		pause.scrollListItemPrefab = Scenes.Child("assets/prefabs/perkItem").gameObject;
+		pause.scrollListItemPrefab.GetComponent<ScrollListItem>().thumbImage = pause.scrollListItemPrefab.GetComponent<Renderer>();
+		// the upgrade menu's cards, each with its own upgrade
+		DestroyImmediate(pause.m_upcharactersObj);
+		pause.m_upcharactersObj = GameObject.Find("upgradeMenu");
+		pause.buttonsCharactersPool = Scenes.Child("upgradeMenu/cards");
 		CharacterCard[] cards = pause.buttonsCharactersPool.GetComponentsInChildren<CharacterCard>();
 		for (int i = 0; i < cards.Length; i++)
 		{
 			cards[i].playerType = (PlayerType.CharacterType)i;
+			cards[i].m_levelUpIndex = i;
+			cards[i].m_levelUpTipObj.AddComponent<LevelUptip>();
 			// the free four, then one more each five muffins
 			cards[i].muffinsRequiredToUnlock = i < 4 ? 0 : (i - 3) * 5;
-			cards[i].pointsRequiredPerLevelUpgrade = new[] { 1, 2, 3 };
+			cards[i].pointsRequiredPerLevelUpgrade = cards[i] is PerksCharacterCard ? new[] { 1, 2, 3, 4, 5, 6 } : new[] { 1, 2, 3 };
 			cards[i].propertyValues = Scenes.Blanks(4, p => new CharacterCard.ValueWRTLevelArray { percentActiveByLevel = new[] { 0, 50, 100 } });
 			cards[i].minMaxValuesPerProperty = Scenes.Blanks(4, p => new CharacterCard.MinMaxValuePair { minValue = 1, maxValue = 2 });
 		}
 
 		Instantiator inst = gc.GetComponent<Instantiator>();
 		inst.normalMuffinsPool = GameObject.Find("muffins").transform;
-		foreach (MuffinScript muffin in inst.normalMuffinsPool.GetComponentsInChildren<MuffinScript>(true))
-		{
-			muffin.gameObject.layer = 13;
-			muffin.GetComponent<Collider>().isTrigger = true;
-		}
+		inst.silverMuffinsPool = GameObject.Find("silverMuffins").transform;
+		inst.goldMuffinsPool = GameObject.Find("goldMuffins").transform;
+		foreach (Transform pool in new[] { inst.normalMuffinsPool, inst.silverMuffinsPool, inst.goldMuffinsPool })
+			foreach (Transform muffin in pool)
+			{
+				muffin.gameObject.layer = 13;
+				muffin.GetComponent<Collider>().isTrigger = true;
+			}
 
 		foreach (Component c in FindObjectsOfType(typeof(Component)))
 		{
@@ -224,25 +353,28 @@ public class GamePlayArt : MonoBehaviour
 				c.gameObject.AddComponent<BoxCollider>();
 			if (c is ProgressBar && !c.GetComponent<MeshFilter>())
 				c.gameObject.AddComponent<MeshFilter>();
-			if (c is Camera2D && !c.GetComponentInChildren<Camera>())
-			{
-				new GameObject("camera").AddComponent<Camera>().transform.parent = c.transform;
-				c.gameObject.AddComponent<AudioSource>();
-			}
-			if (c is InputController)
-			{
-				// the phone and tablet layouts
-				((InputController)c).mainGUILayouts = Scenes.Blanks(2, i => Layout(i));
-				Scenes.Dress(c, name => { var g = OnPanel(name); g.AddComponent<BoxCollider>(); return g.transform; });
-			}
 		}
+
+		// the HUD in front of the camera: its buttons under one parent, in the group that the pause hides; the phone and
+		// tablet layouts place them, the custom one where the layout editor (the pause menu's button positions) left them
+		InputController input = gc.inputController;
+		Transform buttons = Scenes.Under("Buttons", Scenes.Lens("HUD", camera), Vector3.zero);
+		Scenes.Dress(input, name => Scenes.Box(name, buttons, Vector3.zero).transform);
+		GUILayoutCreator editor = Scenes.LayoutEditor(pause.draggButtonsParent = Scenes.Lens("Button Positions", camera), Scenes.Layout<MainGUILayout>(input.transform, 1), Scenes.Layout<MainGUILayout>(input.transform, 1.5f));
+		input.mainGUILayouts = new[] { editor.guilayouts[0], editor.guilayouts[1], Scenes.Layout<CustomGUILayout>(input.transform, 1) };
+		((CustomGUILayout)input.mainGUILayouts[2]).layoutCreator = editor;
+
+		// the perk slots' card shows the six perks
+		((PerksCharacterCard)cards[Scenes.CHARACTERS + 1]).perkThumbsRenderers = Scenes.Blanks(6, i => (Renderer)OnPanel("perkThumb" + i).AddComponent<MeshRenderer>());
+
 		// last, the engine waking what it puts on a panel: the blanks made last (the fields of the others) first
 		blanks.Reverse();
 		foreach (Transform t in blanks)
-		{
-			t.parent = Panel(t.name);
-			t.localPosition = Vector3.zero;
-		}
+			if (t)
+			{
+				t.parent = Panel(t.name);
+				t.localPosition = Vector3.zero;
+			}
 		// what the game shows only when it needs it
 		foreach (GameObject hidden in new[] { pause.m_levelUpGudieObj, pause.m_levelUpGudieObj1, gc.m_choiceRoleLayer })
 			hidden.SetActive(false);
@@ -253,16 +385,6 @@ public class GamePlayArt : MonoBehaviour
 		}
 	}
 
-	static MainGUILayout Layout(int i)
-	{
-		var g = new GameObject("layout" + i);
-		g.SetActive(false);
-		MainGUILayout layout = g.AddComponent<MainGUILayout>();
-		layout.tempGUIParent = new GameObject("tempGUIParent");
-		Scenes.Dress(layout, name => { var t = OnPanel(name); t.AddComponent<BoxCollider>(); return t.transform; });
-		return layout;
-	}
-
 	static GameObject OnPanel(string name)
 	{
 		var g = new GameObject(name);
@@ -271,7 +393,7 @@ public class GamePlayArt : MonoBehaviour
 		return g;
 	}
 
-	// the menus and the HUD, away from the level
+	// the menus, away from the level
 	static Transform Panel(string name)
 	{
 		Transform group = new GameObject(name + "Group").transform;
@@ -305,6 +427,7 @@ public class LevelArt : MonoBehaviour
 		level.enemySpawnPositionsPool.GetChild(1).position = new Vector3(8, 8, 0);
 		level.playerSpawnPointsPool = GameObject.Find("playerSpawnPoints").transform;
 		level.playerSpawnPointsPool.GetChild(0).position = new Vector3(0, 1, 0);
+		level.playerSpawnPointsPool.GetChild(1).position = new Vector3(3, 1, 0);
 		level.muffinSpawnPointsPool = GameObject.Find("muffinSpawnPoints").transform;
 		MuffinSpawnPoint[] points = level.muffinSpawnPointsPool.GetComponentsInChildren<MuffinSpawnPoint>();
 		for (int i = 0; i < points.Length; i++)
@@ -321,21 +444,38 @@ public class LevelArt : MonoBehaviour
 		pit.GetComponent<BoxCollider>().isTrigger = true;
 		pit.GetComponent<BoxCollider>().size = new Vector3(100, 2, 10);
 		pit.transform.position = new Vector3(0, -8, 0);
+		// the camera sees from the pit's edges to above the spawners, and the whole level from afar
+		Transform camera = GameObject.Find("camera").transform;
+		level.cameraLimitLeft = camera.Find("left");
+		level.cameraLimitLeft.position = new Vector3(-14, 0, 0);
+		level.cameraLimitDown = camera.Find("down");
+		level.cameraLimitDown.position = new Vector3(0, -2, 0);
+		level.cameraLimitUp = camera.Find("up");
+		level.cameraLimitUp.position = new Vector3(0, 14, 0);
+		level.cameraZoomOutPoint = camera.Find("zoomOut");
+		level.cameraZoomOutPoint.position = new Vector3(0, 5, -20);
 
 		Unset(ref level.lavaBoss);
 		Unset(ref level.lavaBallsPool);
 		Unset(ref level.moduleController);
 		Unset(ref level.doubleRainbow);
-		Unset(ref level.santaIsComingAnime);
 		Unset(ref level.spawnerParticleEmitter1);
 		Unset(ref level.spawnerParticleEmitter2);
-		Unset(ref level.playerTeleportPoint);
-		Unset(ref level.doorAnimation);
-		Unset(ref level.XmasGiftPool);
-		Unset(ref level.GoldXmasGiftPool);
-		Unset(ref level.SilverXmasGiftPool);
-		foreach (GameObject part in new[] { level.ropeOverPit, level.easyLevelLayout, level.hardLevelLayout, level.ChimneyOFF, level.ChimneyON })
+		foreach (GameObject part in new[] { level.ropeOverPit, level.easyLevelLayout, level.hardLevelLayout })
 			DestroyImmediate(part);
+		if (GameObject.Find("chimneyON"))
+			Christmas(level);
+		else
+		{
+			Unset(ref level.santaIsComingAnime);
+			Unset(ref level.playerTeleportPoint);
+			Unset(ref level.doorAnimation);
+			Unset(ref level.XmasGiftPool);
+			Unset(ref level.GoldXmasGiftPool);
+			Unset(ref level.SilverXmasGiftPool);
+			foreach (GameObject part in new[] { level.ChimneyOFF, level.ChimneyON })
+				DestroyImmediate(part);
+		}
 
 		if (GameObject.Find("boss"))
 		{
@@ -352,24 +492,54 @@ public class LevelArt : MonoBehaviour
 			Modules(level, points);
 	}
 
-	// The beanstalk: three platforms 6 high, each compatible with the others, each with its own spawn points.
+	// Christmas: Santa brings gifts down the chimneys; a gift taken to the lit chimney counts, and its carrier comes out
+	// of the door by the teleport point.
+	static void Christmas(LevelSetUp level)
+	{
+		level.XmasGiftPool = GameObject.Find("gifts").transform;
+		level.SilverXmasGiftPool = GameObject.Find("silverGifts").transform;
+		level.GoldXmasGiftPool = GameObject.Find("goldGifts").transform;
+		foreach (Transform pool in new[] { level.XmasGiftPool, level.SilverXmasGiftPool, level.GoldXmasGiftPool })
+			foreach (Transform gift in pool)
+			{
+				gift.gameObject.layer = 13;
+				gift.GetComponent<Collider>().isTrigger = true;
+				gift.GetComponent<ObjectDrop>().collisionMask = 1 << 8;
+			}
+		level.ChimneyON = GameObject.Find("chimneyON");
+		level.ChimneyOFF = GameObject.Find("chimneyOFF");
+		foreach (GameObject chimney in new[] { level.ChimneyON, level.ChimneyOFF })
+		{
+			chimney.GetComponent<BoxCollider>().isTrigger = true;
+			chimney.GetComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+			chimney.transform.position = new Vector3(-10, 1, 0);
+		}
+		level.santaIsComingAnime = GameObject.Find("santa").GetComponent<Animation>();
+		level.doorAnimation = GameObject.Find("door").GetComponent<Animation>();
+		level.playerTeleportPoint = GameObject.Find("teleport").transform;
+		level.playerTeleportPoint.position = new Vector3(10, 1, 0);
+	}
+
+	// The beanstalk: three modules 6 high, each compatible with the others, each with its own spawn points; a module's
+	// platform has a gap to jump through, left, in the middle or right.
 	static void Modules(LevelSetUp level, MuffinSpawnPoint[] points)
 	{
 		LevelModuleController controller = GameObject.Find("modules").GetComponent<LevelModuleController>();
 		level.moduleController = controller;
 		controller.modules = new List<LevelModule>(controller.GetComponentsInChildren<LevelModule>());
-		foreach (LevelModule module in controller.modules)
+		for (int m = 0; m < controller.modules.Count; m++)
 		{
+			LevelModule module = controller.modules[m];
 			module.height = 6;
 			module.muffinSpawnPoints = module.GetComponentsInChildren<MuffinSpawnPoint>();
 			// its platform up at 4, the muffins over it by more than their spawn radius (1.3): they land on it
-			Transform platform = module.transform.Find("platform");
-			platform.gameObject.layer = 8;
-			platform.GetComponent<BoxCollider>().size = new Vector3(24, 1, 1);
-			platform.localPosition = new Vector3(0, 3.5f, 0);
+			float gap = 6 * m - 6;
+			Platform(module.transform.Find("platformLeft"), -12, gap - 2);
+			Platform(module.transform.Find("platformRight"), gap + 2, 12);
 			for (int i = 0; i < module.muffinSpawnPoints.Length; i++)
-				module.muffinSpawnPoints[i].transform.localPosition = new Vector3(6 * i - 6, 5.5f, 0);
-			module.playerSpawnPoints = new[] { module.transform.Find("player") };
+				module.muffinSpawnPoints[i].transform.localPosition = new Vector3(6 * i - 6 == gap ? gap + 3 : 6 * i - 6, 5.5f, 0);
+			module.playerSpawnPoints = new[] { module.transform.Find("player0"), module.transform.Find("player1") };
+			module.playerSpawnPoints[1].localPosition = new Vector3(3, 0, 0);
 			module.enemySpawnPoint = module.transform.Find("enemy");
 			module.gameObject.SetActive(false);
 		}
@@ -377,6 +547,14 @@ public class LevelArt : MonoBehaviour
 		controller.propGroups = new List<GameObject> { new GameObject("props") };
 		controller.changePropsAtHeights = 20;
 		controller.muffinSpawnPoints = points;
+	}
+
+	// a slab of the level from left to right, 1 thick, its top at 4
+	static void Platform(Transform platform, float left, float right)
+	{
+		platform.gameObject.layer = 8;
+		platform.GetComponent<BoxCollider>().size = new Vector3(right - left, 1, 1);
+		platform.localPosition = new Vector3((left + right) / 2, 3.5f, 0);
 	}
 
 	// a part this level hasn't: the engine's blank goes

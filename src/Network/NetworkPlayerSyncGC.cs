@@ -31,9 +31,11 @@ public class NetworkPlayerSyncGC : MonoBehaviour
 		pc = this.GetComponent<PlayerController>();
 	}
 
-	// as NetworkEnemySyncGC: after its creator has said whether the player is the local one
+	// as NetworkEnemySyncGC: after its creator has said whether the player is the local one; the player stays where it
+	// is until the other side's state comes in
 	private void Start()
 	{
+		ResetPosition(pc.Position);
 		GamePlayController.Handler.OnNetworkSyncScriptAwake(this);
 	}
 
