@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => Queue(Engine.scenes.FindIndex(s => s.name == name), name, false);
 		public static void LoadLevel(int index) => Queue(index, "#" + index, false);
 		public static void LoadLevelAdditive(string name) => Queue(Engine.scenes.FindIndex(s => s.name == name), name, true);
-		public static void LoadLevelAdditive(int index) => Queue(index, "#" + index, true);
 
 		// Applied at the start of the next Engine.Step, i.e. at the end of this frame.
 		static void Queue(int index, string name, bool additive)

@@ -7,31 +7,12 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
 		public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
 		public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
 
 		public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
 		public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
 		public bool Intersects(Bounds b) => min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-		// Slab test; distance is 0 when the ray starts inside.
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float near = float.NegativeInfinity, far = float.PositiveInfinity;
-			Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-			for (int i = 0; i < 3; i++)
-			{
-				if (d[i] == 0f) { if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; } continue; }
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				near = Mathf.Max(near, Mathf.Min(t1, t2));
-				far = Mathf.Min(far, Mathf.Max(t1, t2));
-			}
-			distance = Mathf.Max(near, 0f);
-			return far >= distance;
-		}
 	}
 
 	public struct Ray
@@ -42,7 +23,6 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 
 		public Vector3 direction { get => dir; set => dir = value.normalized; }
-		public Vector3 GetPoint(float distance) => origin + dir * distance;
 	}
 
 	public struct Plane

@@ -1,6 +1,4 @@
 // Stand-in for Unity's Component and Behaviour: everything forwards to the GameObject.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -11,20 +9,15 @@ namespace UnityEngine
 		public Transform transform => go.transform;
 		public string tag { get => go.tag; set => go.tag = value; }
 
-		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(string type) => go.GetComponent(type);
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
-		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName) => go.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
 		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessageUpwards(methodName, value, options);
 	}
 
 	public class Behaviour : Component

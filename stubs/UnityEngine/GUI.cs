@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI and Gizmos: they draw nothing; controls return the value given (buttons: false).
+// Stand-in for Unity's immediate-mode GUI and Gizmos: they draw nothing; controls return the value given.
 namespace UnityEngine
 {
 	public static class GUI
@@ -8,7 +8,6 @@ namespace UnityEngine
 		public static GUISkin skin { get; set; }
 
 		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) => false;
 		public static string TextField(Rect position, string text) => text;
 		public static void DrawTexture(Rect position, Texture image) { }
 	}

@@ -81,13 +81,6 @@ namespace UnityEngine
 			foreach (var child in transform.kids) child.gameObject.Collect(type, all, found);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (var t = transform; t != null; t = t.parent)
-				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(typeof(T)) is Component c) return (T)(object)c;
-			return default;
-		}
-
 		public static GameObject Find(string name)
 		{
 			var path = name.TrimStart('/').Split('/', 2);
@@ -109,20 +102,6 @@ namespace UnityEngine
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool got = Deliver(methodName, value);
-			foreach (var c in GetComponentsInChildren(typeof(Transform), true)) if (c != transform) got |= c.gameObject.Deliver(methodName, value);
-			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool got = false;
-			for (var t = transform; t != null; t = t.parent) got |= t.gameObject.Deliver(methodName, value);
-			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		// Inactive objects get no messages; disabled scripts do.

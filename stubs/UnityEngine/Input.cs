@@ -10,9 +10,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId, tapCount;
+		public int fingerId;
 		public Vector2 position, deltaPosition;
-		public float deltaTime;
 		public TouchPhase phase;
 	}
 
@@ -36,21 +35,14 @@ namespace UnityEngine
 		static Touch[] touchList = new Touch[0];
 
 		public static Vector3 mousePosition { get; internal set; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static DeviceOrientation deviceOrientation => DeviceOrientation.Unknown;
-		public static Vector3 acceleration => Vector3.zero;
-		public static bool anyKey => held.Count > 0;
-		public static bool anyKeyDown => down.Count > 0;
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-		public static bool GetKey(string name) => GetKey(KeyNamed(name));
 		public static bool GetKeyDown(string name) => GetKeyDown(KeyNamed(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(KeyNamed(name));
 		public static bool GetButton(string name) => held.Contains(name);
 		public static bool GetButtonDown(string name) => down.Contains(name);
-		public static bool GetButtonUp(string name) => up.Contains(name);
 		public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
 		public static float GetAxisRaw(string name) => GetAxis(name);
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);

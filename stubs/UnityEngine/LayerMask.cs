@@ -13,12 +13,5 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
 		public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-			return mask;
-		}
 	}
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
 
 		Matrix4x4(N m) { this.m = m; }
 
-		public float this[int row, int column] { get => m[row, column]; set => m[row, column] = value; }
-		public float this[int index] { get => m[index % 4, index / 4]; set => m[index % 4, index / 4] = value; }
-
 		public static Matrix4x4 identity => new Matrix4x4(N.Identity);
 		public static Matrix4x4 zero => new Matrix4x4(default);
 
@@ -31,11 +28,6 @@ namespace UnityEngine
 			m.M11 * p.x + m.M12 * p.y + m.M13 * p.z + m.M14,
 			m.M21 * p.x + m.M22 * p.y + m.M23 * p.z + m.M24,
 			m.M31 * p.x + m.M32 * p.y + m.M33 * p.z + m.M34);
-		public Vector3 MultiplyPoint(Vector3 p) => MultiplyPoint3x4(p) / (m.M41 * p.x + m.M42 * p.y + m.M43 * p.z + m.M44);
-		public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-			m.M11 * v.x + m.M12 * v.y + m.M13 * v.z,
-			m.M21 * v.x + m.M22 * v.y + m.M23 * v.z,
-			m.M31 * v.x + m.M32 * v.y + m.M33 * v.z);
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => new Matrix4x4(a.m * b.m);
 		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.m == b.m;

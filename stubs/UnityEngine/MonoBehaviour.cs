@@ -46,16 +46,11 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) => Engine.routines.FindAll(c => ReferenceEquals(c.owner, this) && c.methodName == methodName).ForEach(Engine.Stop);
-		public void StopCoroutine(IEnumerator routine) => Engine.routines.FindAll(c => ReferenceEquals(c.owner, this) && c.routine == routine).ForEach(Engine.Stop);
-		public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.Stop(routine); }
 		public void StopAllCoroutines() => Engine.routines.FindAll(c => ReferenceEquals(c.owner, this)).ForEach(Engine.Stop);
 
 		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.Timer { owner = this, method = methodName, at = Time.now + time, rate = repeatRate });
 		public void CancelInvoke() => Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
-		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-		public bool IsInvoking() => Engine.invokes.Exists(i => ReferenceEquals(i.owner, this));
-		public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
 	}
 
 	public class YieldInstruction { }

@@ -53,7 +53,6 @@ namespace UnityEngine
 			return (Object[])a;
 		}
 
-		public static Object Instantiate(Object original) => Clone(original, null, default);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, default);
 

@@ -44,7 +44,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		static void Set(string key, object value) { Values[key] = value; Save(); }
 

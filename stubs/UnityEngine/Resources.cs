@@ -11,9 +11,6 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");

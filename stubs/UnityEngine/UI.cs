@@ -9,7 +9,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => listeners.Add(call);
-		public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
 	}
 }
 

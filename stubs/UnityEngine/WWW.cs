@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class WWW
 	{
 		public WWW(string url) { }
-		public bool isDone => true;
 		public string error => "no network";
 		public string text => "";
 		public AssetBundle assetBundle => null;
@@ -22,7 +21,6 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) => default;
 		public T Get<T>(string fieldName) => default;
 		public void Dispose() { }
@@ -30,7 +28,7 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base(className) { }
+		public AndroidJavaClass(string className) { }
 		public T GetStatic<T>(string fieldName) => default;
 	}
 }
