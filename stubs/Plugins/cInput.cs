@@ -1,18 +1,17 @@
 // Stand-in for cInput (the key remapping plugin): named actions mapped to a primary and a secondary input (a KeyCode
-// name, or a Unity axis name ending in + or -), read through Unity's Input; ChangeKey assigns the next key pressed.
+// name, or a Unity axis name ending in + or -), read through Unity's Input and kept in PlayerPrefs as cInput keeps
+// them; ChangeKey assigns the next key pressed.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class cInput
 {
-	static readonly Dictionary<string, string[]> inputs = new Dictionary<string, string[]>();
-
 	public static bool scanning { get { return PluginRunner.Exists && PluginRunner.Instance.scanAction != null; } }
 
 	public static void SetKey(string action, string primary, string secondary)
 	{
-		inputs[action] = new[] { primary, secondary };
+		SetInput(action, 1, primary);
+		SetInput(action, 2, secondary);
 	}
 
 	public static bool GetKey(string action)
@@ -28,8 +27,7 @@ public static class cInput
 
 	public static string GetText(string action, int index = 1)
 	{
-		string[] pair;
-		return inputs.TryGetValue(action, out pair) ? pair[index - 1] : "None";
+		return PlayerPrefs.GetString("cInput_" + action + "_" + index, "None");
 	}
 
 	public static void ChangeKey(string action, int index, bool mouseAxis)
@@ -42,9 +40,7 @@ public static class cInput
 
 	internal static void SetInput(string action, int index, string input)
 	{
-		if (!inputs.ContainsKey(action))
-			inputs[action] = new[] { "None", "None" };
-		inputs[action][index - 1] = input;
+		PlayerPrefs.SetString("cInput_" + action + "_" + index, input);
 	}
 
 	static bool Held(string input)

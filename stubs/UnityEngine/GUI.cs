@@ -1,4 +1,5 @@
-// Stand-in for Unity's immediate-mode GUI and Gizmos: they draw nothing; controls return the value given (buttons: false).
+// Stand-in for Unity's immediate-mode GUI and Gizmos: they draw nothing; controls return the value given (buttons: false),
+// a text field with the characters typed this frame (Input.inputString) added and backspace applied.
 namespace UnityEngine
 {
 	public static class GUI
@@ -9,7 +10,12 @@ namespace UnityEngine
 
 		public static void Label(Rect position, string text) { }
 		public static bool Button(Rect position, string text) => false;
-		public static string TextField(Rect position, string text) => text;
+		public static string TextField(Rect position, string text)
+		{
+			foreach (char c in Input.inputString)
+				text = c != '\b' ? text + c : text.Length > 0 ? text.Substring(0, text.Length - 1) : text;
+			return text;
+		}
 		public static void DrawTexture(Rect position, Texture image) { }
 	}
 

@@ -36,6 +36,8 @@ namespace UnityEngine
 		static Touch[] touchList = new Touch[0];
 
 		public static Vector3 mousePosition { get; internal set; }
+		// The characters of the keys pressed this frame (letters unshifted), backspace as '\b'.
+		public static string inputString { get; private set; } = "";
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static DeviceOrientation deviceOrientation => DeviceOrientation.Unknown;
 		public static Vector3 acceleration => Vector3.zero;
@@ -78,8 +80,12 @@ namespace UnityEngine
 
 		internal static void Press(object id, bool isDown)
 		{
-			if (isDown) { if (held.Add(id)) down.Add(id); }
-			else if (held.Remove(id)) up.Add(id);
+			if (isDown && held.Add(id))
+			{
+				down.Add(id);
+				if (id is KeyCode k && (k == KeyCode.Backspace || k >= KeyCode.Space && k < KeyCode.Delete)) inputString += (char)k;
+			}
+			else if (!isDown && held.Remove(id)) up.Add(id);
 		}
 		internal static void SetAxis(string name, float value) => axes[name] = value;
 		internal static void SetTouches(Touch[] t) => touchList = t ?? new Touch[0];
@@ -89,6 +95,7 @@ namespace UnityEngine
 		{
 			down.Clear();
 			up.Clear();
+			inputString = "";
 			touchList = Array.FindAll(touchList, t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
 			for (int i = 0; i < touchList.Length; i++) { touchList[i].phase = TouchPhase.Stationary; touchList[i].deltaPosition = Vector2.zero; }
 		}
@@ -96,6 +103,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			held.Clear(); down.Clear(); up.Clear(); axes.Clear();
+			inputString = "";
 			touchList = new Touch[0];
 			mousePosition = Vector3.zero;
 		}
