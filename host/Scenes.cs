@@ -384,6 +384,9 @@ public class LevelArt : MonoBehaviour
 public class MainMenuArt : MonoBehaviour
 {
 	static readonly string[] HIDDEN = { "m_qqLoginObj", "m_firstLoginTip", "m_exchangeCodeUI", "confirmGraphicsSettingsParent", "groupBuyPointsMenu", "checkmarkLoadingAnimation" };
+	static readonly string[] PRESETS = { "buttonPreset1", "buttonPreset2", "buttonPreset3", "buttonBackPresets" };
+	// the languages that the game names
+	static readonly SystemLanguage[] LANGUAGES = { SystemLanguage.English, SystemLanguage.Chinese, SystemLanguage.Korean };
 
 	void Awake()
 	{
@@ -401,7 +404,20 @@ public class MainMenuArt : MonoBehaviour
 		for (int i = 0; i < menu.levelMaterials.Length; i++)
 			menu.levelMaterials[i] = new GameObject("material").AddComponent<MeshRenderer>().material;
 		menu.textFieldIp.gameObject.AddComponent<BoxCollider>();
-		menu.customizeControlsMenu.gameObject.AddComponent<UICamera>();
+		Controls(menu, menu.customizeControlsMenu);
+		menu.languageButtons = Array.ConvertAll(LANGUAGES, language =>
+		{
+			LanguageButton button = new GameObject(language.ToString()).AddComponent<LanguageButton>();
+			button.language = language;
+			Dress(button);
+			return button;
+		});
+		// the loading screen: a root tagged LoadingScreen (kept into the level), hidden until shown, its parts on it
+		LoadingScreen loading = menu.loadingScreen;
+		loading.gameObject.tag = "LoadingScreen";
+		loading.tipText.transform.parent = loading.transform;
+		loading.disconnectButton.transform.parent = loading.transform;
+		loading.gameObject.SetActive(false);
 		menu.buttonBackFromBuyPoint.AddComponent<UnityEngine.UI.Button>();
 		new GameObject("layout").transform.parent = menu.buttonPostionCamera.transform;
 		Pool(menu.characterSlotsPool, 3, typeof(Button), true);
@@ -413,6 +429,33 @@ public class MainMenuArt : MonoBehaviour
 		// last, as putting a blank on a panel wakes it
 		OnPanels(menu.popupBuyAllLevelsPrefab);
 		OnPanels(menu);
+		foreach (LanguageButton button in menu.languageButtons)
+			button.transform.parent = menu.buttonBackLanguages.transform.parent;
+	}
+
+	// NGUI's customize-controls menu on its own camera, which sees the UI layer: its buttons (a collider, a label, a
+	// UIButton and a key navigation each) in rows in front of it, the controls apart from the presets (hidden).
+	static void Controls(MainMenuView menu, CustomizeControlsMenu controls)
+	{
+		Destroy(menu.NGUICamera.gameObject);
+		menu.NGUICamera = controls.gameObject.AddComponent<UICamera>().GetComponent<Camera>();
+		menu.NGUICamera.cullingMask = 1 << LayerMask.NameToLayer("UI");
+		controls.parentCustomizeControls.transform.parent = controls.transform;
+		controls.parentPresetControls.transform.parent = controls.transform;
+		controls.parentPresetControls.SetActive(false);
+		int i = 0;
+		foreach (FieldInfo f in typeof(CustomizeControlsMenu).GetFields())
+			if (f.GetValue(controls) is GameButton button)
+			{
+				button.transform.parent = (Array.IndexOf(PRESETS, f.Name) >= 0 ? controls.parentPresetControls : controls.parentCustomizeControls).transform;
+				button.transform.localPosition = new Vector3(i % 5 * 4f - 8f, i++ / 5 * 2.5f - 4f, 10f);
+				button.gameObject.layer = LayerMask.NameToLayer("UI");
+				button.gameObject.AddComponent<BoxCollider>();
+				button.gameObject.AddComponent<UIKeyNavigation>();
+				Destroy(button.UIButton.gameObject);
+				button.UIButton = button.gameObject.AddComponent<UIButton>();
+				button.label.transform.parent = button.transform;
+			}
 	}
 
 	static void OnPanels(Component owner)
@@ -421,7 +464,7 @@ public class MainMenuArt : MonoBehaviour
 		{
 			object v = f.GetValue(owner);
 			GameObject g = v is Component c ? c.gameObject : v as GameObject;
-			if (g && !g.transform.parent && g != owner.gameObject)
+			if (g && !g.transform.parent && g != owner.gameObject && !(v is LoadingScreen))
 			{
 				Transform panel = new GameObject(f.Name + "Panel").transform;
 				panel.parent = new GameObject(f.Name + "Group").transform;
@@ -430,9 +473,11 @@ public class MainMenuArt : MonoBehaviour
 		}
 	}
 
-	// A button: its renderer, its checkmark (with its tick) first, then its text.
+	// A button: its renderer, its checkmark (with its tick) first, then its text; the empty lists of one made here.
 	static void Dress(Button button)
 	{
+		Scenes.Dress(button, name => new List<Button>());
+		Scenes.Dress(button, name => new List<KeyCode>());
 		button.gameObject.AddComponent<MeshRenderer>();
 		GameObject checkmark = new GameObject("checkmark");
 		checkmark.AddComponent<MeshRenderer>();

@@ -27,18 +27,19 @@ public class MenuTests : IDisposable
 			exceptions.Add(condition + "\n" + stackTrace);
 	}
 
-	MainMenuView Boot(bool firstRun = false, Action prefs = null)
+	// A start of the program on a save: a new one, or the one named (a restart).
+	MainMenuView Boot(bool firstRun = false, string save = null)
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save ?? Directory.CreateTempSubdirectory().FullName);
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
 		PrefsWriter.PlayMode = PlayMode.NotSet;
+		// a new program: the sound options as the game starts them
+		AudioUtils.SfxOn = VoiceManager.VfxOn = MusicManager.MusicOn = true;
 		// a fresh start: no scene change asked the menu to skip ahead
 		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = GeneralPurposeVariables.skipToPrestigeModeSelectInMainMenu = false;
 		if (!firstRun)
 			PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
-		if (prefs != null)
-			prefs();
 		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
 		Engine.RegisterScene("GamePlay");
 		Application.LoadLevel("MainMenu");
@@ -73,30 +74,120 @@ public class MenuTests : IDisposable
 		}
 	}
 
+	// A click on an NGUI button: the mouse pressed and released where the customize-controls camera sees it.
+	static void Click(MainMenuView menu, GameButton button)
+	{
+		Vector3 at = menu.NGUICamera.WorldToScreenPoint(button.transform.position);
+		Engine.SetMouse(at, 0, true);
+		Engine.Step();
+		Engine.SetMouse(at, 0, false);
+		Engine.Step();
+	}
+
+	// Keys typed one a frame ('\b' the backspace).
+	static void Type(string keys)
+	{
+		foreach (char key in keys)
+		{
+			Engine.SetKey((KeyCode)key, true);
+			Engine.Step();
+			Engine.SetKey((KeyCode)key, false);
+		}
+	}
+
 	static object Call(object target, string method, params object[] args)
 	{
 		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 	}
 
 	[Fact]
-	public void BootRestoresOptionsAndShowsTheMainMenu()
+	public void OptionsSetByTheirButtonsAreRestoredAfterARestart()
 	{
-		MusicManager.MusicOn = true;
-		MainMenuView menu = Boot(prefs: () =>
-		{
-			PrefsWriter.SetValue("SoundOn", false);
-			PrefsWriter.SetValue("MusicOn", false);
-			PrefsWriter.SetValue("JoystickUpJumps", true);
-		});
+		MainMenuView menu = Boot();
+		menu.buttonSoundToggle.ButtonClicked();
+		menu.buttonMusicToggle.ButtonClicked();
+		menu.buttonVfxToggle.ButtonClicked();
+		menu.buttonJoystickUpToggle.ButtonClicked();
+		menu = Boot(save: Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"));
 		Assert.Same(menu, MainMenuView.Instance);
 		Assert.False(menu.checkmarkSoundFx.enabled);
 		Assert.False(menu.checkmarkMusic.enabled);
-		Assert.True(menu.checkmarkVoiceFx.enabled);
+		Assert.False(menu.checkmarkVoiceFx.enabled);
 		Assert.True(menu.checkmarkJoystickUp.enabled);
 		Assert.False(MusicManager.MusicOn);
 		Assert.False(menu.musicManager.gamePlayAudioSource.isPlaying);
 		Assert.True(MainMenuShown(menu));
 		Assert.Equal("MainMenu", Application.loadedLevelName);
+		// no click sound, no voice
+		menu.buttonOptions.ButtonClicked();
+		Assert.Null(GameObject.Find("Custom One shot audio"));
+		VoiceManager.PlayLadyVoice(menu.GetComponent<AudioSource>(), menu.soundPop);
+		Assert.False(menu.GetComponent<AudioSource>().isPlaying);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void AControlReboundByAClickAndAKeyIsKeptAfterARestart()
+	{
+		MainMenuView menu = Boot();
+		CustomizeControlsMenu controls = menu.customizeControlsMenu;
+		Click(menu, controls.buttonPresets);
+		Assert.True(controls.parentPresetControls.activeSelf);
+		Assert.False(controls.parentCustomizeControls.activeSelf);
+		Click(menu, controls.buttonPreset1);
+		Assert.True(controls.parentCustomizeControls.activeSelf);
+		Assert.Equal("UpArrow", controls.customizeKeyJump.label.text);
+		Assert.Equal("JoystickButton0", controls.customizeKeyJumpSecondary.label.text);
+
+		// the jump: chosen, it waits for a key while the others are off
+		Click(menu, controls.customizeKeyJump);
+		Assert.Equal("...", controls.customizeKeyJump.label.text);
+		Assert.False(controls.customizeKeyAttack.UIButton.isEnabled);
+		Engine.SetKey(KeyCode.W, true);
+		Engine.Run(15);
+		Engine.SetKey(KeyCode.W, false);
+		Assert.Equal("W", controls.customizeKeyJump.label.text);
+		Assert.True(controls.customizeKeyAttack.UIButton.isEnabled);
+		Assert.True(PrefsWriter.GetValue(Prefs.CONTROLLER_SET, false));
+		Click(menu, controls.buttonBack);
+		Assert.False(controls.gameObject.activeSelf);
+		Assert.True(PanelShown(menu.buttonBackOptions));
+
+		// kept in the save: another one has its own controls, a restart on this one has the rebinding
+		string save = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+		Assert.NotEqual("W", Boot().customizeControlsMenu.customizeKeyJump.label.text);
+		menu = Boot(save: save);
+		Assert.Equal("W", menu.customizeControlsMenu.customizeKeyJump.label.text);
+		Assert.Equal("JoystickButton0", menu.customizeControlsMenu.customizeKeyJumpSecondary.label.text);
+		Engine.SetKey(KeyCode.W, true);
+		Engine.Step();
+		JoyStickInputHelper.UpdateGamePlayInput();
+		Assert.True(JoyStickInputHelper.jumpPressed);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void ALanguagePickedIsKeptAfterARestart()
+	{
+		MainMenuView menu = Boot();
+		menu.buttonOptions.ButtonClicked();
+		menu.buttonLanguage.ButtonClicked();
+		Assert.True(PanelShown(menu.buttonBackLanguages));
+		LanguageButton chinese = Array.Find(menu.languageButtons, button => button.language == SystemLanguage.Chinese);
+		Assert.True(chinese.gameObject.activeInHierarchy);
+		chinese.ButtonClicked();
+		Assert.True(PanelShown(menu.buttonBackOptions));
+
+		// kept in the save: another one is in English, a restart on this one in Chinese
+		string save = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+		Boot();
+		Assert.Equal(SystemLanguage.English, Language.Instance.CurrentLanguage);
+		menu = Boot(save: save);
+		Assert.Equal(SystemLanguage.Chinese, Language.Instance.CurrentLanguage);
+		Assert.True(menu.LogoMuffinKnightChinese.activeSelf);
+		menu.buttonOptions.ButtonClicked();
+		menu.buttonLanguage.ButtonClicked();
+		Assert.Equal(Color.gray, Array.Find(menu.languageButtons, button => button.language == SystemLanguage.Chinese).GetComponent<Renderer>().material.color);
 		Assert.Empty(exceptions);
 	}
 
@@ -213,8 +304,15 @@ public class MenuTests : IDisposable
 		menu.buttonPlayLevelSelect.ButtonClicked();
 		Assert.Equal(3, PrefsWriter.GetValue("LevelToLoad", 0));
 		Assert.Equal(0, PrefsWriter.GetValue("ConnectionIndex", -1));
+		string tip = menu.loadingScreen.tipText.text;
+		Assert.NotEmpty(tip);
 		Engine.Run(1);
 		Assert.Equal("GamePlay", Application.loadedLevelName);
+		// the menu's loading screen, with its tip, is the level's
+		LoadingScreen loading = GameObject.FindGameObjectWithTag("LoadingScreen").GetComponent<LoadingScreen>();
+		Assert.Same(menu.loadingScreen, loading);
+		Assert.Equal(tip, loading.tipText.text);
+		Assert.True(loading.tipText.gameObject.activeInHierarchy);
 		Assert.Empty(exceptions);
 	}
 
@@ -298,11 +396,13 @@ public class MenuTests : IDisposable
 		Assert.StartsWith("Host\n", host.buttonText.text);
 
 		menu.buttonManualConnect.ButtonClicked();
-		menu.textFieldIp.Text = "no.such.address";
+		Engine.Step();
+		Type(new string('\b', menu.textFieldIp.Text.Length) + "no.such.address");
+		Assert.Equal("no.such.address", menu.textFieldIp.Text);
 		menu.buttonManualConnectEstablishConnection.ButtonClicked();
 		Engine.Run(1);
 		Assert.Equal(Language.Instance.GetText("INVALID_IP"), menu.textMeshNetworkRelatedMessages.text);
-		menu.textFieldIp.Text = "127.0.0.1";
+		Type(new string('\b', "no.such.address".Length) + "127.0.0.1");
 		menu.buttonManualConnectEstablishConnection.ButtonClicked();
 		menu.SendServerDataToClientRPC("Host^10", 1, "127.0.0.1", false);
 		Assert.Equal("127.0.0.1", PrefsWriter.GetValue("PR_LastUsedIp", ""));

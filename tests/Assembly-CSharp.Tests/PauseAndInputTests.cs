@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Pause menu, gameplay input, touch-button layout, tutorial, key rebinding and camera (issue 8).
+// Pause menu, gameplay input, touch-button layout, tutorial and camera (issue 8).
 public class PauseAndInputTests : IDisposable
 {
 	readonly string dataPath = Path.Combine(Path.GetTempPath(), "muffin-pause-" + Guid.NewGuid().ToString("N"));
@@ -443,68 +443,6 @@ public class PauseAndInputTests : IDisposable
 		Assert.True(Instantiator.Instance.StartedSpawningEnemies);
 		Engine.Run(40);
 		Assert.Contains(Instantiator.Instance.normalMuffins.Items, muffin => muffin.gameObject.activeSelf);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
-	}
-
-	static GameButton Control(string name, Transform parent)
-	{
-		GameButton button = new GameObject(name).AddComponent<GameButton>();
-		button.transform.parent = parent;
-		button.label = button.gameObject.AddComponent<UILabel>();
-		button.UIButton = button.gameObject.AddComponent<UIButton>();
-		button.gameObject.AddComponent<UIKeyNavigation>();
-		return button;
-	}
-
-	[Fact]
-	public void ChoosingAControlAndPressingAKeyRebindsItAndThePresetsApply()
-	{
-		JoyStickInputHelper.SetupGenericController();
-		var root = new GameObject("Customize Controls");
-		root.SetActive(false);
-		var menu = root.AddComponent<CustomizeControlsMenu>();
-		var camera = root.AddComponent<UICamera>();
-		menu.parentCustomizeControls = new GameObject("Controls");
-		menu.parentPresetControls = new GameObject("Presets");
-		menu.parentCustomizeControls.transform.parent = root.transform;
-		menu.parentPresetControls.transform.parent = root.transform;
-		foreach (var field in typeof(CustomizeControlsMenu).GetFields())
-			if (field.FieldType == typeof(GameButton))
-				field.SetValue(menu, Control(field.Name, (field.Name.StartsWith("buttonPreset") && char.IsDigit(field.Name[field.Name.Length - 1]) ? menu.parentPresetControls : menu.parentCustomizeControls).transform));
-		root.SetActive(true);
-		Assert.Equal("UpArrow", menu.customizeKeyJump.label.text);
-		Assert.Equal("JoystickButton2", menu.customizeKeyJumpSecondary.label.text);
-		Assert.Equal(KeyCode.Return, camera.submitKey0);
-		Assert.Equal("Horizontal", camera.horizontalAxisName);
-
-		// the jump: chosen, it waits for a key while the others are off
-		menu.customizeKeyJump.SendMessage("OnClick");
-		Assert.Equal("...", menu.customizeKeyJump.label.text);
-		Assert.False(menu.customizeKeyAttack.UIButton.isEnabled);
-		Engine.Step();
-		Press(KeyCode.W, true);
-		Engine.Run(15);
-		Assert.Equal("W", menu.customizeKeyJump.label.text);
-		Assert.Equal("W", cInput.GetText("Jump"));
-		Assert.True(menu.customizeKeyAttack.UIButton.isEnabled);
-		Assert.True(PrefsWriter.GetValue(Prefs.CONTROLLER_SET, false));
-		JoyStickInputHelper.UpdateGamePlayInput();
-		Assert.True(JoyStickInputHelper.jumpPressed);
-
-		// the presets
-		menu.buttonPresets.SendMessage("OnClick");
-		Assert.True(menu.parentPresetControls.activeSelf);
-		Assert.False(menu.parentCustomizeControls.activeSelf);
-		menu.buttonPreset1.SendMessage("OnClick");
-		Assert.True(menu.parentCustomizeControls.activeSelf);
-		Assert.Equal("JoystickButton0", menu.customizeKeyJumpSecondary.label.text);
-		Assert.Equal("UpArrow", menu.customizeKeyJump.label.text);
-		menu.buttonPresets.SendMessage("OnClick");
-		menu.buttonPreset2.SendMessage("OnClick");
-		Assert.Equal("JoystickButton1", cInput.GetText("Jump", 2));
-		menu.buttonPresets.SendMessage("OnClick");
-		menu.buttonPreset3.SendMessage("OnClick");
-		Assert.Equal("JoystickButton2", cInput.GetText("Jump", 2));
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 

@@ -20,11 +20,15 @@ public class Language
 		}
 	}
 
-	public SystemLanguage CurrentLanguage { get; set; }
+	// the language picked in the menu, kept in a pref (the texts stay English: no other strings file ships)
+	public SystemLanguage CurrentLanguage
+	{
+		get { return (SystemLanguage)PrefsWriter.GetValue("LANGUAGE", (int)SystemLanguage.English); }
+		set { PrefsWriter.SetValue("LANGUAGE", (int)value); }
+	}
 
 	private Language()
 	{
-		CurrentLanguage = SystemLanguage.English;
 		TextAsset file = (TextAsset)Resources.Load("Languages/English", typeof(TextAsset));
 		foreach (string line in file.text.Split('\n'))
 		{

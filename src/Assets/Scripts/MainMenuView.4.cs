@@ -100,6 +100,8 @@ public partial class MainMenuView : MonoBehaviour
 		characterSlots = new ObjectPool<Button>(characterSlotsPool);
 		hostArray = new ObjectPool<HostButton>(hostButtonPool);
 		recordingModes = GetEveryPlayRecordingModes();
+		AudioUtils.SfxOn = PrefsWriter.GetValue<bool>("SoundOn", true);
+		VoiceManager.VfxOn = PrefsWriter.GetValue<bool>("VoiceFxOn", true);
 		GetCheckMarkReferences();
 		AddEventHandlers();
 		AddSteamEventHandlers();
