@@ -481,11 +481,9 @@ public class MainMenuArt : MonoBehaviour
 		}
 	}
 
-	// A button: its renderer, its checkmark (with its tick) first, then its text; the empty lists of one made here.
+	// A button: its renderer, its checkmark (with its tick) first, then its text.
 	static void Dress(Button button)
 	{
-		Scenes.Dress(button, name => new List<Button>());
-		Scenes.Dress(button, name => new List<KeyCode>());
 		button.gameObject.AddComponent<MeshRenderer>();
 		GameObject checkmark = new GameObject("checkmark");
 		checkmark.AddComponent<MeshRenderer>();
