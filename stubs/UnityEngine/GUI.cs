@@ -1,4 +1,5 @@
-// Stand-in for Unity's immediate-mode GUI and Gizmos: they draw nothing; controls return the value given.
+// Stand-in for Unity's immediate-mode GUI and Gizmos: they draw nothing; a text field returns its text with the characters
+// typed this frame (Input.inputString) added and backspace applied.
 namespace UnityEngine
 {
 	public static class GUI
@@ -8,7 +9,12 @@ namespace UnityEngine
 		public static GUISkin skin { get; set; }
 
 		public static void Label(Rect position, string text) { }
-		public static string TextField(Rect position, string text) => text;
+		public static string TextField(Rect position, string text)
+		{
+			foreach (char c in Input.inputString)
+				text = c != '\b' ? text + c : text.Length > 0 ? text.Substring(0, text.Length - 1) : text;
+			return text;
+		}
 		public static void DrawTexture(Rect position, Texture image) { }
 	}
 
