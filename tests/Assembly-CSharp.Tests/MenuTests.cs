@@ -285,8 +285,10 @@ public class MenuTests : IDisposable
 		LanBroadcastService lan = menu.GetComponent<LanBroadcastService>();
 		Assert.Equal(ConditionalCompile.DeviceName + "~LEVEL_NAME_BRIDGE~10~" + (int)PlayMode.MultiplayerVSLocal, lan.strToSend);
 		Assert.True(PanelShown(menu.buttonBackLevelSelectWL));
+		// back from hosting ends the session
 		menu.buttonBackLevelSelectWL.ButtonClicked();
 		Assert.True(PanelShown(menu.buttonBackLocalMultiplayer));
+		Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
 
 		menu.buttonJoin.ButtonClicked();
 		Assert.True(PanelShown(menu.buttonBackLobby));

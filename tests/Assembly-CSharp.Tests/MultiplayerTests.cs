@@ -42,8 +42,9 @@ public class MultiplayerTests : IDisposable
 		return StringUtils.GetBytesFromParams(values);
 	}
 
-	// the GamePlay scene in the given mode, as the menu leaves it: with the message carrier kept from the menu
-	static GamePlayController Boot(PlayMode mode, int level = 2, int frames = 3)
+	// the GamePlay scene in the given mode, as the menu leaves it: with the message carrier kept from the menu, and the
+	// LAN server it hosts
+	static GamePlayController Boot(PlayMode mode, int level = 2, int frames = 3, bool lanServer = false)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
 		Engine.Reset();
@@ -54,6 +55,8 @@ public class MultiplayerTests : IDisposable
 		PrefsWriter.SetValueCSPM("LevelUnlockedBridge", true);
 		Scenes.Register();
 		new GameObject("TestGCWithRPC", typeof(NetworkView), typeof(TestGCWithRPC));
+		if (lanServer)
+			Network.InitializeServer(2, 25000, false);
 		Application.LoadLevel("GamePlay");
 		Engine.Run(frames);
 		return GamePlayController.Instance;
@@ -96,9 +99,7 @@ public class MultiplayerTests : IDisposable
 	// the other player's side of the start: his level is set up, his player (ID 1) made, both loaded
 	static MultiPlayerGC StartMatch(PlayMode mode, bool lanServer = false, int level = 2)
 	{
-		GamePlayController gc = Boot(mode, level);
-		if (lanServer)
-			Network.InitializeServer(2, 25000, false);
+		GamePlayController gc = Boot(mode, level, 3, lanServer);
 		DressForTwo(gc);
 		MultiPlayerGC mp = (MultiPlayerGC)GamePlayController.Handler;
 		mp.OtherLevelSetupReadyGC(new byte[1]);
@@ -383,6 +384,18 @@ public class MultiplayerTests : IDisposable
 		Engine.Run(2);
 		Assert.Equal(1, PrefsWriter.GetValue<int>("LocalCoopScore2", 0));
 		Network.Disconnect();
+		NoExceptions();
+	}
+
+	[Fact]
+	public void ALanJoinerLeavesTheEnemiesAndTheMuffinsToTheServer()
+	{
+		MultiPlayerGC mp = StartMatch(PlayMode.MultiplayerVSLocal);
+		StartRound(mp);
+		Engine.Run(180);
+
+		Assert.Null(GamePlayScene.ActiveMuffin());
+		Assert.Empty(Instantiator.Instance.activeEnemies);
 		NoExceptions();
 	}
 

@@ -9,6 +9,19 @@ public class MultiPlayerVersus : MultiPlayerGC
       get { return networkPlayerSyncGCForRemotePlayer; }
    }
 
+   // on LAN the server is the one that hosts
+   protected override void Awake()
+   {
+      base.Awake();
+      isOnlineMultiplayerServer = Network.isServer;
+   }
+
+   // ends the LAN session
+   public static new void Disconnect()
+   {
+      Network.Disconnect();
+   }
+
    protected NetworkPlayer OtherNetworkPlayer
    {
       get { return Network.connections.Length > 0 ? Network.connections[0] : Network.player; }
