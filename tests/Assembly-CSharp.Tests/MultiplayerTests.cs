@@ -379,7 +379,9 @@ public class MultiplayerTests : IDisposable
 		mine.gameObject.SetActive(true);
 		mp.OnPlayerTouchedMuffin(Local(), mine);
 		Assert.Equal("1", MuffinCount());
+		// his death is his: this side plays on, told to revive him
 		mp.PlayerDiedGC(StringUtils.GetBytesFromString(OTHER));
+		Assert.Equal(Language.Instance.GetText("TEAMMATE_DIED") + "\n" + Language.Instance.GetText("PICK_UP_HIS_MUFFIN_TO_REVIVE_HIM"), GamePlayController.Instance.textMultiplayerNotifications.text);
 		mp.OnPlayerDied(Local());
 		Engine.Run(2);
 		Assert.Equal(1, PrefsWriter.GetValue<int>("LocalCoopScore2", 0));

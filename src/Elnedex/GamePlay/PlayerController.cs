@@ -1070,7 +1070,7 @@ public class PlayerController : MonoBehaviour {
             if (NView != null) { 
                 return !NView.isMine;
             }
-            return false;
+            return !isLocal;
         }
     }
 
