@@ -98,6 +98,36 @@ public class PauseAndInputTests : IDisposable
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void WithTheMenusOptionOnTheStickUpJumpsAndWithItOffItDoesNot(bool option)
+	{
+		// the option set in the main menu, then a game on the Bridge
+		PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
+		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
+		Scenes.Register();
+		Application.LoadLevel("MainMenu");
+		Engine.Run(2);
+		MainMenuView menu = MainMenuView.Instance;
+		menu.buttonOptions.ButtonClicked();
+		if (option)
+			menu.buttonJoystickUpToggle.ButtonClicked();
+		menu.buttonBackOptions.ButtonClicked();
+		menu.buttonSinglePlayer.ButtonClicked();
+		menu.playerModesPool.GetChild(0).GetComponent<Button>().ButtonClicked();
+		menu.buttonPlayLevelSelect.ButtonClicked();
+		Engine.Run(60);
+		PlayerController player = GamePlayController.Instance.playerController;
+		Assert.True(player.Alive);
+
+		float ground = player.transform.position.y;
+		Engine.SetAxis("Vertical", 1f);
+		Engine.Run(15);
+		Assert.Equal(option, player.transform.position.y > ground + 1f);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
 	static BoxCollider Box(Component button)
 	{
 		return (BoxCollider)button.GetComponent<Collider>();

@@ -53,7 +53,7 @@ public static class JoyStickInputHelper
 		leftMove = cInput.GetKey("Left");
 		rightMove = cInput.GetKey("Right");
 		shootPressed = cInput.GetKey("Shoot");
-		jumpPressed = cInput.GetKey("Jump");
+		jumpPressed = cInput.GetKey("Jump") || (InputPoller.jumpWithJoystickUp && cInput.GetKey("UpNAV"));
 		perkPressed = cInput.GetKeyDown("Perk");
 	}
 
