@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 
 public static class Scenes
 {
@@ -206,6 +207,8 @@ public class GamePlayArt : MonoBehaviour
 			muffin.GetComponent<Collider>().isTrigger = true;
 		}
 
+		ItemGuide(gc);
+
 		foreach (Component c in FindObjectsOfType(typeof(Component)))
 		{
 			// a button with its collider and text
@@ -251,6 +254,49 @@ public class GamePlayArt : MonoBehaviour
 			card.m_levelUpTipObj.SetActive(false);
 			card.m_shopTipObj.SetActive(false);
 		}
+	}
+
+	// The item guide on m_guideObject: a page for each item with the item's button, whose onClick the scene wires on
+	// through the guide (page 1 the change-role item, on to page 2; page 2 the stop item, on to page 0; page 0 the
+	// pick-role item, which opens the role choice); the role choice's cards, one a character, end it. The HUD's item
+	// buttons, wired to their items.
+	static void ItemGuide(GamePlayController gc)
+	{
+		ItemGuideLayer guide = gc.m_guideObject.AddComponent<ItemGuideLayer>();
+		guide.guides = Scenes.Blanks(3, i => { var page = new GameObject("page" + i); page.transform.parent = guide.transform; return page; });
+		UnityAction hide = () => guide.gameObject.SetActive(false);
+		Wire(guide.guides[1], gc.onChangeRoleButtonPressed, hide, gc.ShowItemTutor2);
+		Wire(guide.guides[2], gc.onStopChangeRoleButtonPressed, hide, gc.ShowItemTutor0);
+		Wire(guide.guides[0], gc.onDianmingButtonPressed);
+		Wire(gc.m_dianmingButton, gc.onDianmingButtonPressed);
+		Wire(gc.m_changeRoleButton, gc.onChangeRoleButtonPressed);
+		Wire(gc.m_stopRodamButton, gc.onStopChangeRoleButtonPressed);
+		guide.gameObject.SetActive(false);
+
+		gc.m_choiceRoleLayer.SetActive(false);
+		for (int i = 0; i < Scenes.CHARACTERS; i++)
+		{
+			var g = new GameObject("role" + i);
+			g.transform.parent = gc.m_choiceRoleLayer.transform;
+			SetStarCout card = g.AddComponent<SetStarCout>();
+			card.playerType = (PlayerType.CharacterType)i;
+			card.buttonUpgrade = g.AddComponent<Button>();
+			card.m_dianmingGuide = guide.gameObject;
+			card.thumbImageZoomedOut = g.AddComponent<MeshRenderer>();
+			Renderer[] stars = Scenes.Blanks(3, j => { var star = new GameObject("star" + j); star.transform.parent = g.transform; return (Renderer)star.AddComponent<MeshRenderer>(); });
+			card.star1 = stars[0];
+			card.star2 = stars[1];
+			card.star3 = stars[2];
+			Scenes.Dress(card, name => Scenes.NewMaterial());
+		}
+	}
+
+	// a uGUI button with its onClick targets, as the scene file keeps them
+	static void Wire(GameObject button, params UnityAction[] calls)
+	{
+		UnityEngine.UI.Button onClick = button.AddComponent<UnityEngine.UI.Button>();
+		foreach (UnityAction call in calls)
+			onClick.onClick.AddListener(call);
 	}
 
 	static MainGUILayout Layout(int i)

@@ -17,7 +17,6 @@ public static class GamePlayScene
 		// as the main menu leaves them after the first run: the first level open, the tutorials seen
 		PrefsWriter.SetValueCS("noob at device", false);
 		PrefsWriter.SetValueCSPM("LevelUnlockedBridge", true);
-		PlayerPrefs.SetInt("itemGuide0", 0);
 		// the default controls, whatever other tests bound
 		JoyStickInputHelper.SetupGenericController();
 		Scenes.MaxEnemies = maxEnemies;

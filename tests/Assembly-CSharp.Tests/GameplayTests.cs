@@ -356,23 +356,77 @@ public class GameplayTests : IDisposable
 		Assert.Empty(exceptions);
 	}
 
-	[Fact]
-	public void EachPaidItemUseTakesOneAndAtZeroThePurchaseScreenOpensUnpaid()
+	static void Tap(GameObject button)
 	{
-		GamePlayController gc = GamePlayScene.StartRound(2, 0);
-		PlayerController pc = gc.playerController;
-		Assert.Equal(3, gc.GetItemCount(1));
+		button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+	}
 
+	[Fact]
+	public void TheFirstRunsItemGuideIsPlayedByTapsThenEachItemUseTakesOneAndAtZeroThePurchaseScreenOpensUnpaid()
+	{
+		// the first run: from the main menu straight into the Bridge's tutorial
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Directory.CreateTempSubdirectory().FullName);
+		Engine.Reset();
+		PrefsWriter.prefValues.Clear();
+		PrefsWriter.PlayMode = PlayMode.NotSet;
+		JoyStickInputHelper.SetupGenericController();
+		Scenes.MaxEnemies = 0;
+		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
+		Scenes.Register();
+		Application.LoadLevel("MainMenu");
+		Engine.Run(4);
+		GamePlayController gc = GamePlayController.Instance;
+		PlayerController pc = gc.playerController;
+		// its hints: move, jump and shoot; then its word, tapped
+		foreach (KeyCode key in new[] { KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.Space })
+		{
+			Engine.SetKey(key, true);
+			Engine.Step();
+			Engine.SetKey(key, false);
+			Engine.Step();
+		}
+		Engine.Run(120);
+		Assert.Equal(Language.Instance.GetText("TUTORIAL_GO_GET_MY_MUFFINS_BACK"), gc.popUpSystem.popupSimple.description.text);
+		gc.popUpSystem.popupSimple.backgroundButton.ButtonClicked();
+		Engine.Run(60);
+
+		// page 1, the change-role item: free, then on to page 2, the stop item, then page 0, the pick-role item
+		GameObject[] pages = gc.m_guideObject.GetComponent<ItemGuideLayer>().guides;
+		Assert.True(pages[1].activeInHierarchy);
+		Assert.Equal(0f, Time.timeScale);
+		PlayerType.CharacterType before = pc.CurrentPlayerCharacterType;
+		Tap(pages[1]);
+		Assert.NotEqual(before, pc.CurrentPlayerCharacterType);
+		Engine.Run(180);
+		Assert.True(pages[2].activeInHierarchy);
+		Assert.Equal(0f, Time.timeScale);
+		Tap(pages[2]);
+		Assert.Equal(2, gc.StopCount);
+		Engine.Run(180);
+		Assert.True(pages[0].activeInHierarchy);
+		Tap(pages[0]);
+		Assert.True(gc.m_choiceRoleLayer.activeInHierarchy);
+		Assert.Equal(new[] { 3, 3, 3 }, new[] { gc.GetItemCount(0), gc.GetItemCount(1), gc.GetItemCount(2) });
+
+		// a role card ends the guide: the game runs on as that character, with the items shown
+		PlayerType.CharacterType chosen = before == PlayerType.CharacterType.Gnome ? PlayerType.CharacterType.Knight : PlayerType.CharacterType.Gnome;
+		gc.m_choiceRoleLayer.transform.GetChild((int)chosen).GetComponent<Button>().ButtonClicked();
+		Assert.Equal(chosen, pc.CurrentPlayerCharacterType);
+		Assert.False(gc.m_guideObject.activeInHierarchy || gc.m_choiceRoleLayer.activeInHierarchy);
+		Engine.Run(200);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(gc.m_changeRoleButton.activeInHierarchy && gc.m_stopRodamButton.activeInHierarchy && gc.m_dianmingButton.activeInHierarchy);
+
+		// each use takes one; at zero the purchase screen opens, and nothing is bought
 		for (int left = 2; left >= 0; left--)
 		{
-			PlayerType.CharacterType before = pc.CurrentPlayerCharacterType;
-			gc.onChangeRoleButtonPressed();
+			before = pc.CurrentPlayerCharacterType;
+			Tap(gc.m_changeRoleButton);
 			Assert.Equal(left, gc.GetItemCount(1));
 			Assert.Equal(left.ToString(), gc.m_changeRoleText.text);
 			Assert.NotEqual(before, pc.CurrentPlayerCharacterType);
 		}
-
-		gc.onChangeRoleButtonPressed();
+		Tap(gc.m_changeRoleButton);
 		Assert.True(gc.m_panel.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
 		Engine.Run(60);
@@ -382,9 +436,9 @@ public class GameplayTests : IDisposable
 		Engine.Run(200);
 		Assert.False(gc.m_panel.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
-		gc.onStopChangeRoleButtonPressed();
-		Assert.Equal(2, gc.GetItemCount(2));
-		Assert.Equal(2, gc.StopCount);
+		Tap(gc.m_dianmingButton);
+		Assert.Equal(2, gc.GetItemCount(0));
+		Assert.True(gc.m_choiceRoleLayer.activeInHierarchy);
 		Assert.Empty(exceptions);
 	}
 
