@@ -9,6 +9,8 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => listeners.Add(call);
+		// what Unity's EventSystem (not here) calls on a button's click
+		public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
 	}
 }
 
