@@ -37,7 +37,8 @@ public static class Scenes
 			new SceneObject("art", null, typeof(GamePlayArt)),
 			new SceneObject("Camera2D", null, typeof(Camera2D), typeof(AudioSource)) { Children = new[] {
 				new SceneObject("Main Camera", "MainCamera", typeof(Camera), typeof(AudioSource), typeof(CameraFade)) } },
-			new SceneObject("LoadingScreen", "LoadingScreen", typeof(LoadingScreen)),
+			// the level unlocked message, with the level's picture
+			new SceneObject("levelUnlocked", null, typeof(PopUpWithThumbMaterial)),
 			new SceneObject("Amanager", "Amanager", typeof(GamePlayController), typeof(TutorialGUI), typeof(Instantiator), typeof(NetworkView)),
 			// the upgrade menu with its cards
 			new SceneObject("upgradeMenu", null) { Children = new[] { new SceneObject("cards", null) { Children = cards } } },
@@ -116,7 +117,7 @@ public static class Scenes
 		if (level == GConst.Level.Level_Christmas)
 		{
 			foreach (string pool in new[] { "gifts", "silverGifts", "goldGifts" })
-				roots.Add(new SceneObject(pool, null) { Children = Objects(3, i => new SceneObject(pool + i, null, typeof(SantaGiftScript), typeof(ObjectDrop), typeof(BoxCollider), typeof(AudioSource)) {
+				roots.Add(new SceneObject(pool, null) { Children = Objects(3, i => new SceneObject(pool + i, null, typeof(SantaGiftScript), typeof(ObjectDrop), typeof(BoxCollider), typeof(Rigidbody), typeof(AudioSource)) {
 					Active = false, Children = new[] { new SceneObject("gift", null, typeof(MeshRenderer)) } }) });
 			roots.Add(new SceneObject("chimneyON", null, typeof(BoxCollider)));
 			roots.Add(new SceneObject("chimneyOFF", null, typeof(BoxCollider)));
@@ -177,7 +178,7 @@ public static class Scenes
 		T layout = g.AddComponent<T>();
 		Transform temp = Under("tempGUIParent", layout.transform, Vector3.zero);
 		layout.tempGUIParent = temp.gameObject;
-		layout.arrowLeft = Box("ArrowLeft", temp, new Vector3(-9.4f, -3.5f, 0)).transform;
+		layout.arrowLeft = Box("ArrowLeft", temp, new Vector3(-9, -3.5f, 0)).transform;
 		layout.arrowRight = Box("ArrowRight", temp, new Vector3(-6, -3.5f, 0)).transform;
 		layout.attackButton = Box("Attack", temp, new Vector3(3, -3.5f, 0)).transform;
 		layout.jumpButton = Box("Jump", temp, new Vector3(5, -3.5f, 0)).transform;
@@ -228,6 +229,7 @@ public static class Scenes
 		Transform t = new GameObject(name).transform;
 		t.parent = parent;
 		t.localPosition = localPosition;
+		t.localScale = Vector3.one;
 		return t;
 	}
 
@@ -238,9 +240,12 @@ public static class Scenes
 		return g;
 	}
 
+	// a material with its (blank) picture
 	public static Material NewMaterial()
 	{
-		return new GameObject("material").AddComponent<MeshRenderer>().material;
+		Material material = new GameObject("material").AddComponent<MeshRenderer>().material;
+		material.mainTexture = new Texture2D();
+		return material;
 	}
 
 	public static Transform Child(string path)
@@ -253,7 +258,7 @@ public static class Scenes
 // The GamePlay scene's serialized contents.
 public class GamePlayArt : MonoBehaviour
 {
-	static readonly string[] SCENE_ROOTS = { "art", "Camera2D", "LoadingScreen", "Amanager", "upgradeMenu", "muffins", "silverMuffins", "goldMuffins", "assets" };
+	static readonly string[] SCENE_ROOTS = { "art", "Camera2D", "levelUnlocked", "Amanager", "upgradeMenu", "muffins", "silverMuffins", "goldMuffins", "assets" };
 
 	void Awake()
 	{
@@ -274,6 +279,8 @@ public class GamePlayArt : MonoBehaviour
 		gc.muffinIconMaterials = Scenes.Blanks(9, i => Scenes.NewMaterial());
 		gc.levelThumbsMaterials = new List<Material>(Scenes.Blanks(10, i => Scenes.NewMaterial()));
 		gc.playersColors = new[] { Color.red, Color.blue };
+		DestroyImmediate(gc.popUpSystem.popupLevelUnlocked.gameObject);
+		gc.popUpSystem.popupLevelUnlocked = GameObject.Find("levelUnlocked").GetComponent<PopUpWindow>();
 		foreach (GameObject icon in new[] { gc.inGameMuffinIcon, gc.inGameMuffinIconBlue, gc.highscoreMuffinIcon })
 			icon.AddComponent<MeshRenderer>();
 
@@ -303,6 +310,7 @@ public class GamePlayArt : MonoBehaviour
 
 		PauseMenuController pause = gc.pauseMenuController;
 		pause.gameObject.AddComponent<AudioSource>();
+		pause.m_itemPurchase.AddComponent<AddItems>();
 		pause.nextUnlockText = Scenes.Blanks(2, i => OnPanel("nextUnlockText" + i).AddComponent<TextMesh>());
 		pause.nextUnlockThumb = Scenes.Blanks(2, i => (Renderer)OnPanel("nextUnlockThumb" + i).AddComponent<MeshRenderer>());
 		pause.thumbsPerks = Scenes.Blanks(7, i => Scenes.NewMaterial());
@@ -379,7 +387,7 @@ public class GamePlayArt : MonoBehaviour
 				t.localPosition = Vector3.zero;
 			}
 		// what the game shows only when it needs it
-		foreach (GameObject hidden in new[] { pause.m_levelUpGudieObj, pause.m_levelUpGudieObj1, gc.m_choiceRoleLayer })
+		foreach (GameObject hidden in new[] { pause.m_levelUpGudieObj, pause.m_levelUpGudieObj1, gc.m_choiceRoleLayer, pause.m_itemPurchase })
 			hidden.SetActive(false);
 		foreach (CharacterCard card in cards)
 		{
@@ -472,7 +480,7 @@ public class LevelArt : MonoBehaviour
 		level.enemySpawnPositionsPool.GetChild(0).position = new Vector3(-8, 8, 0);
 		level.enemySpawnPositionsPool.GetChild(1).position = new Vector3(8, 8, 0);
 		level.playerSpawnPointsPool = GameObject.Find("playerSpawnPoints").transform;
-		level.playerSpawnPointsPool.GetChild(0).position = new Vector3(0, 1, 0);
+		level.playerSpawnPointsPool.GetChild(0).position = new Vector3(-3, 1, 0);
 		level.playerSpawnPointsPool.GetChild(1).position = new Vector3(3, 1, 0);
 		level.muffinSpawnPointsPool = GameObject.Find("muffinSpawnPoints").transform;
 		MuffinSpawnPoint[] points = level.muffinSpawnPointsPool.GetComponentsInChildren<MuffinSpawnPoint>();
@@ -566,8 +574,8 @@ public class LevelArt : MonoBehaviour
 		level.playerTeleportPoint.position = new Vector3(10, 1, 0);
 	}
 
-	// The beanstalk: three modules 6 high, each compatible with the others, each with its own spawn points; a module's
-	// platform has a gap to jump through, left, in the middle or right.
+	// The beanstalk: three modules 4 high, one on the other, each compatible with the others, each with its own spawn
+	// points; a module's platform has a gap to jump through, left, in the middle or right.
 	static void Modules(LevelSetUp level, MuffinSpawnPoint[] points)
 	{
 		LevelModuleController controller = GameObject.Find("modules").GetComponent<LevelModuleController>();
@@ -576,7 +584,7 @@ public class LevelArt : MonoBehaviour
 		for (int m = 0; m < controller.modules.Count; m++)
 		{
 			LevelModule module = controller.modules[m];
-			module.height = 6;
+			module.height = 4;
 			module.muffinSpawnPoints = module.GetComponentsInChildren<MuffinSpawnPoint>();
 			// its platform up at 4, the muffins over it by more than their spawn radius (1.3): they land on it
 			float gap = 6 * m - 6;
@@ -592,6 +600,7 @@ public class LevelArt : MonoBehaviour
 		controller.compatibilities = new List<LevelModuleController.Compatible>(Scenes.Blanks(3, i => new LevelModuleController.Compatible { compatible = new List<bool> { true, true, true } }));
 		controller.propGroups = new List<GameObject> { new GameObject("props") };
 		controller.changePropsAtHeights = 20;
+		controller.distanceBetweenPlatforms = 0;
 		controller.muffinSpawnPoints = points;
 	}
 
@@ -651,7 +660,9 @@ public class MainMenuArt : MonoBehaviour
 		loading.disconnectButton.transform.parent = loading.transform;
 		loading.gameObject.SetActive(false);
 		menu.buttonBackFromBuyPoint.AddComponent<UnityEngine.UI.Button>();
-		new GameObject("layout").transform.parent = menu.buttonPostionCamera.transform;
+		// the touch buttons' layout editor in front of its camera, which stands where the menu's camera does
+		Transform layouts = new GameObject("layouts").transform;
+		Scenes.LayoutEditor(Scenes.Lens("layout", menu.buttonPostionCamera.transform), Scenes.Layout<MainGUILayout>(layouts, 1), Scenes.Layout<MainGUILayout>(layouts, 1.5f));
 		Pool(menu.characterSlotsPool, 3, typeof(Button), true);
 		Pool(menu.playerModesPool, 5, typeof(Button), true);
 		Pool(menu.hostButtonPool, 4, typeof(HostButton), false);

@@ -3,28 +3,22 @@ using UnityEngine;
 using Xunit;
 
 // The character cards of the pause menu's upgrade screen, in the GamePlay scene. A card's object is named after
-// its upgrade (the timer is kept under that name), as in the scene.
+// its upgrade (the timer is kept under that name).
 public partial class CharacterTests
 {
-	CharacterCard Card(PlayerType.CharacterType type, string objectName)
+	// the upgrade menu opened from the start screen, past the first-run guide to the extra life's card
+	CharacterCard Card(PlayerType.CharacterType type)
 	{
 		gc = GamePlayScene.Boot(2);
-		// past the first-run guide to the extra life's card
 		ToolsFun.GetInstance().SetGuideLifeState(0);
-		CharacterCard card = gc.pauseMenuController.characterUpgradeMenus[(int)type];
-		card.gameObject.name = objectName;
-		card.m_levelUpIndex = (int)type;
-		card.pointsRequiredPerLevelUpgrade = new[] { 2, 4 };
-		card.m_levelUpTipObj.AddComponent<LevelUptip>();
-		card.gameObject.SetActive(false);
-		card.gameObject.SetActive(true);
-		return card;
+		gc.pauseMenuController.buttonLevelUpCharacters.ButtonClicked();
+		return gc.pauseMenuController.characterUpgradeMenus[(int)type];
 	}
 
 	[Fact]
 	public void ALockedCardShowsItsLockAndTellsWhenClicked()
 	{
-		CharacterCard card = Card(PlayerType.CharacterType.Zombie, "Character Upgrade Menu_10__Zombie");
+		CharacterCard card = Card(PlayerType.CharacterType.Zombie);
 		Assert.True(gc.PrefKeeper.MuffinCount < card.muffinsRequiredToUnlock);
 		object told = null;
 		card.clickedWhenLocked += (sender, args) => told = sender;
@@ -41,19 +35,19 @@ public partial class CharacterTests
 	[Fact]
 	public void UpgradingSpendsItsPointsAndStartsTheTimedUpgradeWhichSavesTheLevelWhenDone()
 	{
-		CharacterCard card = Card(PlayerType.CharacterType.Gnome, "Character Upgrade Menu_02__Gnome");
+		CharacterCard card = Card(PlayerType.CharacterType.Gnome);
 		ToolsFun tools = ToolsFun.GetInstance();
 
-		tools.SetSongBing(1);
+		tools.SetSongBing(0);
 		card.buttonUpgrade.ButtonClicked();
-		Assert.Equal(1, tools.GetSongBing());
+		Assert.Equal(0, tools.GetSongBing());
 		Assert.Equal(0, tools.GetCurrentLevelUpState(card.name));
 		Assert.True(gc.pauseMenuController.ShowSongBingTipEnable);
 		gc.pauseMenuController.ShowSongBingTipEnable = false;
 
 		tools.SetSongBing(5);
 		card.buttonUpgrade.ButtonClicked();
-		Assert.Equal(3, tools.GetSongBing());
+		Assert.Equal(4, tools.GetSongBing());
 		Assert.Equal(1, tools.GetCurrentLevelUpState(card.name));
 		Assert.Matches("^(1:00:00|0:59:5[0-9])$", card.m_levelUpTimeText.text);
 
@@ -69,7 +63,7 @@ public partial class CharacterTests
 	[Fact]
 	public void SpeedingUpAnUpgradeCostsTenPointsAndNeedsThem()
 	{
-		CharacterCard card = Card(PlayerType.CharacterType.Mage, "Character Upgrade Menu_03__Mage");
+		CharacterCard card = Card(PlayerType.CharacterType.Mage);
 		ToolsFun tools = ToolsFun.GetInstance();
 		tools.SetSongBing(2);
 		card.buttonUpgrade.ButtonClicked();

@@ -1,15 +1,21 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
+using Xunit;
 
-// The GamePlay scene of the host's scene table (Scenes), started for a test.
+// The GamePlay scene of the host's scene table (Scenes), started for a test as host/Program.cs starts the game.
 public static class GamePlayScene
 {
+	// a first start on new saved progress
 	public static GamePlayController Boot(int level, PlayMode mode = PlayMode.SinglePlayer, int maxEnemies = 5)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
+		return Launch(level, mode, maxEnemies);
+	}
+
+	// the program started (again) on the saved progress, straight into the level
+	public static GamePlayController Launch(int level, PlayMode mode = PlayMode.SinglePlayer, int maxEnemies = 5)
+	{
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
 		PrefsWriter.PlayMode = mode;
@@ -20,6 +26,7 @@ public static class GamePlayScene
 		// the default controls, whatever other tests bound
 		JoyStickInputHelper.SetupGenericController();
 		Scenes.MaxEnemies = maxEnemies;
+		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
 		Scenes.Register();
 		Application.LoadLevel("GamePlay");
 		Engine.Run(3);
@@ -29,8 +36,12 @@ public static class GamePlayScene
 	// Boot, then the death screen's Restart: a round with the player spawned and the first muffin down.
 	public static GamePlayController StartRound(int level, int maxEnemies = 5)
 	{
-		GamePlayController gc = Boot(level, PlayMode.SinglePlayer, maxEnemies);
-		GamePlayController.Handler.OnButtonRestartPressed();
+		return StartRound(Boot(level, PlayMode.SinglePlayer, maxEnemies));
+	}
+
+	public static GamePlayController StartRound(GamePlayController gc)
+	{
+		gc.pauseMenuController.buttonRestart.ButtonClicked();
 		Engine.Run(60);
 		return gc;
 	}
@@ -38,5 +49,27 @@ public static class GamePlayScene
 	public static MuffinScript ActiveMuffin()
 	{
 		return Instantiator.Instance.muffinPools[0].Items.Find(m => m.gameObject.activeSelf);
+	}
+
+	// a touch at the middle of a HUD button, as the main camera sees it
+	public static Touch TouchOn(Component button)
+	{
+		Rect r = InputManager.TranslateButtonPoz(button.GetComponent<Collider>(), Camera.main);
+		return new Touch { position = new Vector2(r.x + r.width / 2, r.y + r.height / 2), phase = TouchPhase.Began };
+	}
+
+	// A finger put on the layout editor's button at a point of the editor's plane, held, then lifted.
+	public static void Drag(GUILayoutCreator editor, float x, float y)
+	{
+		Vector2 at = Camera.main.WorldToScreenPoint(editor.transform.TransformPoint(new Vector3(x, y, 0f)));
+		Engine.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+		Engine.Run(2);
+		Engine.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+		Engine.Step();
+	}
+
+	public static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 0.001f, expected + " != " + actual);
 	}
 }

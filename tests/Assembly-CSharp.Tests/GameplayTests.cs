@@ -103,7 +103,7 @@ public class GameplayTests : IDisposable
 		Mode.TutorialMode = false;
 		Assert.False(Mode.TutorialMode);
 
-		GamePlayController.Handler.OnButtonRestartPressed();
+		gc.pauseMenuController.buttonRestart.ButtonClicked();
 		Engine.Run(60);
 
 		Assert.False(gc.InPauseMenu);
@@ -231,7 +231,7 @@ public class GameplayTests : IDisposable
 		Assert.NotEmpty(gc.popUpSystem.MessageList);
 
 		DismissPopUps(gc);
-		GamePlayController.Handler.OnButtonRestartPressed();
+		gc.pauseMenuController.buttonRestart.ButtonClicked();
 		Engine.Run(60);
 
 		Assert.Same(gc, GamePlayController.Instance);
@@ -259,6 +259,34 @@ public class GameplayTests : IDisposable
 		Assert.Empty(exceptions);
 	}
 
+	// Held down until the player is there (or for at most the frames given).
+	static void Hold(KeyCode key, Func<bool> until, int frames)
+	{
+		Engine.SetKey(key, true);
+		for (int i = 0; i < frames && !until(); i++)
+			Engine.Step();
+		Engine.SetKey(key, false);
+	}
+
+	// From the floor or a platform of the beanstalk, by the keys: under the gap of the platform above, a jump, and at
+	// the top of it a step to the side with the more room, onto that platform.
+	static void Climb(PlayerController pc)
+	{
+		float feet = pc.transform.position.y - 1;
+		LevelModule module = Array.Find(UnityEngine.Object.FindObjectsOfType<LevelModule>(), m => Mathf.Abs(m.transform.position.y - feet) < 0.5f);
+		Bounds left = module.transform.Find("platformLeft").GetComponent<Collider>().bounds;
+		Bounds right = module.transform.Find("platformRight").GetComponent<Collider>().bounds;
+		float gap = (left.max.x + right.min.x) / 2;
+		Hold(gap < pc.transform.position.x ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Mathf.Abs(pc.transform.position.x - gap) < 0.3f, 300);
+		Engine.Run(10);
+		Engine.SetKey(KeyCode.UpArrow, true);
+		RunUntil(() => pc.transform.position.y > feet + 5.2f, 1);
+		Hold(gap - left.min.x > right.max.x - gap ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Mathf.Abs(pc.transform.position.x - gap) > 3, 60);
+		Engine.SetKey(KeyCode.UpArrow, false);
+		Engine.Run(30);
+		Assert.True(Mathf.Abs(feet + 5 - pc.transform.position.y) < 0.1f, "gap " + gap + " module " + module.transform.position + " left " + left.center + left.extents + " right " + right.center + right.extents + " p " + pc.transform.position);
+	}
+
 	[Fact]
 	public void OnTheBeanstalkTheHeightIsTheScoreModulesSpawnAsThePlayerClimbsAndTheBestIsKept()
 	{
@@ -266,20 +294,15 @@ public class GameplayTests : IDisposable
 		PlayerController pc = gc.playerController;
 		LevelModuleController modules = gc.LevelModuleController;
 		int platforms = modules.PlatformCount;
-		// a jump starts the climb
-		Engine.SetKey(KeyCode.UpArrow, true);
-		Engine.Run(5);
-		Engine.SetKey(KeyCode.UpArrow, false);
-		Assert.True(pc.HadFirstJumped);
-
-		// up past the middle of the next platform, below its muffin
-		float climb = modules.SpawnHeight + 0.5f;
-		pc.transform.position = new Vector3(-3, climb, 0);
-		Engine.Run(1);
+		// jumps up through the gaps onto the platforms, until one past the middle of those there spawns the next
+		for (int i = 0; i < 4 && modules.PlatformCount == platforms; i++)
+			Climb(pc);
 		float height = GamePlayController.Handler.HeightReached;
 
+		Assert.True(pc.HadFirstJumped);
 		Assert.Equal(platforms + 1, modules.PlatformCount);
-		Assert.InRange(height, climb - 1, climb);
+		// three platforms up, 4 each
+		Assert.True(height >= 12);
 		Assert.Equal(height.ToString("0.0") + " m", gc.inGameMuffinCount.text);
 
 		// off the side into the fire: the best height is the run's score
@@ -291,12 +314,32 @@ public class GameplayTests : IDisposable
 
 		// a lower climb keeps the best
 		DismissPopUps(gc);
-		GamePlayController.Handler.OnButtonRestartPressed();
+		gc.pauseMenuController.buttonRestart.ButtonClicked();
 		Engine.Run(60);
 		pc.transform.position = new Vector3(30, 1, 0);
 		RunUntil(() => !pc.Alive, 10);
 		Engine.Run(120);
 		Assert.Equal(Mathf.RoundToInt(height), PrefsWriter.GetValueCSPM("LevelHighScore_Beanstalk", 0));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void AtChristmasSantasGiftIsCarriedDownTheChimneyAndCounts()
+	{
+		GamePlayController gc = GamePlayScene.StartRound(9, 0);
+		PlayerController pc = gc.playerController;
+		RunUntil(() => GamePlayScene.ActiveMuffin() != null, 15);
+		SantaGiftScript gift = (SantaGiftScript)GamePlayScene.ActiveMuffin();
+		Engine.Run(60);
+
+		pc.transform.position = gift.transform.position;
+		Engine.Run(2);
+		Assert.Same(pc, gift.Carrier);
+		Assert.Equal(0, Mode.MuffinsGathered);
+		pc.transform.position = gc.ChimneyON.transform.position;
+		Engine.Run(2);
+		Assert.Equal(1, Mode.MuffinsGathered);
+		Assert.Null(gift.Carrier);
 		Assert.Empty(exceptions);
 	}
 
@@ -377,14 +420,22 @@ public class GameplayTests : IDisposable
 		Engine.Run(4);
 		GamePlayController gc = GamePlayController.Instance;
 		PlayerController pc = gc.playerController;
-		// its hints: move, jump and shoot; then its word, tapped
-		foreach (KeyCode key in new[] { KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.Space })
+		// its hints: each goes once the player has moved, jumped and shot, and then the enemies come; then its word, tapped
+		TutorialGUI tutorial = gc.GetComponent<TutorialGUI>();
+		GameObject[] hints = { tutorial.tutorialMove, tutorial.tutorialJump, tutorial.tutorialShoot };
+		Assert.True(tutorial.ShowingGUI && Array.TrueForAll(hints, hint => hint.activeSelf));
+		KeyCode[] keys = { KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.Space };
+		for (int i = 0; i < keys.Length; i++)
 		{
-			Engine.SetKey(key, true);
+			Assert.False(Instantiator.Instance.StartedSpawningEnemies);
+			Engine.SetKey(keys[i], true);
 			Engine.Step();
-			Engine.SetKey(key, false);
+			Engine.SetKey(keys[i], false);
 			Engine.Step();
+			Assert.True(hints[i] == null);
 		}
+		Assert.False(tutorial.ShowingGUI);
+		Assert.True(Instantiator.Instance.StartedSpawningEnemies);
 		Engine.Run(120);
 		Assert.Equal(Language.Instance.GetText("TUTORIAL_GO_GET_MY_MUFFINS_BACK"), gc.popUpSystem.popupSimple.description.text);
 		gc.popUpSystem.popupSimple.backgroundButton.ButtonClicked();

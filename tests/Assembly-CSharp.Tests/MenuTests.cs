@@ -41,7 +41,7 @@ public class MenuTests : IDisposable
 		if (!firstRun)
 			PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
 		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
-		Engine.RegisterScene("GamePlay");
+		Scenes.Register();
 		Application.LoadLevel("MainMenu");
 		Engine.Run(2);
 		return UnityEngine.Object.FindObjectOfType<MainMenuView>();
@@ -366,6 +366,24 @@ public class MenuTests : IDisposable
 		Assert.Equal("Purchase failed", menu.purchaseStatusMessage.text);
 		Assert.True(GConst.DemoModeLevels);
 		Assert.Equal(3, PrefsWriter.GetValueCS("L.U.P.", 0));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void TheLayoutEditorOfTheOptionsSavesAPlaceThatTheGameUsesAfterARestart()
+	{
+		MainMenuView menu = Boot();
+		menu.buttonOptions.ButtonClicked();
+		menu.buttonCustomizeButtonPositions.ButtonClicked();
+		Engine.Step();
+		GUILayoutCreator editor = menu.buttonPostionCamera.transform.GetChild(0).GetComponent<GUILayoutCreator>();
+		Assert.True(editor.gameObject.activeInHierarchy);
+		GamePlayScene.Drag(editor, 5.3f, -3.2f);
+		menu.buttonBackButtonPositions.ButtonClicked();
+		Assert.False(editor.gameObject.activeInHierarchy);
+
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayScene.Near(new Vector3(5.3f, -3.2f, 0f), gc.inputController.buttonJump.localPosition);
 		Assert.Empty(exceptions);
 	}
 

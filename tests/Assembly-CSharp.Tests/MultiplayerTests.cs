@@ -42,19 +42,22 @@ public class MultiplayerTests : IDisposable
 		return StringUtils.GetBytesFromParams(values);
 	}
 
-	// the GamePlay scene in the given mode, as the menu leaves it: with the message carrier kept from the menu, and the
-	// LAN server it hosts
+	// the main menu, then the GamePlay scene in the given mode, as the menu leaves it for a two-player start: with the
+	// online games' messenger that the menu keeps, and the LAN server it hosts
 	static GamePlayController Boot(PlayMode mode, int level = 2, int frames = 3, bool lanServer = false)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
+		PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
+		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
+		Scenes.Register();
+		Application.LoadLevel("MainMenu");
+		Engine.Run(2);
 		PrefsWriter.PlayMode = mode;
 		PrefsWriter.goingSoloMessage = string.Empty;
 		PrefsWriter.SetValue("LevelToLoad", level);
 		PrefsWriter.SetValueCSPM("LevelUnlockedBridge", true);
-		Scenes.Register();
-		new GameObject("TestGCWithRPC", typeof(NetworkView), typeof(TestGCWithRPC));
 		if (lanServer)
 			Network.InitializeServer(2, 25000, false);
 		Application.LoadLevel("GamePlay");
@@ -62,45 +65,10 @@ public class MultiplayerTests : IDisposable
 		return GamePlayController.Instance;
 	}
 
-	// what the two-player prefab and levels hold beyond the test scene: two spawn points, the player's sync,
-	// cape and sack renderers, weapon emitters, the two-player muffin icons, and the co-op players' own muffins
-	static void DressForTwo(GamePlayController gc)
-	{
-		Transform spawns = GameObject.Find("playerSpawnPoints").transform;
-		new GameObject("spawn2").transform.parent = spawns;
-		spawns.GetChild(0).position = new Vector3(-3, 1, 0);
-		spawns.GetChild(1).position = new Vector3(3, 1, 0);
-		gc.InititializePlayerSpawnPositions(spawns);
-		gc.playerController.gameObject.AddComponent<NetworkPlayerSyncGC>();
-		foreach (PlayerType character in gc.playerController.characters)
-		{
-			character.capeMesh.AddComponent<MeshRenderer>();
-			character.santaBagMesh.AddComponent<MeshRenderer>();
-			if (!character.weaponParticleBaseWeaponEmitter)
-			{
-				GameObject emitter = new GameObject("emitter", typeof(ParticleEmitter));
-				character.weaponParticleBaseWeaponEmitter = emitter.AddComponent<WeaponEmitter>();
-			}
-		}
-		foreach (GameObject icon in new[] { gc.inGameMuffinIcon, gc.inGameMuffinIconBlue, gc.highscoreMuffinIcon })
-			icon.AddComponent<MeshRenderer>();
-		gc.muffinIconMaterials = Scenes.Blanks(9, i => Scenes.NewMaterial());
-		Instantiator inst = Instantiator.Instance;
-		foreach (Transform pool in new[] { inst.silverMuffinsPool, inst.goldMuffinsPool })
-		{
-			GameObject muffin = new GameObject(pool.name + "Muffin", typeof(MuffinScript), typeof(BoxCollider));
-			muffin.SetActive(false);
-			muffin.transform.parent = pool;
-		}
-		inst.PopulateArrays();
-		gc.popUpSystem.popupHighScore.levelStars.stars = new GameObject[0];
-	}
-
 	// the other player's side of the start: his level is set up, his player (ID 1) made, both loaded
 	static MultiPlayerGC StartMatch(PlayMode mode, bool lanServer = false, int level = 2)
 	{
 		GamePlayController gc = Boot(mode, level, 3, lanServer);
-		DressForTwo(gc);
 		MultiPlayerGC mp = (MultiPlayerGC)GamePlayController.Handler;
 		mp.OtherLevelSetupReadyGC(new byte[1]);
 		mp.OtherLevelSetupReadyAckGC();

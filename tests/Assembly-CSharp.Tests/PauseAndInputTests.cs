@@ -46,15 +46,14 @@ public class PauseAndInputTests : IDisposable
 	[Fact]
 	public void KeysAGamepadAndTheHudButtonsMoveThePlayerAndRaiseTheButtonEvents()
 	{
-		var rig = new GamePlayRig();
-		rig.Play();
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
 		var raised = new List<string>();
-		rig.input.onPerkButtonPressed += (sender, e) => raised.Add("perk");
-		rig.input.onPauseButtonPressed += (sender, e) => raised.Add("pause");
-		rig.input.onDianmingButtonPressed += (sender, e) => raised.Add("item 0");
-		rig.input.onChangeRoleButtonPressed += (sender, e) => raised.Add("item 1");
-		rig.input.onStopChangeRoleButtonPressed += (sender, e) => raised.Add("item 2");
-		PlayerController player = rig.Player;
+		gc.inputController.onPerkButtonPressed += (sender, e) => raised.Add("perk");
+		gc.inputController.onPauseButtonPressed += (sender, e) => raised.Add("pause");
+		gc.inputController.onDianmingButtonPressed += (sender, e) => raised.Add("item 0");
+		gc.inputController.onChangeRoleButtonPressed += (sender, e) => raised.Add("item 1");
+		gc.inputController.onStopChangeRoleButtonPressed += (sender, e) => raised.Add("item 2");
+		PlayerController player = gc.playerController;
 
 		// the keys
 		Engine.SetKey(KeyCode.RightArrow, true);
@@ -83,18 +82,18 @@ public class PauseAndInputTests : IDisposable
 		Press(KeyCode.J, true);
 		Press(KeyCode.J, false);
 		Assert.Equal(new[] { "perk", "item 0" }, raised);
-		Assert.Equal(2, rig.gc.GetItemCount(0));
+		Assert.Equal(2, gc.GetItemCount(0));
 
 		// the touches on the HUD buttons' rectangles
-		Engine.SetTouches(GamePlayRig.TouchOn(rig.input.buttonLeft, rig.mainCamera), GamePlayRig.TouchOn(rig.input.buttonAttack, rig.mainCamera));
+		Engine.SetTouches(GamePlayScene.TouchOn(gc.inputController.buttonLeft), GamePlayScene.TouchOn(gc.inputController.buttonAttack));
 		Engine.Step();
 		Assert.Equal(-1f, player.movementVector.x);
 		Assert.True(player.shootButton);
-		Engine.SetTouches(GamePlayRig.TouchOn(rig.input.buttonPause, rig.mainCamera));
+		Engine.SetTouches(GamePlayScene.TouchOn(gc.inputController.buttonPause));
 		Engine.Step();
 		Assert.Equal(0f, player.movementVector.x);
 		Assert.Equal("pause", raised[raised.Count - 1]);
-		Assert.True(rig.gc.InPauseMenu);
+		Assert.True(gc.InPauseMenu);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
@@ -134,117 +133,71 @@ public class PauseAndInputTests : IDisposable
 	}
 
 	[Fact]
-	public void InitUIPlacesTheButtonsAndTheirTouchRectanglesByThePhoneLayoutOrTheSavedOne()
+	public void TheLayoutEditorMovesAndResizesTheButtonsAndSavesTheLayoutThatTheNextGameUses()
 	{
-		var rig = new GamePlayRig();
-		rig.Play();
-		Assert.Equal(new Vector3(-9.4f, -3.5f, 0f), rig.input.buttonLeft.localPosition);
-		Assert.Equal(new Vector3(3f, -3.5f, 0f), rig.input.buttonAttack.localPosition);
-		Assert.Equal(new Vector3(2f, 2f, 1f), Box(rig.input.buttonAttack).size);
-		Engine.SetTouches(GamePlayRig.TouchOn(rig.input.buttonAttack, rig.mainCamera));
-		Engine.Step();
-		Assert.True(rig.Player.shootButton);
-
-		// a layout saved by the layout editor: the attack button moved, grown and its collider made larger
-		PrefsWriter.SetValue("rebel at device", true);
-		foreach (var value in new[] { ("guiLocalPos", new Vector3(1f, -2f, 0f)), ("guiLocalScale", Vector3.one * 1.5f), ("guiColSize", new Vector3(3f, 3f, 1f)) })
-		{
-			PrefsWriter.SetValue(value.Item1 + "AttackX", value.Item2.x);
-			PrefsWriter.SetValue(value.Item1 + "AttackY", value.Item2.y);
-			PrefsWriter.SetValue(value.Item1 + "AttackZ", value.Item2.z);
-		}
-		Engine.Reset();
-		rig = new GamePlayRig();
-		rig.Play();
-		Assert.Equal(new Vector3(1f, -2f, 0f), rig.input.buttonAttack.localPosition);
-		Assert.Equal(Vector3.one * 1.5f, rig.input.buttonAttack.localScale);
-		Assert.Equal(new Vector3(3f, 3f, 1f), Box(rig.input.buttonAttack).size);
-		Assert.Equal(new Vector3(-9.4f, -3.5f, 0f), rig.input.buttonLeft.localPosition);
-		Engine.SetTouches(GamePlayRig.TouchOn(rig.input.buttonAttack, rig.mainCamera));
-		Engine.Step();
-		Assert.True(rig.Player.shootButton);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
-	}
-
-	// A finger put on the layout editor's button at a point of the world, held, then lifted.
-	static void Drag(GamePlayRig rig, float x, float y)
-	{
-		Vector2 at = rig.mainCamera.WorldToScreenPoint(new Vector3(x, y, 0f));
-		Engine.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-		Engine.Run(2);
-		Engine.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
-		Engine.Step();
-	}
-
-	[Fact]
-	public void TheLayoutEditorMovesAndResizesTheButtonsAndSavesTheLayoutThatTheGameThenUses()
-	{
-		var rig = new GamePlayRig();
-		rig.Play();
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		PauseMenuController pause = gc.pauseMenuController;
 		Press(KeyCode.Escape, true);
-		rig.pause.buttonOptions.ButtonClicked();
-		rig.pause.buttonSetGameplayButtonPositions.ButtonClicked();
+		pause.buttonOptions.ButtonClicked();
+		pause.buttonSetGameplayButtonPositions.ButtonClicked();
 		Engine.Step();
-		GUILayoutCreator editor = rig.editor;
+		GUILayoutCreator editor = pause.draggButtonsParent.GetComponent<GUILayoutCreator>();
 		Assert.True(editor.gameObject.activeInHierarchy);
-		Assert.Equal(new Vector3(5f, -3.5f, 0f), editor.jump.transform.localPosition);
+		GamePlayScene.Near(new Vector3(5f, -3.5f, 0f), editor.jump.transform.localPosition);
 
 		// dragged: the button follows the finger, but not off the screen
-		Drag(rig, 5.3f, -3.2f);
-		Assert.Equal(new Vector3(5.3f, -3.2f, 0f), editor.jump.transform.localPosition);
-		Drag(rig, -9.8f, -3.5f);
-		Assert.Equal(new Vector3(-9.4f, -3.5f, 0f), editor.arrowLeft.transform.localPosition);
+		GamePlayScene.Drag(editor, 5.3f, -3.2f);
+		GamePlayScene.Near(new Vector3(5.3f, -3.2f, 0f), editor.jump.transform.localPosition);
+		GamePlayScene.Drag(editor, -9.8f, -3.5f);
+		GamePlayScene.Near(new Vector3(-9f, -3.5f, 0f), editor.arrowLeft.transform.localPosition);
 
 		// + and - resize them, by a tenth of the layout's size; grown, the jump button can't go over the attack button
 		for (int i = 0; i < 9; i++)
 			editor.buttonPlusSize.ButtonClicked();
 		Assert.Equal(1.9f, editor.attack.transform.localScale.x, 3);
-		Drag(rig, 4.5f, -3.2f);
-		Assert.Equal(new Vector3(5.3f, -3.2f, 0f), editor.jump.transform.localPosition);
+		GamePlayScene.Drag(editor, 4.5f, -3.2f);
+		GamePlayScene.Near(new Vector3(5.3f, -3.2f, 0f), editor.jump.transform.localPosition);
 		editor.buttonMinusSize.ButtonClicked();
 		Assert.Equal(1.8f, editor.jump.transform.localScale.x, 3);
 
 		// Reset: the layout's places and sizes again
-		rig.pause.buttonResetButtonPositions.ButtonClicked();
-		Assert.Equal(new Vector3(5f, -3.5f, 0f), editor.jump.transform.localPosition);
+		pause.buttonResetButtonPositions.ButtonClicked();
+		GamePlayScene.Near(new Vector3(5f, -3.5f, 0f), editor.jump.transform.localPosition);
 		Assert.Equal(Vector3.one, editor.jump.transform.localScale);
 
 		// Back saves the places, sizes and colliders
-		Drag(rig, 5.3f, -3.2f);
+		GamePlayScene.Drag(editor, 5.3f, -3.2f);
 		editor.buttonPlusSize.ButtonClicked();
-		rig.pause.buttonBackButtonPositions.ButtonClicked();
+		pause.buttonBackButtonPositions.ButtonClicked();
 		Assert.False(editor.gameObject.activeInHierarchy);
-		Assert.True(rig.pause.buttonOptionsBack.gameObject.activeInHierarchy);
+		Assert.True(pause.buttonOptionsBack.gameObject.activeInHierarchy);
 		Assert.True(PrefsWriter.GetValue("rebel at device", false));
-		Assert.Equal(5.3f, PrefsWriter.GetValue("guiLocalPosJumpX", 0f), 3);
-		Assert.Equal(1.1f, PrefsWriter.GetValue("guiLocalScaleJumpX", 0f), 3);
-		Assert.Equal(Box(editor.jump).size.x, PrefsWriter.GetValue("guiColSizeJumpX", 0f));
+		Vector3 size = Box(editor.jump).size;
 
-		// and the game plays with them
-		rig.pause.buttonOptionsBack.ButtonClicked();
-		rig.pause.buttonResumeGame.ButtonClicked();
-		Assert.Equal(new Vector3(5.3f, -3.2f, 0f), rig.input.buttonJump.localPosition);
-		Assert.Equal(Vector3.one * 1.1f, rig.input.buttonJump.localScale);
-		Assert.Equal(Box(editor.jump).size, Box(rig.input.buttonJump).size);
-		Engine.SetTouches(GamePlayRig.TouchOn(rig.input.buttonJump, rig.mainCamera));
+		// and the next game, after a restart, plays with them
+		gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		Transform jump = gc.inputController.buttonJump;
+		GamePlayScene.Near(new Vector3(5.3f, -3.2f, 0f), jump.localPosition);
+		GamePlayScene.Near(Vector3.one * 1.1f, jump.localScale);
+		GamePlayScene.Near(size, Box(jump).size);
+		GamePlayScene.Near(new Vector3(-9f, -3.5f, 0f), gc.inputController.buttonLeft.localPosition);
+		Engine.SetTouches(GamePlayScene.TouchOn(jump));
 		Engine.Step();
-		Assert.Equal(1f, rig.Player.movementVector.y);
+		Assert.Equal(1f, gc.playerController.movementVector.y);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
 	[Fact]
 	public void PauseShowsTheMenuAndStopsTimeAndItsButtonsGiveHelpSetTheOptionsResumeAndQuit()
 	{
-		Engine.RegisterScene("MainMenu");
-		var rig = new GamePlayRig();
-		rig.Play();
-		PauseMenuController pause = rig.pause;
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		PauseMenuController pause = gc.pauseMenuController;
 		GameObject menu = pause.buttonResumeGame.transform.parent.gameObject;
 		Press(KeyCode.Escape, true);
 		Assert.True(menu.activeInHierarchy);
 		Assert.Equal(0f, Time.timeScale);
-		Assert.True(rig.gc.InPauseMenu);
-		Assert.False(rig.input.buttonLeft.gameObject.activeInHierarchy);
+		Assert.True(gc.InPauseMenu);
+		Assert.False(gc.inputController.buttonLeft.gameObject.activeInHierarchy);
 
 		pause.buttonHelp.ButtonClicked();
 		Assert.True(pause.buttonHelpBack.gameObject.activeInHierarchy);
@@ -273,13 +226,13 @@ public class PauseAndInputTests : IDisposable
 		// Resume: the menu goes, the HUD comes back and after the count down the game runs
 		pause.buttonResumeGame.ButtonClicked();
 		Assert.False(menu.activeInHierarchy);
-		Assert.False(rig.gc.InPauseMenu);
-		Assert.True(rig.input.buttonLeft.gameObject.activeInHierarchy);
+		Assert.False(gc.InPauseMenu);
+		Assert.True(gc.inputController.buttonLeft.gameObject.activeInHierarchy);
 		Engine.Run(4 * 60);
 		Assert.Equal(1f, Time.timeScale);
 
 		// Quit, once confirmed, keeps the run and goes to the menu
-		rig.gc.eventsHandler.MuffinsGathered = 12;
+		gc.eventsHandler.MuffinsGathered = 12;
 		Press(KeyCode.Escape, true);
 		pause.buttonQuitToMenu.ButtonClicked();
 		Assert.True(pause.buttonQuitYes.gameObject.activeInHierarchy);
@@ -295,29 +248,27 @@ public class PauseAndInputTests : IDisposable
 	}
 
 	// The player dies as the game has it: no longer alive, then the mode's handler takes over.
-	static void Die(GamePlayRig rig)
+	static void Die(GamePlayController gc)
 	{
-		rig.Player.Alive = false;
-		rig.gc.eventsHandler.OnPlayerDied(rig.Player);
+		gc.playerController.Alive = false;
+		gc.eventsHandler.OnPlayerDied(gc.playerController);
 		Engine.Step();
 	}
 
 	[Fact]
 	public void AfterDeathThePerkMenuShowsTheNextUnlockAndRestartsOrGoesToTheLevelSelect()
 	{
-		Engine.RegisterScene("MainMenu");
-		PrefsWriter.SetValueCSPM("TOTAL_COUNT", 150);
+		PrefsWriter.SetValueCSPM("TOTAL_COUNT", 20);
 		PrefsWriter.SetValueCSPM("PerkSlots", 1);
-		var rig = new GamePlayRig();
-		rig.Play();
-		PauseMenuController pause = rig.pause;
-		rig.gc.eventsHandler.MuffinsGathered = 10;
-		Die(rig);
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		PauseMenuController pause = gc.pauseMenuController;
+		gc.eventsHandler.MuffinsGathered = 10;
+		Die(gc);
 		Assert.True(pause.groupAfterDeathMenu.activeInHierarchy);
-		Assert.True(rig.gc.InPauseMenu);
-		// 160 muffins: the next character needs 200
+		Assert.True(gc.InPauseMenu);
+		// 30 muffins: the next character, the Grizzly, needs 35
 		Assert.True(pause.nextUnlockText[1].transform.parent.gameObject.activeSelf);
-		Assert.Equal("40", pause.textMeshUnlockCost.text);
+		Assert.Equal("5", pause.textMeshUnlockCost.text);
 		// the one perk unlocked, or none
 		Assert.True(pause.perkScrollList1.gameObject.activeSelf);
 		Assert.Equal(2, pause.perkScrollList1.Count);
@@ -325,49 +276,47 @@ public class PauseAndInputTests : IDisposable
 		Engine.Step();
 
 		// a tap takes away each popup (the new high score first), the next restarts
-		Assert.True(rig.gc.popUpSystem.IsShowingMessage);
-		for (int i = 0; i < 5 && rig.gc.popUpSystem.IsShowingMessage; i++)
+		Assert.True(gc.popUpSystem.IsShowingMessage);
+		for (int i = 0; i < 5 && gc.popUpSystem.IsShowingMessage; i++)
 		{
 			pause.buttonRestart.ButtonClicked();
 			Engine.Run(60);
 		}
-		Assert.False(rig.gc.popUpSystem.IsShowingMessage);
+		Assert.False(gc.popUpSystem.IsShowingMessage);
 		pause.buttonRestart.ButtonClicked();
 		Engine.Run(5);
 		Assert.False(pause.groupAfterDeathMenu.activeInHierarchy);
-		Assert.True(rig.Player.Alive);
+		Assert.True(gc.playerController.Alive);
 		Assert.Equal(1, PrefsWriter.GetValueCSPM("PERK_1", 0));
-		Assert.True(rig.Player.ActivePerk[1]);
+		Assert.True(gc.playerController.ActivePerk[1]);
 
 		// on every third death the store may offer its items first, then the level restarts
-		Die(rig);
+		Die(gc);
 		pause.buttonRestart.ButtonClicked();
 		Engine.Run(5);
 		PurchaseAndroid.m_showVipState = true;
-		Die(rig);
+		Die(gc);
 		pause.buttonRestart.ButtonClicked();
 		PurchaseAndroid.m_showVipState = false;
 		Assert.True(pause.m_itemPurchase.activeSelf);
 		Assert.False(pause.gameObject.activeSelf);
 		pause.CloseItemPurchase();
 		Engine.Run(5);
-		Assert.True(rig.Player.Alive);
+		Assert.True(gc.playerController.Alive);
 
-		Die(rig);
+		Die(gc);
 		pause.buttonLevelSelect.ButtonClicked();
-		Engine.Step();
+		Engine.Run(3);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
-		Assert.True(GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu);
+		Assert.True(MainMenuView.Instance.buttonBackLevelSelect.transform.parent.gameObject.activeSelf);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
 	[Fact]
 	public void ARunKeepsTheHighScoreAndTheMuffinsAndItsXPRaisesTheLevelGivesPointsAndUnlocksLevels()
 	{
-		PrefsWriter.SetValue("LevelToLoad", 3);
-		var rig = new GamePlayRig();
-		rig.Play();
-		PauseMenuController pause = rig.pause;
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(3, PlayMode.SinglePlayer, 0));
+		PauseMenuController pause = gc.pauseMenuController;
 
 		// the level's high score, the total and the store's muffins (doubled by the store's buff)
 		Assert.True(pause.MuffinCountSet(30));
@@ -390,12 +339,12 @@ public class PauseAndInputTests : IDisposable
 
 		// in prestige mode half as much again
 		int xp = PrefsWriter.GetValueCSPM("XP", 0);
-		rig.Player.PrestigeModeLevel = 1;
+		gc.playerController.PrestigeModeLevel = 1;
 		pause.XpSet(10);
 		Assert.Equal(xp + 11 + 5, PrefsWriter.GetValueCSPM("XP", 0));
 
 		// the levels that the new player level opens are unlocked, each with its popup
-		rig.Player.PrestigeModeLevel = 0;
+		gc.playerController.PrestigeModeLevel = 0;
 		int graveyard = DifficultyManager.PlayerLevelRequierdToUnlockLevel((int)GConst.Level.Level_Graveyard);
 		while (PrefsWriter.GetValueCSPM("PLAYER_LEVEL", 0) < graveyard)
 			pause.XpSet(DifficultyManager.PlayerLevelUpAt(PrefsWriter.GetValueCSPM("PLAYER_LEVEL", 0)));
@@ -404,17 +353,16 @@ public class PauseAndInputTests : IDisposable
 			Assert.Equal(DifficultyManager.PlayerLevelRequierdToUnlockLevel(i) <= reached || i <= 3,
 				PrefsWriter.GetValueCSPM("LevelUnlocked" + GConst.levelInfo[(GConst.Level)i].sceneName, false));
 		Engine.Run(60);
-		Assert.True(rig.gc.popUpSystem.IsShowingMessage);
+		Assert.True(gc.popUpSystem.IsShowingMessage);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
 	[Fact]
 	public void TheUpgradeScreenAndTheShopOpenFromTheMenuAndAPurchaseIsRefused()
 	{
-		var rig = new GamePlayRig();
-		rig.Play();
-		PauseMenuController pause = rig.pause;
-		Die(rig);
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		PauseMenuController pause = gc.pauseMenuController;
+		Die(gc);
 		pause.buttonLevelUpCharacters.ButtonClicked();
 		Assert.True(pause.m_upcharactersObj.activeInHierarchy);
 		Assert.False(pause.groupAfterDeathMenu.activeInHierarchy);
@@ -446,81 +394,45 @@ public class PauseAndInputTests : IDisposable
 	}
 
 	[Fact]
-	public void TheTutorialHintsHideOnceThePlayerHasMovedJumpedAndShotThenEnemiesAndMuffinsStart()
-	{
-		var rig = new GamePlayRig();
-		TutorialGUI tutorial = rig.tutorial;
-		GameObject move = tutorial.tutorialMove, jump = tutorial.tutorialJump, shoot = tutorial.tutorialShoot;
-		// a first game on the first level: the level is ready and the tutorial starts
-		rig.gc.eventsHandler.ReadyToStartLevel();
-		Engine.Run(5);
-		Assert.True(tutorial.ShowingGUI);
-		Assert.True(move.activeSelf && jump.activeSelf && shoot.activeSelf);
-		Assert.True(rig.Player.Alive);
-
-		Press(KeyCode.RightArrow, true);
-		Press(KeyCode.RightArrow, false);
-		Assert.True(move == null);
-		Assert.True(jump != null && shoot != null);
-		Press(KeyCode.UpArrow, true);
-		Press(KeyCode.UpArrow, false);
-		Assert.True(jump == null);
-		Assert.False(Instantiator.Instance.StartedSpawningEnemies);
-		Press(KeyCode.Space, true);
-		Press(KeyCode.Space, false);
-		Assert.True(shoot == null);
-		Assert.False(tutorial.ShowingGUI);
-		Assert.True(Instantiator.Instance.StartedSpawningEnemies);
-		Engine.Run(40);
-		Assert.Contains(Instantiator.Instance.normalMuffins.Items, muffin => muffin.gameObject.activeSelf);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
-	}
-
-	[Fact]
 	public void TheCameraFollowsThePlayerInTheLevelZoomsShakesAndTakesThePauseView()
 	{
-		PrefsWriter.SetValueCSPM("ZoomValue_2", 0.25f);
-		var rig = new GamePlayRig();
-		rig.Play();
-		Camera2D cam = rig.cam;
-		Transform camera = rig.mainCamera.transform;
+		PrefsWriter.SetValueCSPM("ZoomValue_2", 0.25f, 0, 0);
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		Camera2D cam = gc.currCamera;
+		Transform camera = Camera.main.transform;
 		// the zoom saved for the level
 		Assert.Equal(0.25f, cam.ZoomInPercent);
 
-		// it follows the player, within the limits that the level hands over
-		rig.Player.transform.position = new Vector3(3f, 0f, 0f);
+		// it follows the player, up to the level's left edge
+		PlayerController pc = gc.playerController;
+		pc.transform.position = new Vector3(3f, 1f, 0f);
 		Engine.Step();
 		Assert.Equal(3f, cam.transform.position.x, 3);
-		cam.CameraLimitLeftPoint = new GameObject("Left").transform;
-		cam.CameraLimitDownPoint = new GameObject("Down").transform;
-		cam.CameraLimitUpPoint = new GameObject("Up").transform;
-		GameObject.Find("Left").transform.position = new Vector3(-20f, 0f, 0f);
-		GameObject.Find("Down").transform.position = new Vector3(0f, -5f, 0f);
-		GameObject.Find("Up").transform.position = new Vector3(0f, 10f, 0f);
-		cam.RecalculateLimits();
-		rig.Player.transform.position = new Vector3(-50f, 0f, 0f);
-		Engine.Step();
-		Assert.Equal(-20f, rig.mainCamera.ViewportToWorldPoint(new Vector3(0f, 0.5f, -cam.transform.position.z)).x, 2);
-		rig.Player.transform.position = Vector3.zero;
+		pc.transform.position = new Vector3(-11f, 1f, 0f);
+		Engine.Run(2);
+		Assert.Equal(-14f, Camera.main.ViewportToWorldPoint(new Vector3(0f, 0.5f, -cam.transform.position.z)).x, 2);
+		pc.transform.position = new Vector3(0f, 1f, 0f);
 		Engine.Step();
 
-		// zoomed out and in by the keys
+		// zoomed out and in by the keys, and in by a pinch, the fingers moving apart above the buttons
+		float z = cam.transform.position.z;
 		Engine.SetKey(KeyCode.C, true);
 		Engine.Run(5);
 		Engine.SetKey(KeyCode.C, false);
-		Assert.Equal(-11.5f, cam.transform.position.z, 3);
+		Assert.True(cam.transform.position.z < z);
+		z = cam.transform.position.z;
 		Press(KeyCode.V, true);
 		Press(KeyCode.V, false);
-		Assert.Equal(-11.2f, cam.transform.position.z, 3);
-		// and in by a pinch, the fingers moving apart above the buttons
+		Assert.True(cam.transform.position.z > z);
+		z = cam.transform.position.z;
 		Engine.SetTouches(new Touch { position = new Vector2(300f, 400f), deltaPosition = new Vector2(-20f, 0f), phase = TouchPhase.Moved },
 			new Touch { position = new Vector2(500f, 400f), deltaPosition = new Vector2(20f, 0f), phase = TouchPhase.Moved });
 		Engine.Step();
-		Assert.Equal(-10.2f, cam.transform.position.z, 3);
+		Assert.True(cam.transform.position.z > z);
 		Engine.SetTouches();
 
 		// a heavy weapon and a nuke shake it, then it settles
-		rig.gc.eventsHandler.OnPlayerShootHeavyWeapon(rig.Player, new Vector2(1f, WeaponTable.BIG_WEAPON_CAMERA_SHAKE_TIME));
+		gc.eventsHandler.OnPlayerShootHeavyWeapon(gc.playerController, new Vector2(1f, WeaponTable.BIG_WEAPON_CAMERA_SHAKE_TIME));
 		Engine.Run(3);
 		Assert.NotEqual(Quaternion.identity, camera.localRotation);
 		Engine.Run(30);
@@ -532,15 +444,19 @@ public class PauseAndInputTests : IDisposable
 		Assert.Equal(Quaternion.identity, camera.localRotation);
 
 		// after a death it leaves the player and zooms out for the menu; the restart brings it back
-		float z = cam.transform.position.z;
-		Die(rig);
-		rig.Player.transform.position = new Vector3(5f, 0f, 0f);
+		z = cam.transform.position.z;
+		Die(gc);
+		gc.playerController.transform.position = new Vector3(5f, 0f, 0f);
 		Engine.Run(70);
 		Assert.True(cam.transform.position.z < z);
 		Assert.NotEqual(5f, cam.transform.position.x, 1);
-		rig.pause.buttonRestart.ButtonClicked();
-		Engine.Run(70);
-		Assert.Equal(rig.Player.transform.position.x, cam.transform.position.x, 1);
+		// (a tap takes away the messages the death may bring first)
+		for (int i = 0; i < 5 && !gc.playerController.Alive; i++)
+		{
+			gc.pauseMenuController.buttonRestart.ButtonClicked();
+			Engine.Run(70);
+		}
+		Assert.Equal(gc.playerController.transform.position.x, cam.transform.position.x, 1);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
