@@ -181,6 +181,8 @@ namespace UnityEngine
 				}
 			touching.Clear();
 			touching.UnionWith(now);
+			foreach (WorldParticleCollider particles in Object.FindObjectsOfType(typeof(WorldParticleCollider)))
+				particles.Collide(all);
 		}
 
 		static bool Moves(Collider c) => c is CharacterController || c.GetComponent<Rigidbody>() != null;
