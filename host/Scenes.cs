@@ -30,8 +30,7 @@ public static class Scenes
 	{
 		var cards = Objects(CHARACTERS + 2, i => new SceneObject("card" + i, null, typeof(CharacterCard)));
 		var characters = Objects(CHARACTERS + 3, i => new SceneObject(((PlayerType.CharacterType)i).ToString(), null, CharacterClass((PlayerType.CharacterType)i)));
-		foreach (var emitter in EMITTERS)
-			characters[(int)emitter.Key].Children = new[] { new SceneObject("emitter", null, typeof(ParticleEmitter), typeof(MeshRenderer), emitter.Value) };
+		characters = characters.Concat(Weapons());
 		var muffins = Objects(3, i => new SceneObject("muffin" + i, null, typeof(MuffinScript), typeof(MuffinObjectDrop), typeof(BoxCollider)) { Active = false });
 		Engine.RegisterScene("GamePlay",
 			new SceneObject("art", null, typeof(GamePlayArt)),
@@ -48,11 +47,59 @@ public static class Scenes
 				Engine.RegisterScene(level.Value.sceneName, LevelScene(level.Key));
 	}
 
-	// the characters whose weapon is a particle emitter
-	static readonly Dictionary<PlayerType.CharacterType, Type> EMITTERS = new Dictionary<PlayerType.CharacterType, Type> {
-		{ PlayerType.CharacterType.Mage, typeof(ElectricityEmitter) }, { PlayerType.CharacterType.Cyclops, typeof(WeaponEmitter) },
-		{ PlayerType.CharacterType.Dragon, typeof(FlamethrowerEmitter) }, { PlayerType.CharacterType.Zombie, typeof(PukeEmitter) },
-		{ PlayerType.CharacterType.Yeti, typeof(FrostBreath) } };
+	// the characters whose weapon is a particle emitter: its script (and collider, for those hurting by the
+	// particles' collisions), the emitters under it
+	static readonly Dictionary<PlayerType.CharacterType, (Type[] components, string[] parts)> EMITTERS = new Dictionary<PlayerType.CharacterType, (Type[], string[])> {
+		{ PlayerType.CharacterType.Gnome, (new[] { typeof(ShotgunEmitter) }, new string[0]) },
+		{ PlayerType.CharacterType.Mage, (new[] { typeof(ElectricityEmitter), typeof(WorldParticleCollider) }, new[] { "energySparks" }) },
+		{ PlayerType.CharacterType.Cyclops, (new[] { typeof(WeaponEmitter) }, new string[0]) },
+		{ PlayerType.CharacterType.Dragon, (new[] { typeof(FlamethrowerEmitter) }, new[] { "roundFlamesEmitter", "burningFlamesEmitter", "glowBackgroundEmitter", "jetStartFlamesEmitter" }) },
+		{ PlayerType.CharacterType.Zombie, (new[] { typeof(PukeEmitter), typeof(WorldParticleCollider) }, new[] { "candyEmitter0", "candyEmitter1" }) },
+		{ PlayerType.CharacterType.Yeti, (new[] { typeof(FrostBreath) }, new string[0]) } };
+
+	// the characters' pooled shots: how many, their script and parts; each with its mesh below
+	static readonly Dictionary<PlayerType.CharacterType, (int count, Type[] components)> PROJECTILES = new Dictionary<PlayerType.CharacterType, (int, Type[])> {
+		{ PlayerType.CharacterType.Knight, (4, new[] { typeof(ArrowScript), typeof(BoxCollider) }) },
+		{ PlayerType.CharacterType.Archer, (6, new[] { typeof(ArrowScript), typeof(BoxCollider) }) },
+		{ PlayerType.CharacterType.Cyclops, (2, new[] { typeof(BlackHoleScript), typeof(BoxCollider), typeof(MeshRenderer) }) },
+		{ PlayerType.CharacterType.NinjaKitty, (6, new[] { typeof(Shuriken), typeof(BoxCollider), typeof(ObjectRotator) }) },
+		{ PlayerType.CharacterType.Monkey, (3, new[] { typeof(BoomerangScript), typeof(BoxCollider), typeof(ObjectRotator), typeof(AudioSource) }) },
+		{ PlayerType.CharacterType.Unicorn, (3, new[] { typeof(MineScript), typeof(BoxCollider), typeof(ObjectDrop) }) },
+		{ PlayerType.CharacterType.Bird, (6, new[] { typeof(EggScript), typeof(SphereCollider), typeof(Rigidbody) }) },
+		{ PlayerType.CharacterType.RainbowMan, (3, new[] { typeof(NukeScript) }) },
+		{ PlayerType.CharacterType.PumpKing, (2, new[] { typeof(Pumpkin), typeof(CharacterController) }) } };
+
+	// The player's weapons. Under particlesParent, which turns to the player's facing (its front at -x): the ammo
+	// spawn points, the emitters, the Frog's tongue, the Grizzly's claws and the Panda's slam. Under
+	// weaponProjectilesParent, which the player lets go of at start: each character's pooled shots and the Yeti's ice.
+	static SceneObject[] Weapons()
+	{
+		var front = new List<SceneObject> { new SceneObject("ammoSpawnPosition", null), new SceneObject("lowerAmmoSpawnPosition", null) };
+		foreach (var emitter in EMITTERS)
+		{
+			var components = new List<Type> { typeof(ParticleEmitter), typeof(MeshRenderer) };
+			components.AddRange(emitter.Value.components);
+			front.Add(new SceneObject(emitter.Key.ToString(), null, components.ToArray()) {
+				Children = Array.ConvertAll(emitter.Value.parts, part => new SceneObject(part, null, typeof(ParticleEmitter), typeof(MeshRenderer))) });
+		}
+		front.Add(new SceneObject("Frog", null, typeof(LaserScript), typeof(LineRendererDummyAnimation), typeof(Animation)) { Active = false,
+			Children = new[] { new SceneObject("tongueStart", null), new SceneObject("tongueEnd", null) } });
+		foreach (string claw in new[] { "triggerL", "triggerR", "triggerSpin" })
+			front.Add(new SceneObject(claw, null, typeof(GrizzlyClawTrigger), typeof(SphereCollider)) { Active = false });
+		front.Add(new SceneObject("slamTrigger", null, typeof(PandaSlamTrigger)) { Active = false });
+
+		var pools = new List<SceneObject>();
+		foreach (var shots in PROJECTILES)
+			pools.Add(new SceneObject(shots.Key.ToString(), null) { Children = Objects(shots.Value.count, i => new SceneObject(shots.Key + "Shot" + i, null, shots.Value.components) { Active = false,
+				Children = new[] { shots.Key == PlayerType.CharacterType.PumpKing
+					? new SceneObject("head", null, typeof(SphereCollider), typeof(MeshRenderer), typeof(TrailRenderer), typeof(PumpkinTriggerScript), typeof(ObjectRotator))
+					: new SceneObject("mesh", null, typeof(MeshRenderer)) } }) });
+		pools.Add(new SceneObject("smallIceCubesPool", null) { Children = Objects(3, i => new SceneObject("smallIce" + i, null, typeof(IceCube), typeof(BoxCollider)) { Active = false }) });
+		pools.Add(new SceneObject("largeIceCubesPool", null) { Children = Objects(2, i => new SceneObject("largeIce" + i, null, typeof(IceCube), typeof(BoxCollider)) { Active = false }) });
+		pools.Add(new SceneObject("iceWallsPool", null) { Children = Objects(2, i => new SceneObject("iceWall" + i, null, typeof(IceWall), typeof(BoxCollider)) { Active = false }) });
+
+		return new[] { new SceneObject("particlesParent", null) { Children = front.ToArray() }, new SceneObject("weaponProjectilesParent", null) { Children = pools.ToArray() } };
+	}
 
 	static Type CharacterClass(PlayerType.CharacterType type)
 	{
@@ -177,8 +224,7 @@ public class GamePlayArt : MonoBehaviour
 		{
 			character.playerMesh.AddComponent<MeshRenderer>();
 			character.meshParentTransform.gameObject.AddComponent<Animation>();
-			if (character.transform.Find("emitter"))
-				character.weaponParticleBaseWeaponEmitter = character.transform.Find("emitter").GetComponent<BaseWeaponEmitter>();
+			Arm(prefab, character);
 		}
 		prefab.GetComponentsInChildren<PumpKing>(true)[0].headTransform.gameObject.AddComponent<MeshRenderer>();
 
@@ -195,7 +241,9 @@ public class GamePlayArt : MonoBehaviour
 			cards[i].muffinsRequiredToUnlock = i < 4 ? 0 : (i - 3) * 5;
 			cards[i].pointsRequiredPerLevelUpgrade = new[] { 1, 2, 3 };
 			cards[i].propertyValues = Scenes.Blanks(4, p => new CharacterCard.ValueWRTLevelArray { percentActiveByLevel = new[] { 0, 50, 100 } });
-			cards[i].minMaxValuesPerProperty = Scenes.Blanks(4, p => new CharacterCard.MinMaxValuePair { minValue = 1, maxValue = 2 });
+			cards[i].minMaxValuesPerProperty = Scenes.Blanks(4, p => 2 * p < CARD_VALUES[i].Length
+				? new CharacterCard.MinMaxValuePair { minValue = CARD_VALUES[i][2 * p], maxValue = CARD_VALUES[i][2 * p + 1] }
+				: new CharacterCard.MinMaxValuePair { minValue = 1, maxValue = 2 });
 		}
 
 		Instantiator inst = gc.GetComponent<Instantiator>();
@@ -280,6 +328,176 @@ public class GamePlayArt : MonoBehaviour
 		panel.parent = group;
 		panel.localPosition = Vector3.zero;
 		return panel;
+	}
+
+	// Each card's properties, least to most from the first level to the last, as its character's weapon reads them;
+	// the rest 1 to 2.
+	static readonly float[][] CARD_VALUES = {
+		new float[] { 25, 50, 25, 40 }, // Knight: damage, arrow speed
+		new float[] { 25, 40, 12, 16 }, // Gnome: damage of a pellet, pellet speed
+		new float[] { 20, 40, 5, 10 }, // Mage: damage, balls a second
+		new float[] { 20, 35, 25, 40 }, // Archer: damage of each of two arrows (front and back), speed
+		new float[] { 3, 5, 2, 1.5f }, // Cyclops: black hole's reach, reload time
+		new float[] { 20, 30, 20, 30 }, // NinjaKitty: damage, speed
+		new float[] { 0.5f, 1 }, // Dragon: damage of a flame in a frame
+		new float[] { 25, 40, 1, 2 }, // Monkey: damage, throws a second
+		new float[] { 5, 10, 0.2f, 0.4f }, // Unicorn: 10 / reload time, blast's reach / 7.5
+		new float[] { 20, 40, 10, 15 }, // Zombie: damage, speed
+		new float[] { 10, 20 }, // Grizzly: 10 / reload time
+		new float[] { 25, 50, 2, 3 }, // Bird: damage, blast's reach
+		new float[] { 50, 80, 5, 8 }, // Frog: damage, tongue's length
+		new float[0], // RainbowMan
+		new float[] { 3, 6 }, // Bull: rage's length
+		new float[] { 25, 40, 60, 100 }, // PumpKing: damage, pumpkin's strength
+		new float[] { 25, 50, 4, 6 }, // Panda: damage, slam's reach
+		new float[] { 10, 14, 0.5f, 0.8f }, // Yeti: breath's speed, its time
+		new float[0], // Health
+		new float[0] }; // PerkSlots
+
+	// The character's weapon as the player prefab holds it (Scenes.Weapons), placed in front of the player; first the
+	// player's parts, the same for each character.
+	static void Arm(PlayerController player, PlayerType character)
+	{
+		Transform front = player.transform.Find("particlesParent");
+		player.particlesParent = front;
+		player.ammoSpawnPosition = front.Find("ammoSpawnPosition");
+		player.ammoSpawnPosition.localPosition = new Vector3(-1.5f, 0.5f, 0);
+		player.lowerAmmoSpawnPosition = front.Find("lowerAmmoSpawnPosition");
+		player.lowerAmmoSpawnPosition.localPosition = new Vector3(-1.5f, 0, 0);
+		player.weaponProjectilesParent = player.transform.Find("weaponProjectilesParent");
+		// no pool but its shots', the Frog's tongue aside
+		character.weaponProjectilesPool = player.weaponProjectilesParent.Find(character.name);
+		if (character.weaponProjectilesPool)
+			foreach (Transform shot in character.weaponProjectilesPool)
+				if (shot.GetComponent<Collider>())
+					shot.GetComponent<Collider>().isTrigger = true;
+		Transform emitter = front.Find(character.name);
+		if (emitter && emitter.GetComponent<BaseWeaponEmitter>())
+		{
+			// throwing its particles forward (local y), none until it shoots
+			emitter.localPosition = new Vector3(-1.5f, 0.5f, 0);
+			emitter.localEulerAngles = new Vector3(0, 0, 90);
+			foreach (ParticleEmitter particles in emitter.GetComponentsInChildren<ParticleEmitter>(true))
+			{
+				particles.emit = false;
+				particles.minEnergy = particles.maxEnergy = 1;
+			}
+			if (emitter.GetComponent<WorldParticleCollider>())
+			{
+				emitter.GetComponent<WorldParticleCollider>().sendCollisionMessage = true;
+				emitter.GetComponent<WorldParticleCollider>().collidesWith = 1 << 9 | 1 << 8;
+			}
+			character.weaponParticleBaseWeaponEmitter = emitter.GetComponent<BaseWeaponEmitter>();
+			Scenes.Dress(character.weaponParticleBaseWeaponEmitter, name => emitter.Find(name)?.GetComponent<ParticleEmitter>());
+		}
+		ParticleEmitter main = emitter ? emitter.GetComponent<ParticleEmitter>() : null;
+		Instantiator inst = FindObjectOfType<Instantiator>();
+		switch (character.name)
+		{
+			case "Knight":
+			case "Archer":
+				foreach (ArrowScript arrow in character.weaponProjectilesPool.GetComponentsInChildren<ArrowScript>(true))
+					arrow.arrowType = character.name == "Knight" ? ArrowScript.ArrowType.KnightArrow : ArrowScript.ArrowType.ArcherArrow;
+				// the arrows that stick in the enemies hit
+				if (!inst.stickyArrow.GetComponent<Renderer>())
+					inst.stickyArrow.gameObject.AddComponent<MeshRenderer>();
+				break;
+			case "NinjaKitty":
+				foreach (Shuriken shuriken in character.weaponProjectilesPool.GetComponentsInChildren<Shuriken>(true))
+					shuriken.objectRotator = shuriken.GetComponent<ObjectRotator>();
+				inst.stickyShuriken.gameObject.AddComponent<MeshRenderer>();
+				break;
+			case "Monkey":
+				foreach (BoomerangScript boomerang in character.weaponProjectilesPool.GetComponentsInChildren<BoomerangScript>(true))
+					boomerang.rotatorr = boomerang.GetComponent<ObjectRotator>();
+				break;
+			case "Unicorn":
+				// the mines drop onto the level
+				foreach (ObjectDrop drop in character.weaponProjectilesPool.GetComponentsInChildren<ObjectDrop>(true))
+					drop.collisionMask = 1 << 8;
+				break;
+			case "PumpKing":
+				foreach (Pumpkin pumpkin in character.weaponProjectilesPool.GetComponentsInChildren<Pumpkin>(true))
+				{
+					pumpkin.gravity = 40;
+					pumpkin.GetComponent<CharacterController>().height = 1;
+					pumpkin.objectRotator = pumpkin.transform.Find("head").GetComponent<ObjectRotator>();
+					pumpkin.objectRotator.GetComponent<Collider>().isTrigger = true;
+				}
+				break;
+			case "Gnome":
+				// a burst of pellets
+				main.minEmission = main.maxEmission = 8;
+				main.minEnergy = main.maxEnergy = 0.4f;
+				break;
+			case "Mage":
+				main.localVelocity = new Vector3(0, 12, 0);
+				break;
+			case "Cyclops":
+				main.minEmission = main.maxEmission = 5;
+				main.minEnergy = main.maxEnergy = 0.2f;
+				break;
+			case "Dragon":
+				FlamethrowerEmitter flames = (FlamethrowerEmitter)character.weaponParticleBaseWeaponEmitter;
+				flames.fireAttackDistance = 0.6f;
+				// the flames fall as they go
+				flames.roundFlamesEmitter.localVelocity = flames.burningFlamesEmitter.localVelocity = new Vector3(-2, 6, 0);
+				// and burn on the ground
+				inst.groundFlame.gameObject.AddComponent<ParticleSystemActivator>();
+				break;
+			case "Zombie":
+				PukeEmitter puke = (PukeEmitter)character.weaponParticleBaseWeaponEmitter;
+				puke.candyEmitters = new[] { emitter.Find("candyEmitter0").GetComponent<ParticleEmitter>(), emitter.Find("candyEmitter1").GetComponent<ParticleEmitter>() };
+				break;
+			case "Grizzly":
+				Grizzly grizzly = (Grizzly)character;
+				grizzly.triggerL = front.Find("triggerL").GetComponent<GrizzlyClawTrigger>();
+				grizzly.triggerR = front.Find("triggerR").GetComponent<GrizzlyClawTrigger>();
+				grizzly.triggerSpin = front.Find("triggerSpin").GetComponent<GrizzlyClawTrigger>();
+				grizzly.triggerL.transform.localPosition = new Vector3(-1.2f, 0.5f, 0);
+				grizzly.triggerR.transform.localPosition = new Vector3(-1.2f, 1, 0);
+				grizzly.triggerL.GetComponent<SphereCollider>().radius = grizzly.triggerR.GetComponent<SphereCollider>().radius = 1;
+				// the spin reaches all around
+				grizzly.triggerSpin.transform.localPosition = new Vector3(0, 0.5f, 0);
+				grizzly.triggerSpin.GetComponent<SphereCollider>().radius = 2.5f;
+				break;
+			case "Frog":
+				Transform tongue = front.Find("Frog");
+				LineRendererDummyAnimation line = tongue.GetComponent<LineRendererDummyAnimation>();
+				line.lineRenderer = tongue.GetComponent<LineRenderer>();
+				line.dummyBezierPoints = new[] { tongue.Find("tongueStart"), tongue.Find("tongueEnd") };
+				line.dummyBezierPoints[0].localPosition = new Vector3(-0.8f, 0.5f, 0);
+				line.dummyBezierPoints[1].localPosition = new Vector3(-8.8f, 0.5f, 0);
+				// in place of the engine's blank, which goes
+				tongue.GetComponent<LaserScript>().lineRendererDummyAnimator.gameObject.SetActive(false);
+				tongue.GetComponent<LaserScript>().lineRendererDummyAnimator = line;
+				character.weaponProjectilesPool = tongue;
+				break;
+			case "Panda":
+				((Panda)character).slamTrigger = front.Find("slamTrigger").GetComponent<PandaSlamTrigger>();
+				break;
+			case "Yeti":
+				SnowMan yeti = (SnowMan)character;
+				FrostBreath frost = (FrostBreath)character.weaponParticleBaseWeaponEmitter;
+				frost.mainEmitter = main;
+				frost.frostAttackDistance = 0.6f;
+				main.minEmission = main.maxEmission = 3;
+				yeti.smallIceCubesPool = player.weaponProjectilesParent.Find("smallIceCubesPool");
+				yeti.largeIceCubesPool = player.weaponProjectilesParent.Find("largeIceCubesPool");
+				yeti.iceWallsPool = player.weaponProjectilesParent.Find("iceWallsPool");
+				foreach (IceCube ice in player.weaponProjectilesParent.GetComponentsInChildren<IceCube>(true))
+				{
+					// the frost breath finds the ice on its layer
+					ice.gameObject.layer = 25;
+					ice.GetComponent<Collider>().isTrigger = true;
+				}
+				foreach (IceWall wall in yeti.iceWallsPool.GetComponentsInChildren<IceWall>(true))
+				{
+					wall.gameObject.layer = 8;
+					wall.GetComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+				}
+				break;
+		}
 	}
 }
 

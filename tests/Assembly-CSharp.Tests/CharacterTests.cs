@@ -3,48 +3,28 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The characters (issue 7), played in the GamePlay scene of level 2: the player on a floor far right of the level's
-// muffins, the enemy waves stopped, each test placing its own enemies. What a prefab would hold (projectiles,
-// emitters, triggers) is given by the test, as GamePlayScene gives the scene's art.
+// The characters (issue 7), played in a round of level 2 as the host's GamePlay scene starts it, with no enemy waves:
+// the player on the level's floor, facing left (the first muffin is down to the right), each test placing its own
+// enemies and playing by the keys.
 public partial class CharacterTests : IDisposable
 {
-	const float FLOOR_X = 100f;
-
 	GamePlayController gc;
 	PlayerController pc;
 
 	public void Dispose()
 	{
 		Engine.Reset();
-		AudioUtils.SfxOn = true;
 	}
 
-	PlayerController Play()
+	// the round, with the character as a muffin gives it, past its weapon's reload time
+	PlayerController Play(PlayerType.CharacterType type = PlayerType.CharacterType.Knight)
 	{
-		gc = GamePlayScene.Boot(2);
+		gc = GamePlayScene.StartRound(2, 0);
 		pc = gc.playerController;
-		if (!pc.muffinPickEffect.GetComponent<Renderer>())
-			pc.muffinPickEffect.gameObject.AddComponent<MeshRenderer>();
-		// sound off: the prefab's clips are not here
-		AudioUtils.SfxOn = false;
-		GamePlayController.Handler.OnButtonRestartPressed();
-		Engine.Run(5);
-		Instantiator.Instance.StopAllCoroutines();
-		// the test drives the player's input fields itself
-		gc.inputController.enabled = false;
-		Block(new Vector3(FLOOR_X, -0.5f, 0), new Vector3(40, 1, 4));
-		pc.SetPosition(new Vector3(FLOOR_X, 1, 0));
-		// the spawn points sit in front of the player, as in the prefab
-		Attach(pc.ammoSpawnPosition, new Vector3(1.5f, 0.5f, 0));
-		Attach(pc.lowerAmmoSpawnPosition, new Vector3(1.5f, 0, 0));
-		// the arrows that stick in enemies have their mesh
-		foreach (StickyArrow arrow in Instantiator.Instance.GetComponentsInChildren<StickyArrow>(true))
-			if (!arrow.GetComponent<Renderer>())
-				arrow.gameObject.AddComponent<MeshRenderer>();
 		pc.GodMode = true;
-		// past every weapon's reload time
-		Engine.Run(130);
-		pc.CurrentPlayerType.LookRight();
+		if (type != PlayerType.CharacterType.Knight)
+			pc.ChangeWeaponLocal(type);
+		Engine.Run(70);
 		return pc;
 	}
 
@@ -57,65 +37,15 @@ public partial class CharacterTests : IDisposable
 		return block;
 	}
 
-	void Attach(Transform part, Vector3 localPosition)
-	{
-		part.parent = pc.XForm;
-		part.localPosition = localPosition;
-	}
-
 	PlayerType Character(PlayerType.CharacterType type)
 	{
 		return pc.characters[(int)type];
-	}
-
-	// The card's range for a stat, then the levels and stats read again, as after an upgrade.
-	void Stat(PlayerType.CharacterType type, int property, float min, float max)
-	{
-		CharacterCard card = gc.pauseMenuController.characterUpgradeMenus[(int)type];
-		card.minMaxValuesPerProperty[property] = new CharacterCard.MinMaxValuePair { minValue = min, maxValue = max };
-		pc.UpdateCharacterLevelsLocal();
 	}
 
 	void Level(PlayerType.CharacterType type, int level)
 	{
 		gc.PrefKeeper.SetValueCSPM(type.ToString(), level);
 		pc.UpdateCharacterLevelsLocal();
-	}
-
-	// count projectiles of type T in the character's pool (a trigger with a mesh below), pooled again as Initialize does
-	List<T> Arm<T>(PlayerType.CharacterType type, int count, Action<T> dress = null) where T : BaseWeapon
-	{
-		PlayerType character = Character(type);
-		List<T> made = new List<T>();
-		for (int i = 0; i < count; i++)
-		{
-			GameObject go = new GameObject(typeof(T).Name + i);
-			go.SetActive(false);
-			go.transform.parent = character.weaponProjectilesPool;
-			go.AddComponent<BoxCollider>().isTrigger = true;
-			new GameObject("mesh").AddComponent<MeshRenderer>().transform.parent = go.transform;
-			T weapon = go.AddComponent<T>();
-			if (dress != null)
-				dress(weapon);
-			made.Add(weapon);
-		}
-		character.weaponProjectiles = new ObjectPool<Transform>(character.weaponProjectilesPool, pc);
-		return made;
-	}
-
-	// the character's emitter, in front of the player and throwing forward, in place of the pool it doesn't have
-	T Emitter<T>(PlayerType.CharacterType type) where T : BaseWeaponEmitter
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		go.AddComponent<ParticleEmitter>();
-		Attach(go.transform, new Vector3(1.5f, 0.5f, 0));
-		go.transform.rotation = Quaternion.Euler(0, 0, -90);
-		T emitter = go.AddComponent<T>();
-		PlayerType character = Character(type);
-		character.weaponProjectilesPool = null;
-		character.weaponParticleBaseWeaponEmitter = emitter;
-		return emitter;
 	}
 
 	static ParticleEmitter Particles(Transform parent)
@@ -127,7 +57,7 @@ public partial class CharacterTests : IDisposable
 		return go.AddComponent<ParticleEmitter>();
 	}
 
-	// an enemy of the level's pools (0 small, 1 large, 2 flying) standing on the floor, dx ahead of the player
+	// an enemy of the level's pools (0 small, 1 large, 2 flying) standing on the floor, dx from the player
 	EnemyModel Enemy(int type, float dx, int direction = -1)
 	{
 		ObjectPool<EnemyModel> pool = Instantiator.Instance.enemyPools[type];
@@ -137,20 +67,35 @@ public partial class CharacterTests : IDisposable
 		return enemy;
 	}
 
-	EnemyModel StandingEnemy(float dx)
+	EnemyModel StandingEnemy(float dx, int type = 0)
 	{
-		EnemyModel enemy = Enemy(0, dx);
+		EnemyModel enemy = Enemy(type, dx, 1);
 		enemy.SetEnemySpeedTo(0);
 		return enemy;
 	}
 
-	void Shoot(PlayerType.CharacterType type)
+	// the fire key pressed for the frames, then let go
+	static void Fire(int frames = 1)
 	{
-		if (pc.CurrentPlayerCharacterType != type)
-			pc.ChangeWeaponLocal(type);
-		pc.CurrentPlayerType.LookRight();
-		pc.ShootButton = false;
-		pc.ShootButton = true;
+		Engine.SetKey(KeyCode.Space, true);
+		Engine.Run(frames);
+		Engine.SetKey(KeyCode.Space, false);
+		Engine.Step();
+	}
+
+	// the fire key tapped each frames at a standing enemy put back dx from the player (its push back undone), until
+	// it dies: the taps it took
+	int TapsToKill(EnemyModel enemy, float dx, int frames)
+	{
+		int taps = 0;
+		while (!enemy.IsDead && taps < 8)
+		{
+			enemy.XForm.position = new Vector3(pc.XForm.position.x + dx, 1, 0);
+			Fire();
+			Engine.Run(frames);
+			taps++;
+		}
+		return taps;
 	}
 
 	// ---- changing character, moving
@@ -180,53 +125,70 @@ public partial class CharacterTests : IDisposable
 	}
 
 	[Fact]
-	public void TheInputFieldsMoveJumpDoubleJumpAndShoot()
+	public void TheKeysMoveJumpDoubleJumpAndShootForwardEitherWay()
 	{
 		Play();
-		List<ArrowScript> arrows = Arm<ArrowScript>(PlayerType.CharacterType.Knight, 2);
 		Assert.True(pc.TouchingGround);
 
 		float x = pc.XForm.position.x;
-		pc.movementVector = new Vector2(-1, 0);
+		Engine.SetKey(KeyCode.LeftArrow, true);
 		Engine.Run(10);
+		Engine.SetKey(KeyCode.LeftArrow, false);
 		Assert.True(pc.XForm.position.x < x - 1);
 		Assert.True(pc.CurrentPlayerType.LookingLeft());
 
 		float y = pc.XForm.position.y;
-		pc.movementVector = new Vector2(0, 1);
+		Engine.SetKey(KeyCode.UpArrow, true);
 		Engine.Run(5);
+		Engine.SetKey(KeyCode.UpArrow, false);
 		Assert.True(pc.XForm.position.y > y + 0.5f);
 
 		// in the air a second jump needs its perk
-		pc.jumpStartButton = true;
-		Engine.Run(1);
+		Engine.SetKey(KeyCode.UpArrow, true);
+		Engine.Step();
+		Engine.SetKey(KeyCode.UpArrow, false);
+		Engine.Step();
 		Assert.Equal(0, pc.Stats_Double_Jump_Count);
 		pc.ActivePerk[2] = true;
-		pc.jumpStartButton = true;
-		Engine.Run(1);
+		Engine.SetKey(KeyCode.UpArrow, true);
+		Engine.Step();
 		Assert.Equal(1, pc.Stats_Double_Jump_Count);
 		Assert.True(pc.VerticalVelocity > 0);
+		Engine.SetKey(KeyCode.UpArrow, false);
+		Engine.Run(40);
 
-		pc.ShootButton = true;
-		Assert.True(arrows[0].gameObject.activeSelf);
+		// the arrow leaves in front of the player, then the other way
+		Transform arrow = Character(PlayerType.CharacterType.Knight).weaponProjectilesPool.GetChild(0);
+		Engine.SetKey(KeyCode.Space, true);
+		Engine.Step();
+		Assert.True(arrow.gameObject.activeSelf);
+		Assert.True(arrow.position.x < pc.XForm.position.x - 1);
 		Assert.True(pc.CurrentPlayerType.IsShooting);
-		pc.ShootButton = false;
+		Engine.SetKey(KeyCode.Space, false);
+		Engine.Step();
 		Assert.False(pc.CurrentPlayerType.IsShooting);
+		Engine.SetKey(KeyCode.RightArrow, true);
+		Engine.Step();
+		Engine.SetKey(KeyCode.RightArrow, false);
+		Engine.Run(20);
+		arrow = Character(PlayerType.CharacterType.Knight).weaponProjectilesPool.GetChild(1);
+		Fire();
+		Assert.True(arrow.position.x > pc.XForm.position.x + 1);
 	}
 
 	[Fact]
 	public void CharacterLevelsComeFromThePrefsAndSetTheWeaponStats()
 	{
 		Play();
-		Stat(PlayerType.CharacterType.Archer, 0, 20, 60);
+		CharacterCard.MinMaxValuePair damage = gc.pauseMenuController.characterUpgradeMenus[(int)PlayerType.CharacterType.Archer].minMaxValuesPerProperty[0];
 
 		Level(PlayerType.CharacterType.Archer, 2);
 
 		PlayerType archer = Character(PlayerType.CharacterType.Archer);
 		Assert.Equal(2, archer.CharacterLevel);
-		Assert.Equal(60, archer.WeaponDamage);
+		Assert.Equal(damage.maxValue, archer.WeaponDamage);
 		Level(PlayerType.CharacterType.Archer, 1);
-		Assert.Equal(40, archer.WeaponDamage);
+		Assert.Equal((damage.minValue + damage.maxValue) / 2, archer.WeaponDamage);
 	}
 
 	// an enemy of the level put against the player for a physics step, then taken away
