@@ -10,9 +10,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId, tapCount;
+		public int fingerId;
 		public Vector2 position, deltaPosition;
-		public float deltaTime;
 		public TouchPhase phase;
 	}
 
@@ -36,21 +35,16 @@ namespace UnityEngine
 		static Touch[] touchList = new Touch[0];
 
 		public static Vector3 mousePosition { get; internal set; }
-		public static bool multiTouchEnabled { get; set; } = true;
+		// The characters of the keys pressed this frame (letters unshifted), backspace as '\b'.
+		public static string inputString { get; private set; } = "";
 		public static DeviceOrientation deviceOrientation => DeviceOrientation.Unknown;
-		public static Vector3 acceleration => Vector3.zero;
-		public static bool anyKey => held.Count > 0;
-		public static bool anyKeyDown => down.Count > 0;
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-		public static bool GetKey(string name) => GetKey(KeyNamed(name));
 		public static bool GetKeyDown(string name) => GetKeyDown(KeyNamed(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(KeyNamed(name));
 		public static bool GetButton(string name) => held.Contains(name);
 		public static bool GetButtonDown(string name) => down.Contains(name);
-		public static bool GetButtonUp(string name) => up.Contains(name);
 		public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
 		public static float GetAxisRaw(string name) => GetAxis(name);
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
@@ -78,8 +72,12 @@ namespace UnityEngine
 
 		internal static void Press(object id, bool isDown)
 		{
-			if (isDown) { if (held.Add(id)) down.Add(id); }
-			else if (held.Remove(id)) up.Add(id);
+			if (isDown && held.Add(id))
+			{
+				down.Add(id);
+				if (id is KeyCode k && (k == KeyCode.Backspace || k >= KeyCode.Space && k < KeyCode.Delete)) inputString += (char)k;
+			}
+			else if (!isDown && held.Remove(id)) up.Add(id);
 		}
 		internal static void SetAxis(string name, float value) => axes[name] = value;
 		internal static void SetTouches(Touch[] t) => touchList = t ?? new Touch[0];
@@ -89,6 +87,7 @@ namespace UnityEngine
 		{
 			down.Clear();
 			up.Clear();
+			inputString = "";
 			touchList = Array.FindAll(touchList, t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
 			for (int i = 0; i < touchList.Length; i++) { touchList[i].phase = TouchPhase.Stationary; touchList[i].deltaPosition = Vector2.zero; }
 		}
@@ -96,6 +95,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			held.Clear(); down.Clear(); up.Clear(); axes.Clear();
+			inputString = "";
 			touchList = new Touch[0];
 			mousePosition = Vector3.zero;
 		}

@@ -54,7 +54,7 @@ namespace UnityEngine
 			Particle[] particles = emitter.particles;
 			for (int i = 0; i < particles.Length; i++)
 				foreach (Collider c in colliders)
-					if (c && c.enabled && (collidesWith & (1 << c.gameObject.layer)) != 0 && c.bounds.Contains(particles[i].position))
+					if (c && c.enabled && (collidesWith & (1 << c.gameObject.layer)) != 0 && c.bounds.Intersects(new Bounds(particles[i].position, Vector3.zero)))
 					{
 						emitter.Kill(i);
 						if (sendCollisionMessage)
