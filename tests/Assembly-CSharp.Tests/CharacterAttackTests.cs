@@ -164,7 +164,7 @@ public partial class CharacterTests
 		Level(PlayerType.CharacterType.RainbowMan, 1);
 		pc.ChangeWeaponLocal(PlayerType.CharacterType.RainbowMan);
 		EnemyModel near = StandingEnemy(-5);
-		EnemyModel far = StandingEnemy(12);
+		EnemyModel far = StandingEnemy(-11);
 
 		Fire();
 		Engine.Run(5);

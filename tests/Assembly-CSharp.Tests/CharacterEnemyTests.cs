@@ -28,14 +28,14 @@ public partial class CharacterTests
 	public void FlyingEnemiesHomeOnTheNearestPlayer()
 	{
 		Play();
-		EnemyModel enemy = Enemy(2, 8, 1);
+		EnemyModel enemy = Enemy(2, -8, -1);
 		enemy.XForm.position += Vector3.up * 3;
 
 		Engine.Run(90);
 
 		Assert.Same(pc.XForm, enemy.target);
-		Assert.Equal(-1, enemy.MovementDirectionSign);
-		Assert.True(enemy.XForm.position.x < pc.XForm.position.x + 8);
+		Assert.Equal(1, enemy.MovementDirectionSign);
+		Assert.True(enemy.XForm.position.x > pc.XForm.position.x - 8);
 	}
 
 	[Fact]
@@ -96,18 +96,18 @@ public partial class CharacterTests
 	public void RageAndFrostChangeAnEnemysSpeedAndColour()
 	{
 		Play();
-		EnemyModel enemy = Enemy(0, 5, 1);
+		EnemyModel enemy = Enemy(0, -5, -1);
 		Engine.Run(10);
 		float x = enemy.XForm.position.x;
 		Engine.Run(30);
-		float walked = enemy.XForm.position.x - x;
+		float walked = x - enemy.XForm.position.x;
 
 		enemy.IsInRageMode = true;
 		enemy.RefreshEnemyAnimationSpeed();
 		Assert.Equal(enemy.angryColor, enemy.monsterRenderer.material.color);
 		x = enemy.XForm.position.x;
 		Engine.Run(30);
-		Assert.True(enemy.XForm.position.x - x > walked * 1.2f);
+		Assert.True(x - enemy.XForm.position.x > walked * 1.2f);
 
 		GameObject ice = new GameObject("ice");
 		IceCube cube = ice.AddComponent<IceCube>();
@@ -124,7 +124,7 @@ public partial class CharacterTests
 		Assert.Equal(enemy.angryColor, enemy.monsterRenderer.material.color);
 		x = enemy.XForm.position.x;
 		Engine.Run(10);
-		Assert.True(enemy.XForm.position.x > x);
+		Assert.True(enemy.XForm.position.x < x);
 	}
 
 	[Fact]
