@@ -190,13 +190,21 @@ public partial class CharacterTests
 		Assert.False(pc.controllable);
 		Engine.Run(90);
 		pc.GodMode = false;
-		EnemyModel enemy = StandingEnemy(-3);
+		// he turns away from the muffin, which would change his character
+		float side = GamePlayScene.ActiveMuffin().transform.position.x > pc.XForm.position.x ? -1 : 1;
+		if (side > 0)
+		{
+			Engine.SetKey(KeyCode.RightArrow, true);
+			Engine.Step();
+			Engine.SetKey(KeyCode.RightArrow, false);
+		}
+		EnemyModel enemy = StandingEnemy(3 * side);
 		float x = pc.XForm.position.x;
 
 		Fire(10);
 		Engine.Run(20);
 
-		Assert.True(pc.XForm.position.x < x - 2);
+		Assert.True((pc.XForm.position.x - x) * side > 2);
 		Assert.True(enemy.IsDead);
 		Engine.Run(300);
 		Assert.Equal(PlayerType.CharacterType.Archer, pc.CurrentPlayerCharacterType);

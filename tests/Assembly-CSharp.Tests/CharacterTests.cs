@@ -21,6 +21,8 @@ public partial class CharacterTests : IDisposable
 	{
 		gc = GamePlayScene.StartRound(2, 0);
 		pc = gc.playerController;
+		// at the right of the two spawn points, whichever the round chose
+		pc.SetPosition(gc.playerSpawnPositions[1].position);
 		pc.GodMode = true;
 		if (type != PlayerType.CharacterType.Knight)
 			pc.ChangeWeaponLocal(type);

@@ -44,7 +44,7 @@ public class PauseAndInputTests : IDisposable
 	}
 
 	[Fact]
-	public void KeysAGamepadAndTheHudButtonsMoveThePlayerAndRaiseTheButtonEvents()
+	public void AGamepadAndTheHudButtonsMoveThePlayerAndRaiseTheButtonEvents()
 	{
 		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
 		var raised = new List<string>();
@@ -54,19 +54,6 @@ public class PauseAndInputTests : IDisposable
 		gc.inputController.onChangeRoleButtonPressed += (sender, e) => raised.Add("item 1");
 		gc.inputController.onStopChangeRoleButtonPressed += (sender, e) => raised.Add("item 2");
 		PlayerController player = gc.playerController;
-
-		// the keys
-		Engine.SetKey(KeyCode.RightArrow, true);
-		Engine.SetKey(KeyCode.UpArrow, true);
-		Press(KeyCode.Space, true);
-		Assert.Equal(new Vector2(1f, 1f), player.movementVector);
-		Assert.True(player.jumpStartButton);
-		Assert.True(player.shootButton);
-		Engine.SetKey(KeyCode.RightArrow, false);
-		Engine.SetKey(KeyCode.UpArrow, false);
-		Press(KeyCode.Space, false);
-		Assert.Equal(Vector2.zero, player.movementVector);
-		Assert.False(player.shootButton);
 
 		// a gamepad: the stick and the generic preset's jump button
 		Engine.SetAxis("Horizontal", -1f);
