@@ -230,10 +230,11 @@ public partial class CharacterTests : IDisposable
 		Assert.True(pc.Alive);
 		pc.ChangeWeaponLocal(PlayerType.CharacterType.Knight);
 
+		int gathered = gc.eventsHandler.MuffinsGathered;
 		Touch(new Vector3(0.6f, 0, 0));
 		Assert.False(pc.Alive);
 		Assert.Equal(-1, PlayerPrefs.GetInt("rebornMuffins", -1));
 		Engine.Run(120);
-		Assert.Equal(0, PlayerPrefs.GetInt("rebornMuffins", -1));
+		Assert.Equal(gathered, PlayerPrefs.GetInt("rebornMuffins", -1));
 	}
 }
