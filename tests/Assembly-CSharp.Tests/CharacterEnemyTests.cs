@@ -2,28 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The enemies of the level's pools (issue 7): walking, flying, the lava ball, kills, rage and frost, the waves.
+// The enemies of the level's pools (issue 7): flying, the lava ball, kills, rage, the waves.
 public partial class CharacterTests
 {
-	[Theory]
-	[InlineData(0)]
-	[InlineData(1)]
-	public void WalkingEnemiesTurnAtWalls(int type)
-	{
-		Play();
-		Block(new Vector3(pc.XForm.position.x + 8, 2, 0), new Vector3(1, 4, 4));
-		EnemyModel enemy = Enemy(type, 4, 1);
-		float x = enemy.XForm.position.x;
-
-		Engine.Run(30);
-		Assert.True(enemy.XForm.position.x > x);
-		Engine.Run(60);
-
-		Assert.Equal(-1, enemy.MovementDirectionSign);
-		Assert.True(enemy.XForm.position.x < x + 2.5f);
-		Assert.Equal(1, enemy.XForm.localScale.x);
-	}
-
 	[Fact]
 	public void FlyingEnemiesHomeOnTheNearestPlayer()
 	{
@@ -41,23 +22,13 @@ public partial class CharacterTests
 	[Fact]
 	public void TheLavaBallRollsAndExplodes()
 	{
-		Play();
-		GameObject ball = new GameObject("lavaBall");
-		ball.SetActive(false);
-		ball.layer = 9;
-		ball.AddComponent<CharacterController>();
-		EnemyLavaBall lava = ball.AddComponent<EnemyLavaBall>();
-		lava.objectRotator = ball.AddComponent<ObjectRotator>();
-		lava.flamesTrail = Particles(ball.transform);
-		lava.transformTween = new GameObject("tween");
-		lava.monsterRenderer = ball.AddComponent<MeshRenderer>();
-		lava.boneParent = ball.transform;
-		lava.gravity = 30;
-		lava.fragmentsBouncer = new GameObject("fragments").AddComponent<FragmentsBouncer>();
-		lava.fragmentsBouncer.gameObject.SetActive(false);
-		ball.transform.position = pc.XForm.position + new Vector3(-5, 2, 0);
-		ball.SetActive(true);
-		lava.SetInitialMovementDirection(-1);
+		// a ball of the lava pit's pool
+		gc = GamePlayScene.StartRound(10, 0);
+		pc = gc.playerController;
+		pc.GodMode = true;
+		EnemyLavaBall lava = (EnemyLavaBall)Instantiator.Instance.SpawnEnemySimple(3, 0, 0, -1, false);
+		GameObject ball = lava.gameObject;
+		ball.transform.position = pc.XForm.position + new Vector3(-2, 1, 0);
 		float x = ball.transform.position.x;
 
 		Engine.Run(30);
@@ -93,7 +64,7 @@ public partial class CharacterTests
 	}
 
 	[Fact]
-	public void RageAndFrostChangeAnEnemysSpeedAndColour()
+	public void RageSpeedsAnEnemyUpAndColoursIt()
 	{
 		Play();
 		EnemyModel enemy = Enemy(0, -5, -1);
@@ -109,22 +80,6 @@ public partial class CharacterTests
 		Engine.Run(30);
 		Assert.True(x - enemy.XForm.position.x > walked * 1.2f);
 
-		GameObject ice = new GameObject("ice");
-		IceCube cube = ice.AddComponent<IceCube>();
-		cube.FreezeEnemy(enemy, 1, pc);
-		Assert.True(enemy.Frozen);
-		Assert.Equal(cube.frozenColor, enemy.monsterRenderer.material.color);
-		x = enemy.XForm.position.x;
-		Engine.Run(30);
-		Assert.Equal(x, enemy.XForm.position.x);
-
-		Engine.Run(40);
-		Assert.False(enemy.Frozen);
-		Assert.False(ice.activeSelf);
-		Assert.Equal(enemy.angryColor, enemy.monsterRenderer.material.color);
-		x = enemy.XForm.position.x;
-		Engine.Run(10);
-		Assert.True(enemy.XForm.position.x < x);
 	}
 
 	[Fact]

@@ -1,20 +1,14 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 // The characters (issue 7), played in a round of level 2 as the host's GamePlay scene starts it, with no enemy waves:
 // the player on the level's floor, facing left (the first muffin is down to the right), each test placing its own
 // enemies and playing by the keys.
-public partial class CharacterTests : IDisposable
+public partial class CharacterTests : EngineTest
 {
 	GamePlayController gc;
 	PlayerController pc;
-
-	public void Dispose()
-	{
-		Engine.Reset();
-	}
 
 	// the round, with the character as a muffin gives it, past its weapon's reload time
 	PlayerController Play(PlayerType.CharacterType type = PlayerType.CharacterType.Knight)
@@ -30,15 +24,6 @@ public partial class CharacterTests : IDisposable
 		return pc;
 	}
 
-	static GameObject Block(Vector3 center, Vector3 size)
-	{
-		GameObject block = new GameObject("block");
-		block.layer = 8;
-		block.AddComponent<BoxCollider>().size = size;
-		block.transform.position = center;
-		return block;
-	}
-
 	PlayerType Character(PlayerType.CharacterType type)
 	{
 		return pc.characters[(int)type];
@@ -48,15 +33,6 @@ public partial class CharacterTests : IDisposable
 	{
 		gc.PrefKeeper.SetValueCSPM(type.ToString(), level);
 		pc.UpdateCharacterLevelsLocal();
-	}
-
-	static ParticleEmitter Particles(Transform parent)
-	{
-		GameObject go = new GameObject("particles");
-		go.transform.parent = parent;
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localRotation = Quaternion.identity;
-		return go.AddComponent<ParticleEmitter>();
 	}
 
 	// an enemy of the level's pools (0 small, 1 large, 2 flying) standing on the floor, dx from the player

@@ -1,41 +1,17 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The core files' jobs that run in the GamePlay scene (issue 4): the saved progress the game reads, achievements,
 // the loading screen's statistics.
-public class CoreGameTests : IDisposable
+public class CoreGameTests : EngineTest
 {
-	readonly List<string> exceptions = new List<string>();
-
 	public CoreGameTests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "muffin-core-" + Guid.NewGuid().ToString("N")));
-		Engine.Reset();
 		AchievementManager.STATS_DEAD_COUNT_ENEMY_SMALL = AchievementManager.STATS_DEAD_COUNT_ENEMY_LARGE = AchievementManager.STATS_DEAD_COUNT_ENEMY_FLYING = 0;
 		AchievementManager.STATS_DEAD_COUNT_ENEMY_SMALL_ANGRY = AchievementManager.STATS_DEAD_COUNT_ENEMY_LARGE_ANGRY = AchievementManager.STATS_DEAD_COUNT_ENEMY_FLYING_ANGRY = 0;
 		AchievementManager.STATS_KILL_COUNT_ENEMY_SMALL = AchievementManager.STATS_KILL_COUNT_ENEMY_LARGE = AchievementManager.STATS_KILL_COUNT_ENEMY_FlYING = 0;
-		Application.logMessageReceived += OnLog;
 		// with no saved progress this posts nothing and empties the queue of achievement pop-ups
-		PrefsWriter.prefValues.Clear();
 		AchievementManager.ForceRepostAllAchievemnts();
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-		Engine.Reset();
-		// the GamePlay scene's own data folder
-		if (Directory.Exists(Application.persistentDataPath))
-			Directory.Delete(Application.persistentDataPath, true);
-	}
-
-	void OnLog(string condition, string stackTrace, LogType type)
-	{
-		if (type == LogType.Exception)
-			exceptions.Add(condition + "\n" + stackTrace);
 	}
 
 	// the game started again on the GamePlay scene: the caches gone, the prefs file read anew
@@ -92,7 +68,7 @@ public class CoreGameTests : IDisposable
 		Assert.Equal(7, keeper.XP);
 		Assert.Equal(0, keeper.MuffinCount);
 		Assert.False(keeper.GetLevelUnlock("LevelUnlockedForest"));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -123,7 +99,7 @@ public class CoreGameTests : IDisposable
 		Assert.Equal(100, PrefsWriter.GetValue("1196662", 0));
 		Assert.Equal(string.Empty, popUp.text);
 		Assert.False(gc.popUpSystem.popupAchievement.gameObject.activeSelf);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -163,7 +139,7 @@ public class CoreGameTests : IDisposable
 		Assert.Equal(1, PrefsWriter.GetValueCSPM("DyingWithAnger_Bat", 0));
 		Assert.Equal(1, PrefsWriter.GetValueCSPM("deadManWalking_" + GConst.CHARACTER_NAMES[(int)second], 0));
 		Assert.Equal(0, PrefsWriter.GetValueCSPM("deadManWalking_" + firstName, 0));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	// an enemy of the level's pools (0 small, 1 large) dx right of the player

@@ -1,20 +1,11 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The GamePlay scene of the host's scene table (Scenes), started for a test as host/Program.cs starts the game.
 public static class GamePlayScene
 {
-	// a first start on new saved progress
+	// the program started (again) on the test's save, straight into the level
 	public static GamePlayController Boot(int level, PlayMode mode = PlayMode.SinglePlayer, int maxEnemies = 5)
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
-		return Launch(level, mode, maxEnemies);
-	}
-
-	// the program started (again) on the saved progress, straight into the level
-	public static GamePlayController Launch(int level, PlayMode mode = PlayMode.SinglePlayer, int maxEnemies = 5)
 	{
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
@@ -23,8 +14,6 @@ public static class GamePlayScene
 		// as the main menu leaves them after the first run: the first level open, the tutorials seen
 		PrefsWriter.SetValueCS("noob at device", false);
 		PrefsWriter.SetValueCSPM("LevelUnlockedBridge", true);
-		// the default controls, whatever other tests bound
-		JoyStickInputHelper.SetupGenericController();
 		Scenes.MaxEnemies = maxEnemies;
 		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
 		Scenes.Register();

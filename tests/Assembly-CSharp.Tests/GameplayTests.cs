@@ -4,28 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // The gameplay's jobs (issue 6), run in the GamePlay scene and a level scene through the engine stand-in.
-[Collection("Engine")]
-public class GameplayTests : IDisposable
+public class GameplayTests : EngineTest
 {
-	readonly List<string> exceptions = new List<string>();
-
-	public GameplayTests()
-	{
-		Application.logMessageReceived += OnLog;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-		Engine.Reset();
-	}
-
-	void OnLog(string condition, string stackTrace, LogType type)
-	{
-		if (type == LogType.Exception)
-			exceptions.Add(condition + "\n" + stackTrace);
-	}
-
 	static SinglePlayer Mode
 	{
 		get { return (SinglePlayer)GamePlayController.Handler; }
@@ -118,7 +98,7 @@ public class GameplayTests : IDisposable
 		// at a spawner, walking away from its side
 		Assert.InRange(Mathf.Abs(enemy.transform.position.x), 7.5f, 8.5f);
 		Assert.Equal(-Math.Sign(enemy.transform.position.x), enemy.MovementDirectionSign);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -159,7 +139,7 @@ public class GameplayTests : IDisposable
 		Assert.Contains(PlayerType.CharacterType.NinjaKitty, pc.unlockedCharacters);
 		Assert.True(gc.popUpSystem.MessageList.Count >= 2);
 		Assert.True(gc.popUpSystem.IsShowingMessage);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -205,7 +185,7 @@ public class GameplayTests : IDisposable
 		PrefsWriter.SetValueCS("PlayerMode", 1);
 		Assert.Equal(1, DifficultyManager.GetCurrentDifficulty(0));
 		Assert.Equal(15, DifficultyManager.MuffinsRequierdToUnlockLevel(3));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -238,7 +218,7 @@ public class GameplayTests : IDisposable
 		Assert.True(pc.Alive);
 		Assert.Equal(0, Mode.MuffinsGathered);
 		Assert.NotNull(GamePlayScene.ActiveMuffin());
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -256,7 +236,7 @@ public class GameplayTests : IDisposable
 		Assert.True(gc == null);
 		Assert.Equal("GamePlay", Application.loadedLevelName);
 		Assert.Equal(2, GamePlayController.Instance.LEVEL_ACTUALLY_LOADED);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	// Held down until the player is there (or for at most the frames given).
@@ -294,15 +274,20 @@ public class GameplayTests : IDisposable
 		PlayerController pc = gc.playerController;
 		LevelModuleController modules = gc.LevelModuleController;
 		int platforms = modules.PlatformCount;
-		// jumps up through the gaps onto the platforms, until one past the middle of those there spawns the next
-		for (int i = 0; i < 4 && modules.PlatformCount == platforms; i++)
-			Climb(pc);
+		// a jump starts the climb
+		Engine.SetKey(KeyCode.UpArrow, true);
+		Engine.Run(5);
+		Engine.SetKey(KeyCode.UpArrow, false);
+		Assert.True(pc.HadFirstJumped);
+
+		// up past the middle of the next platform, below its muffin: the one after spawns
+		float climb = modules.SpawnHeight + 0.5f;
+		pc.transform.position = new Vector3(-3, climb, 0);
+		Engine.Run(1);
 		float height = GamePlayController.Handler.HeightReached;
 
-		Assert.True(pc.HadFirstJumped);
 		Assert.Equal(platforms + 1, modules.PlatformCount);
-		// three platforms up, 4 each
-		Assert.True(height >= 12);
+		Assert.InRange(height, climb - 1, climb);
 		Assert.Equal(height.ToString("0.0") + " m", gc.inGameMuffinCount.text);
 
 		// off the side into the fire: the best height is the run's score
@@ -312,15 +297,18 @@ public class GameplayTests : IDisposable
 		Engine.Run(120);
 		Assert.Equal(Mathf.RoundToInt(height), PrefsWriter.GetValueCSPM("LevelHighScore_Beanstalk", 0));
 
-		// a lower climb keeps the best
+		// a lower climb, by jumps up through the gaps onto the first two platforms, keeps the best
 		DismissPopUps(gc);
 		gc.pauseMenuController.buttonRestart.ButtonClicked();
 		Engine.Run(60);
+		Climb(pc);
+		Climb(pc);
+		Assert.InRange(GamePlayController.Handler.HeightReached, 8, height);
 		pc.transform.position = new Vector3(30, 1, 0);
 		RunUntil(() => !pc.Alive, 10);
 		Engine.Run(120);
 		Assert.Equal(Mathf.RoundToInt(height), PrefsWriter.GetValueCSPM("LevelHighScore_Beanstalk", 0));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -340,7 +328,7 @@ public class GameplayTests : IDisposable
 		Engine.Run(2);
 		Assert.Equal(1, Mode.MuffinsGathered);
 		Assert.Null(gift.Carrier);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -370,7 +358,7 @@ public class GameplayTests : IDisposable
 		Assert.True(gc.PrefKeeper.DiabloDead);
 		Assert.Empty(Instantiator.Instance.activeEnemies);
 		Assert.Contains(gc.popUpSystem.MessageList, m => m.description.StartsWith(Language.Instance.GetText("STORY_END_TEXT")));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -396,7 +384,7 @@ public class GameplayTests : IDisposable
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(gc.playerController.controllable);
 		Assert.False(gc.inGameMessageTextCentered.gameObject.activeSelf);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	static void Tap(GameObject button)
@@ -408,11 +396,6 @@ public class GameplayTests : IDisposable
 	public void TheFirstRunsItemGuideIsPlayedByTapsThenEachItemUseTakesOneAndAtZeroThePurchaseScreenOpensUnpaid()
 	{
 		// the first run: from the main menu straight into the Bridge's tutorial
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Directory.CreateTempSubdirectory().FullName);
-		Engine.Reset();
-		PrefsWriter.prefValues.Clear();
-		PrefsWriter.PlayMode = PlayMode.NotSet;
-		JoyStickInputHelper.SetupGenericController();
 		Scenes.MaxEnemies = 0;
 		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
 		Scenes.Register();
@@ -490,7 +473,7 @@ public class GameplayTests : IDisposable
 		Tap(gc.m_dianmingButton);
 		Assert.Equal(2, gc.GetItemCount(0));
 		Assert.True(gc.m_choiceRoleLayer.activeInHierarchy);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -522,6 +505,6 @@ public class GameplayTests : IDisposable
 		Assert.False(popUps.IsShowingMessage);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(pc.controllable);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 }

@@ -1,42 +1,23 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // The main menu's jobs, run in the MainMenu scene through the engine stand-in.
-[Collection("Engine")]
-public class MenuTests : IDisposable
+public class MenuTests : EngineTest
 {
-	readonly List<string> exceptions = new List<string>();
-
-	public MenuTests()
-	{
-		Application.logMessageReceived += OnLog;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-	}
-
-	void OnLog(string condition, string stackTrace, LogType type)
-	{
-		if (type == LogType.Exception)
-			exceptions.Add(condition + "\n" + stackTrace);
-	}
-
 	// A start of the program on a save: a new one, or the one named (a restart).
 	MainMenuView Boot(bool firstRun = false, string save = null)
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save ?? Directory.CreateTempSubdirectory().FullName);
+		if (save == null)
+			NewSave();
+		else
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
 		PrefsWriter.PlayMode = PlayMode.NotSet;
 		// a new program: the sound options as the game starts them
 		AudioUtils.SfxOn = VoiceManager.VfxOn = MusicManager.MusicOn = true;
-		// a fresh start: no scene change asked the menu to skip ahead
 		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = GeneralPurposeVariables.skipToPrestigeModeSelectInMainMenu = false;
 		if (!firstRun)
 			PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
@@ -123,7 +104,7 @@ public class MenuTests : IDisposable
 		Assert.Null(GameObject.Find("Custom One shot audio"));
 		VoiceManager.PlayLadyVoice(menu.GetComponent<AudioSource>(), menu.soundPop);
 		Assert.False(menu.GetComponent<AudioSource>().isPlaying);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -163,7 +144,7 @@ public class MenuTests : IDisposable
 		Engine.Step();
 		JoyStickInputHelper.UpdateGamePlayInput();
 		Assert.True(JoyStickInputHelper.jumpPressed);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -188,7 +169,7 @@ public class MenuTests : IDisposable
 		menu.buttonOptions.ButtonClicked();
 		menu.buttonLanguage.ButtonClicked();
 		Assert.Equal(Color.gray, Array.Find(menu.languageButtons, button => button.language == SystemLanguage.Chinese).GetComponent<Renderer>().material.color);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -218,7 +199,7 @@ public class MenuTests : IDisposable
 		menu.buttonBackOptions.ButtonClicked();
 		Assert.False(PanelShown(menu.buttonBackOptions));
 		Assert.True(MainMenuShown(menu));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -264,7 +245,7 @@ public class MenuTests : IDisposable
 		menu.characterSlotsPool.GetChild(1).GetComponent<Button>().ButtonClicked();
 		Assert.Equal(1, PrefsWriter.GetValue("CharacterSlot", 0));
 		Assert.Equal(7, PrefsWriter.GetValueCS("L.U.P.", 0));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -313,7 +294,7 @@ public class MenuTests : IDisposable
 		Assert.Same(menu.loadingScreen, loading);
 		Assert.Equal(tip, loading.tipText.text);
 		Assert.True(loading.tipText.gameObject.activeInHierarchy);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -341,11 +322,11 @@ public class MenuTests : IDisposable
 		Assert.Equal(2, PrefsWriter.GetValueCS("L.U.P.", 0));
 		Assert.True(PrefsWriter.GetValueCSPM("LevelUnlockedForest", false));
 		Assert.Same(menu.levelMaterials[1], menu.levelSelectScrollList.GetItem(1).thumbImage.sharedMaterial);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
-	public void BuyingPointsOrTheFullGameIsRefusedUnpaid()
+	public void BuyingPointsOrTheFullGameIsRefusedUnpaidAndAPaidOneLiftsTheDemo()
 	{
 		MainMenuView menu = Boot();
 		PrefsWriter.SetValueCS("L.U.P.", 3);
@@ -366,7 +347,12 @@ public class MenuTests : IDisposable
 		Assert.Equal("Purchase failed", menu.purchaseStatusMessage.text);
 		Assert.True(GConst.DemoModeLevels);
 		Assert.Equal(3, PrefsWriter.GetValueCS("L.U.P.", 0));
-		Assert.Empty(exceptions);
+
+		// paid, as the store reports it (the billing stand-in's call for a test): the demo's level lock lifts
+		GoogleIABManager.RaisePurchaseSucceeded(new GooglePurchase { productId = "com.zenvavo.muffinknightfree.alllevels" });
+		Assert.False(GConst.DemoModeLevels);
+		Assert.Equal(Language.Instance.GetText("YOU_PURCHASED_MORE_LEVELS"), menu.purchaseStatusMessage.text);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -382,9 +368,9 @@ public class MenuTests : IDisposable
 		menu.buttonBackButtonPositions.ButtonClicked();
 		Assert.False(editor.gameObject.activeInHierarchy);
 
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		GamePlayScene.Near(new Vector3(5.3f, -3.2f, 0f), gc.inputController.buttonJump.localPosition);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -428,7 +414,7 @@ public class MenuTests : IDisposable
 		Assert.Equal("127.0.0.1", PrefsWriter.GetValue("PR_LastUsedIp", ""));
 		Assert.Equal(1, PrefsWriter.GetValue("ConnectionIndex", 0));
 		menu.buttonBackLobby.ButtonClicked();
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -457,7 +443,7 @@ public class MenuTests : IDisposable
 		Assert.True(PanelShown(menu.buttonBackSteamModeMenu));
 		menu.buttonBackSteamModeMenu.ButtonClicked();
 		Assert.True(MainMenuShown(menu));
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 
 	[Fact]
@@ -492,6 +478,6 @@ public class MenuTests : IDisposable
 		Assert.Equal(0, pressed);
 		message.Hide();
 		Assert.False(many.activeSelf);
-		Assert.Empty(exceptions);
+		NoExceptions();
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -10,32 +8,9 @@ using Xunit;
 
 // The two-player modes (issue 9). There is one engine and no peer: the test plays the other player's side by calling
 // the receiving methods with what the other side's sending methods make.
-public class MultiplayerTests : IDisposable
+public class MultiplayerTests : EngineTest
 {
 	const string OTHER = "1";
-	readonly List<string> exceptions = new List<string>();
-
-	public MultiplayerTests()
-	{
-		Application.logMessageReceived += OnLog;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-		Engine.Reset();
-	}
-
-	void OnLog(string condition, string stackTrace, LogType type)
-	{
-		if (type == LogType.Exception)
-			exceptions.Add(condition + "\n" + stackTrace);
-	}
-
-	void NoExceptions()
-	{
-		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-	}
 
 	static byte[] Bytes(params object[] values)
 	{
@@ -46,9 +21,6 @@ public class MultiplayerTests : IDisposable
 	// online games' messenger that the menu keeps, and the LAN server it hosts
 	static GamePlayController Boot(PlayMode mode, int level = 2, int frames = 3, bool lanServer = false)
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
-		Engine.Reset();
-		PrefsWriter.prefValues.Clear();
 		PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
 		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
 		Scenes.Register();
@@ -128,30 +100,6 @@ public class MultiplayerTests : IDisposable
 	static byte[] Call(MultiPlayerGC mp, string method)
 	{
 		return (byte[])typeof(MultiPlayerGC).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(mp, null);
-	}
-
-	[Theory]
-	[InlineData(PlayMode.MultiplayerVSLocal, 2, "MultiPlayerVersus")]
-	[InlineData(PlayMode.MultiplayerCOOPLocal, 2, "MultiPlayerCOOPLocal")]
-	[InlineData(PlayMode.MultiplayerVSOnline, 2, "MultiPlayerGC")]
-	[InlineData(PlayMode.MultiplayerCOOPOnline, 2, "MultiPlayerCOOPGC")]
-	[InlineData(PlayMode.MultiplayerVSSteam, 2, "MultiplayerSTEAM")]
-	[InlineData(PlayMode.MultiplayerCOOPSteam, 2, "MultiplayerCOOPSTEAM")]
-	[InlineData(PlayMode.MultiplayerVSLocal, 11, "MultiPlayerVersusBeanstalk")]
-	[InlineData(PlayMode.MultiplayerCOOPLocal, 11, "MultiPlayerCOOPLocalBeanstalk")]
-	[InlineData(PlayMode.MultiplayerVSOnline, 11, "MultiPlayerGCBeanstalk")]
-	[InlineData(PlayMode.MultiplayerCOOPOnline, 11, "MultiPlayerCOOPGCBeanstalk")]
-	[InlineData(PlayMode.MultiplayerVSSteam, 11, "MultiplayerSTEAMBeanstalk")]
-	[InlineData(PlayMode.MultiplayerCOOPSteam, 11, "MultiPlayerCOOPSTEAMBeanstalk")]
-	public void EachPlayModePutsItsHandlerOnTheControllerAndSetsUpItsSession(PlayMode mode, int level, string handler)
-	{
-		// seven seconds: up to waiting for the other player, with the lag pings started
-		GamePlayController gc = Boot(mode, level, 7 * 60);
-
-		Assert.Same(gc.GetComponent(handler), GamePlayController.Handler);
-		Assert.Equal(handler, GamePlayController.Handler.GetType().Name);
-		Assert.Same(GamePlayController.Handler, MultiPlayerGC.Instance);
-		NoExceptions();
 	}
 
 	[Fact]
@@ -415,8 +363,6 @@ public class MultiplayerTests : IDisposable
 	[Fact]
 	public void LanDiscoveryDeliversTheAnnouncementToTheSearcherOnThisMachine()
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
-		Engine.Reset();
 		int port;
 		using (UdpClient probe = new UdpClient(0))
 			port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;

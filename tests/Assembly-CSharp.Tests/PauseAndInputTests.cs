@@ -1,40 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // Pause menu, gameplay input, touch-button layout, tutorial and camera (issue 8).
-public class PauseAndInputTests : IDisposable
+public class PauseAndInputTests : EngineTest
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "muffin-pause-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> errors = new List<string>();
-
-	public PauseAndInputTests()
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
-		Engine.Reset();
-		PrefsWriter.prefValues.Clear();
-		// a single player game with the default controls, whatever other tests left
-		PrefsWriter.PlayMode = PlayMode.SinglePlayer;
-		JoyStickInputHelper.SetupGenericController();
-		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = false;
-		Application.logMessageReceived += Log;
-	}
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		PurchaseAndroid.m_showVipState = false;
-		Application.logMessageReceived -= Log;
-		Engine.Reset();
-		if (Directory.Exists(dataPath))
-			Directory.Delete(dataPath, true);
-	}
-
-	void Log(string condition, string stackTrace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-			errors.Add(condition + "\n" + stackTrace);
+		base.Dispose();
 	}
 
 	static void Press(KeyCode key, bool down)
@@ -46,7 +21,7 @@ public class PauseAndInputTests : IDisposable
 	[Fact]
 	public void AGamepadAndTheHudButtonsMoveThePlayerAndRaiseTheButtonEvents()
 	{
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		var raised = new List<string>();
 		gc.inputController.onPerkButtonPressed += (sender, e) => raised.Add("perk");
 		gc.inputController.onPauseButtonPressed += (sender, e) => raised.Add("pause");
@@ -81,7 +56,7 @@ public class PauseAndInputTests : IDisposable
 		Assert.Equal(0f, player.movementVector.x);
 		Assert.Equal("pause", raised[raised.Count - 1]);
 		Assert.True(gc.InPauseMenu);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	[Theory]
@@ -111,7 +86,7 @@ public class PauseAndInputTests : IDisposable
 		Engine.SetAxis("Vertical", 1f);
 		Engine.Run(15);
 		Assert.Equal(option, player.transform.position.y > ground + 1f);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	static BoxCollider Box(Component button)
@@ -122,7 +97,7 @@ public class PauseAndInputTests : IDisposable
 	[Fact]
 	public void TheLayoutEditorMovesAndResizesTheButtonsAndSavesTheLayoutThatTheNextGameUses()
 	{
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		PauseMenuController pause = gc.pauseMenuController;
 		Press(KeyCode.Escape, true);
 		pause.buttonOptions.ButtonClicked();
@@ -162,7 +137,7 @@ public class PauseAndInputTests : IDisposable
 		Vector3 size = Box(editor.jump).size;
 
 		// and the next game, after a restart, plays with them
-		gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		Transform jump = gc.inputController.buttonJump;
 		GamePlayScene.Near(new Vector3(5.3f, -3.2f, 0f), jump.localPosition);
 		GamePlayScene.Near(Vector3.one * 1.1f, jump.localScale);
@@ -171,13 +146,13 @@ public class PauseAndInputTests : IDisposable
 		Engine.SetTouches(GamePlayScene.TouchOn(jump));
 		Engine.Step();
 		Assert.Equal(1f, gc.playerController.movementVector.y);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	[Fact]
 	public void PauseShowsTheMenuAndStopsTimeAndItsButtonsGiveHelpSetTheOptionsResumeAndQuit()
 	{
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		PauseMenuController pause = gc.pauseMenuController;
 		GameObject menu = pause.buttonResumeGame.transform.parent.gameObject;
 		Press(KeyCode.Escape, true);
@@ -231,7 +206,7 @@ public class PauseAndInputTests : IDisposable
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Equal(12, PrefsWriter.GetValueCSPM("TOTAL_COUNT", 0));
 		Assert.Equal(12, PrefsWriter.GetValueCSPM("LevelHighScore_" + GConst.LevelByNumber(2), 0));
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	// The player dies as the game has it: no longer alive, then the mode's handler takes over.
@@ -247,7 +222,7 @@ public class PauseAndInputTests : IDisposable
 	{
 		PrefsWriter.SetValueCSPM("TOTAL_COUNT", 20);
 		PrefsWriter.SetValueCSPM("PerkSlots", 1);
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		PauseMenuController pause = gc.pauseMenuController;
 		gc.eventsHandler.MuffinsGathered = 10;
 		Die(gc);
@@ -296,13 +271,13 @@ public class PauseAndInputTests : IDisposable
 		Engine.Run(3);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.True(MainMenuView.Instance.buttonBackLevelSelect.transform.parent.gameObject.activeSelf);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	[Fact]
 	public void ARunKeepsTheHighScoreAndTheMuffinsAndItsXPRaisesTheLevelGivesPointsAndUnlocksLevels()
 	{
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(3, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(3, PlayMode.SinglePlayer, 0));
 		PauseMenuController pause = gc.pauseMenuController;
 
 		// the level's high score, the total and the store's muffins (doubled by the store's buff)
@@ -341,13 +316,13 @@ public class PauseAndInputTests : IDisposable
 				PrefsWriter.GetValueCSPM("LevelUnlocked" + GConst.levelInfo[(GConst.Level)i].sceneName, false));
 		Engine.Run(60);
 		Assert.True(gc.popUpSystem.IsShowingMessage);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	[Fact]
 	public void TheUpgradeScreenAndTheShopOpenFromTheMenuAndAPurchaseIsRefused()
 	{
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		PauseMenuController pause = gc.pauseMenuController;
 		Die(gc);
 		pause.buttonLevelUpCharacters.ButtonClicked();
@@ -377,14 +352,14 @@ public class PauseAndInputTests : IDisposable
 		pause.buttonBackFromLvlUpCharacters.ButtonClicked();
 		Assert.False(pause.m_upcharactersObj.activeInHierarchy);
 		Assert.True(pause.groupAfterDeathMenu.activeInHierarchy);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	[Fact]
 	public void TheCameraFollowsThePlayerInTheLevelZoomsShakesAndTakesThePauseView()
 	{
 		PrefsWriter.SetValueCSPM("ZoomValue_2", 0.25f, 0, 0);
-		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Launch(2, PlayMode.SinglePlayer, 0));
+		GamePlayController gc = GamePlayScene.StartRound(GamePlayScene.Boot(2, PlayMode.SinglePlayer, 0));
 		Camera2D cam = gc.currCamera;
 		Transform camera = Camera.main.transform;
 		// the zoom saved for the level
@@ -444,7 +419,7 @@ public class PauseAndInputTests : IDisposable
 			Engine.Run(70);
 		}
 		Assert.Equal(gc.playerController.transform.position.x, cam.transform.position.x, 1);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 
 	[Fact]
@@ -466,6 +441,6 @@ public class PauseAndInputTests : IDisposable
 		Assert.True(to.enabled);
 		Assert.Null(from.targetTexture);
 		Assert.False(fade.enabled);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		NoExceptions();
 	}
 }

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// What the tests share: each starts as a new program would, on a save folder of its own (all gone afterwards), with
+// the engine, the game's caches, its default controls and sound options reset, and keeps the exceptions that the
+// game logs.
+public abstract class EngineTest : IDisposable
+{
+	protected readonly List<string> exceptions = new List<string>();
+	readonly string saves = Directory.CreateTempSubdirectory("muffin-").FullName;
+
+	protected EngineTest()
+	{
+		NewSave();
+		Application.logMessageReceived += OnLog;
+	}
+
+	// a new save folder; the program started again on the same one is a restart
+	protected string NewSave()
+	{
+		string save = Directory.CreateDirectory(Path.Combine(saves, Guid.NewGuid().ToString("N"))).FullName;
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
+		Engine.Reset();
+		PrefsWriter.prefValues.Clear();
+		PrefsWriter.PlayMode = PlayMode.NotSet;
+		AudioUtils.SfxOn = VoiceManager.VfxOn = MusicManager.MusicOn = true;
+		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = GeneralPurposeVariables.skipToPrestigeModeSelectInMainMenu = false;
+		JoyStickInputHelper.SetupGenericController();
+		return save;
+	}
+
+	public virtual void Dispose()
+	{
+		Application.logMessageReceived -= OnLog;
+		Engine.Reset();
+		Directory.Delete(saves, true);
+	}
+
+	void OnLog(string condition, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception)
+			exceptions.Add(condition + "\n" + stackTrace);
+	}
+
+	protected void NoExceptions()
+	{
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+}
