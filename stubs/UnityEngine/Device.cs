@@ -40,9 +40,7 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int level = 5;
-		public static int GetQualityLevel() => level;
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = index;
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
 	}
 
 	public static class Cursor

@@ -108,12 +108,15 @@ public partial class CharacterTests : EngineTest
 		Play();
 		Assert.True(pc.TouchingGround);
 
-		float x = pc.XForm.position.x;
-		Engine.SetKey(KeyCode.LeftArrow, true);
+		// away from the muffin, which would change his character
+		bool left = GamePlayScene.ActiveMuffin().transform.position.x > pc.XForm.position.x;
+		KeyCode away = left ? KeyCode.LeftArrow : KeyCode.RightArrow, back = left ? KeyCode.RightArrow : KeyCode.LeftArrow;
+		float x = pc.XForm.position.x, ahead = left ? -1 : 1;
+		Engine.SetKey(away, true);
 		Engine.Run(10);
-		Engine.SetKey(KeyCode.LeftArrow, false);
-		Assert.True(pc.XForm.position.x < x - 1);
-		Assert.True(pc.CurrentPlayerType.LookingLeft());
+		Engine.SetKey(away, false);
+		Assert.True((pc.XForm.position.x - x) * ahead > 1);
+		Assert.Equal(left, pc.CurrentPlayerType.LookingLeft());
 
 		float y = pc.XForm.position.y;
 		Engine.SetKey(KeyCode.UpArrow, true);
@@ -140,18 +143,18 @@ public partial class CharacterTests : EngineTest
 		Engine.SetKey(KeyCode.Space, true);
 		Engine.Step();
 		Assert.True(arrow.gameObject.activeSelf);
-		Assert.True(arrow.position.x < pc.XForm.position.x - 1);
+		Assert.True((arrow.position.x - pc.XForm.position.x) * ahead > 1);
 		Assert.True(pc.CurrentPlayerType.IsShooting);
 		Engine.SetKey(KeyCode.Space, false);
 		Engine.Step();
 		Assert.False(pc.CurrentPlayerType.IsShooting);
-		Engine.SetKey(KeyCode.RightArrow, true);
+		Engine.SetKey(back, true);
 		Engine.Step();
-		Engine.SetKey(KeyCode.RightArrow, false);
+		Engine.SetKey(back, false);
 		Engine.Run(20);
 		arrow = Character(PlayerType.CharacterType.Knight).weaponProjectilesPool.GetChild(1);
 		Fire();
-		Assert.True(arrow.position.x > pc.XForm.position.x + 1);
+		Assert.True((arrow.position.x - pc.XForm.position.x) * ahead < -1);
 	}
 
 	[Fact]

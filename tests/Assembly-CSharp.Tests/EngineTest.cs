@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // What the tests share: each starts as a new program would, on a save folder of its own (all gone afterwards), with
-// the engine, the game's caches, its default controls and sound options reset, and keeps the exceptions that the
+// the engine, the game's caches and its sound options reset, and keeps the exceptions that the
 // game logs.
 public abstract class EngineTest : IDisposable
 {
@@ -18,18 +18,24 @@ public abstract class EngineTest : IDisposable
 		Application.logMessageReceived += OnLog;
 	}
 
-	// a new save folder; the program started again on the same one is a restart
+	// a new save folder, the program started on it
 	protected string NewSave()
 	{
 		string save = Directory.CreateDirectory(Path.Combine(saves, Guid.NewGuid().ToString("N"))).FullName;
+		Restart(save);
+		return save;
+	}
+
+	// the program started (again) on a save: the engine and the game's caches reset, the options it keeps in memory as
+	// it starts them
+	protected static void Restart(string save)
+	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
 		PrefsWriter.PlayMode = PlayMode.NotSet;
 		AudioUtils.SfxOn = VoiceManager.VfxOn = MusicManager.MusicOn = true;
 		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = GeneralPurposeVariables.skipToPrestigeModeSelectInMainMenu = false;
-		JoyStickInputHelper.SetupGenericController();
-		return save;
 	}
 
 	public virtual void Dispose()

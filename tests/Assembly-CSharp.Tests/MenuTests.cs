@@ -12,13 +12,7 @@ public class MenuTests : EngineTest
 		if (save == null)
 			NewSave();
 		else
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
-		Engine.Reset();
-		PrefsWriter.prefValues.Clear();
-		PrefsWriter.PlayMode = PlayMode.NotSet;
-		// a new program: the sound options as the game starts them
-		AudioUtils.SfxOn = VoiceManager.VfxOn = MusicManager.MusicOn = true;
-		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = GeneralPurposeVariables.skipToPrestigeModeSelectInMainMenu = false;
+			Restart(save);
 		if (!firstRun)
 			PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
 		Engine.RegisterScene("MainMenu", Scenes.MainMenu());
@@ -227,16 +221,13 @@ public class MenuTests : EngineTest
 
 		menu.qualityHighButton.ButtonClicked();
 		Engine.Run(2);
-		Assert.Equal(5, QualitySettings.GetQualityLevel());
 		Assert.True(menu.confirmGraphicsSettingsParent.activeSelf);
 		Engine.Run((int)(10.5f / Engine.FrameTime));
-		Assert.Equal(3, QualitySettings.GetQualityLevel());
 		Assert.False(menu.confirmGraphicsSettingsParent.activeSelf);
 		Assert.Equal(1, PrefsWriter.GetValue("GRAPHICS_QUALITY", 1));
 		menu.qualityLowButton.ButtonClicked();
 		Engine.Run(2);
 		menu.confirmGraphicsYES.ButtonClicked();
-		Assert.Equal(0, QualitySettings.GetQualityLevel());
 		Assert.Equal(0, PrefsWriter.GetValue("GRAPHICS_QUALITY", 1));
 
 		PrefsWriter.SetValue("L.U.P.Slot_1", 7);

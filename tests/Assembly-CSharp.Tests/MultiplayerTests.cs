@@ -350,7 +350,7 @@ public class MultiplayerTests : EngineTest
 		StartRound(mp);
 
 		// as the Game Center plugin tells the controller's object
-		mp.gameObject.SendMessage("OnPlayerDisconnectedGC", string.Empty);
+		mp.gameObject.SendMessage("OnPlayerDisconnectedGC", string.Empty, SendMessageOptions.RequireReceiver);
 		Engine.Run(3);
 
 		Assert.Equal(PlayMode.SinglePlayer, PrefsWriter.PlayMode);

@@ -399,7 +399,7 @@ public class PauseAndInputTests : EngineTest
 		Assert.NotEqual(Quaternion.identity, camera.localRotation);
 		Engine.Run(30);
 		Assert.Equal(Quaternion.identity, camera.localRotation);
-		cam.gameObject.SendMessage("StartShaker", new Vector2(2f, WeaponTable.NUKE_CAMERA_SHAKE_TIME));
+		cam.gameObject.SendMessage("StartShaker", new Vector2(2f, WeaponTable.NUKE_CAMERA_SHAKE_TIME), SendMessageOptions.RequireReceiver);
 		Engine.Run(30);
 		Assert.NotEqual(Quaternion.identity, camera.localRotation);
 		Engine.Run(40);
