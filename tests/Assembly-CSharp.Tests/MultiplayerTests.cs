@@ -108,6 +108,8 @@ public class MultiplayerTests : EngineTest
 		MultiPlayerGC mp = StartMatch(PlayMode.MultiplayerVSOnline);
 		StartRound(mp);
 		PlayerController local = Local(), remote = Remote(mp);
+		// the messenger that the menu keeps stays a root of its own, to go back to the menu with the players
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TestGCWithRPC>().transform.parent);
 
 		// the player: [x, y, mx, my, shoot, jump] from this side's player onto the other side's copy of him
 		local.Position = new Vector2(1.5f, 2.25f);
