@@ -262,8 +262,8 @@ public static class Scenes
 		return editor;
 	}
 
-	// A plane of touch buttons just in front of a camera, a tenth of their size, so that a button 10 from the camera's
-	// middle sits at its screen edge and nothing of the level touches them.
+	// A plane of touch buttons just in front of a camera, at a tenth of their size: the camera sees them as if 10 in front
+	// of it, and nothing of the level meets their colliders.
 	public static Transform Lens(string name, Transform camera)
 	{
 		Transform t = Under(name, camera, new Vector3(0, 0, 1));
