@@ -4,13 +4,6 @@ using Xunit;
 // The game's core classes (issue 4): saved progress, sound options, scene changes, texts and input.
 public class CoreTests : EngineTest
 {
-	// the game restarting: PrefsWriter's cache and PlayerPrefs' cache are gone, the file stays
-	static void Restart()
-	{
-		PrefsWriter.prefValues.Clear();
-		Engine.Reset();
-	}
-
 	[Fact]
 	public void ProgressWrittenThroughPrefsWriterComesBackAfterARestart()
 	{
@@ -21,7 +14,7 @@ public class CoreTests : EngineTest
 		PrefsWriter.SetValueCSPM("LevelUnlockedForest", true);
 		PrefsWriter.SetValueCS("L.U.P.", 3, 0);
 
-		Restart();
+		Restart(Application.persistentDataPath);
 
 		Assert.Equal(1, PrefsWriter.GetValue("CharacterSlot", 0));
 		Assert.Equal(2, PrefsWriter.GetValueCS("PlayerMode", 0));
@@ -38,9 +31,11 @@ public class CoreTests : EngineTest
 	public void ReadingAValueAsAnotherTypeLogsAnErrorAndGivesFalse()
 	{
 		string error = null;
-		Application.logMessageReceived += (condition, stack, type) => error = type == LogType.Error ? condition : error;
+		Application.LogCallback log = (condition, stack, type) => error = type == LogType.Error ? condition : error;
+		Application.logMessageReceived += log;
 		PrefsWriter.SetValue("mixed", 5);
 		Assert.False(PrefsWriter.GetValue("mixed", true));
+		Application.logMessageReceived -= log;
 		Assert.StartsWith("Error reading prefs", error);
 	}
 
