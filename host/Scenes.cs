@@ -12,6 +12,9 @@ public static class Scenes
 {
 	public const int CHARACTERS = 18;
 
+	// the layer of the pause menu's panels, which only its camera sees
+	public const int GUI = 14;
+
 	// the level's LevelSetUp.maxEnemiesAtATime
 	public static int MaxEnemies = 5;
 
@@ -262,6 +265,24 @@ public static class Scenes
 		return editor;
 	}
 
+	// The menus' buttons, each in a place of its own, in rows across the view of the camera that sees them, depth in front
+	// of it, a gap around each: a click at a button presses it, one beside it nothing. The last places may be other
+	// points of the menus.
+	public static void Grid(List<Transform> places, Camera camera, float depth)
+	{
+		int columns = Mathf.CeilToInt(Mathf.Sqrt(places.Count * camera.aspect)), rows = (places.Count + columns - 1) / columns;
+		Vector3 cell = camera.ViewportToWorldPoint(new Vector3(1f / columns, 1f / rows, depth)) - camera.ViewportToWorldPoint(new Vector3(0, 0, depth));
+		for (int i = 0; i < places.Count; i++)
+		{
+			places[i].position = camera.ViewportToWorldPoint(new Vector3((i % columns + 0.5f) / columns, 1 - (i / columns + 0.5f) / rows, depth));
+			if (places[i].GetComponent<Button>())
+			{
+				BoxCollider box = places[i].GetComponent<BoxCollider>() ? places[i].GetComponent<BoxCollider>() : places[i].gameObject.AddComponent<BoxCollider>();
+				box.size = new Vector3(cell.x * 0.6f, cell.y * 0.6f, 0.01f);
+			}
+		}
+	}
+
 	// A plane of touch buttons just in front of a camera, at a tenth of their size: the camera sees them as if 10 in front
 	// of it, and nothing of the level meets their colliders.
 	public static Transform Lens(string name, Transform camera)
@@ -434,14 +455,70 @@ public class GamePlayArt : MonoBehaviour
 				t.parent = Panel(t.name);
 				t.localPosition = Vector3.zero;
 			}
+		PauseMenu(pause);
+		// the item purchase screen's close button
+		var close = new GameObject("close");
+		close.transform.parent = gc.m_panel.transform;
+		Wire(close, gc.CloseItemPurchase);
 		// what the game shows only when it needs it
-		foreach (GameObject hidden in new[] { pause.m_levelUpGudieObj, pause.m_levelUpGudieObj1, gc.m_choiceRoleLayer, pause.m_itemPurchase })
+		foreach (GameObject hidden in new[] { pause.m_levelUpGudieObj, pause.m_levelUpGudieObj1, gc.m_choiceRoleLayer, pause.m_itemPurchase, gc.m_panel })
 			hidden.SetActive(false);
 		foreach (CharacterCard card in cards)
 		{
 			card.m_levelUpTipObj.SetActive(false);
 			card.m_shopTipObj.SetActive(false);
 		}
+	}
+
+	// The pause menu's buttons, the death screen's among them, in front of its camera, the one camera that sees their
+	// layer, the restart button's place in the corner after them; each on the panel that the menu shows and hides (the
+	// pause menu's, the options', the quit question's, the help's, the button positions', the death screen's group),
+	// hidden until it is shown.
+	static void PauseMenu(PauseMenuController pause)
+	{
+		var places = new List<Transform>();
+		foreach (FieldInfo f in typeof(PauseMenuController).GetFields())
+			if (f.GetValue(pause) is Button button)
+			{
+				button.gameObject.layer = Scenes.GUI;
+				places.Add(button.transform);
+			}
+		places.Add(pause.restartButtonRightTransform);
+		foreach (Camera c in FindObjectsOfType<Camera>())
+			c.cullingMask &= ~(1 << Scenes.GUI);
+		pause.pauseCamera.cullingMask = 1 << Scenes.GUI;
+		pause.pauseCamera.orthographic = true;
+		pause.pauseCamera.transform.position = new Vector3(0, 1000, -10);
+		Scenes.Grid(places, pause.pauseCamera, 10);
+
+		SharePanel(pause.buttonResumeGame, pause.buttonQuitToMenu, pause.buttonOptions, pause.buttonHelp);
+		SharePanel(pause.buttonOptionsBack, pause.buttonSoundToggle, pause.buttonMusicToggle, pause.buttonVoiceFXToggle, pause.buttonBluetoothToggle, pause.buttonBluetoothHelp, pause.buttonSetGameplayButtonPositions, pause.buttonMoreGames);
+		SharePanel(pause.buttonQuitYes, pause.buttonQuitNo);
+		SharePanel(pause.buttonHelpBack);
+		SharePanel(pause.buttonBackButtonPositions, pause.buttonResetButtonPositions);
+		SharePanel(pause.buttonBackMoga);
+		SharePanel(pause.buttonBackMogaPro);
+		SharePanel(pause.buttonBluetoothHelpBack);
+		Group(pause.groupAfterDeathMenu, pause.buttonRestart, pause.buttonLevelSelect, pause.buttonLevelUpCharacters);
+		Group(pause.groupBuyPointsMenu, pause.buttonBuyPoints5, pause.buttonBuyPoints15, pause.buttonBuyPoints25, pause.buttonBuyPoints50, pause.buttonBuyPoints100, pause.buttonGetPointsFREE, pause.buttonBuyPointsBack);
+		Group(pause.m_upcharactersObj, pause.buttonBackFromLvlUpCharacters, pause.buttonBuyPoints);
+		Group(pause.m_needMoreSonbging, pause.m_songBingTip);
+		// and the buttons that it shows themselves
+		foreach (Button button in new[] { pause.buttonBuyPointsConnectionBack, pause.buttonFinishTransaction, pause.buttonBackToMainMenuFromMultiplayerGC, pause.buttonEveryPlayShareReplay, pause.buttonEveryPlayShareReplaySmall })
+			button.gameObject.SetActive(false);
+	}
+
+	// the buttons on the first one's panel, hidden
+	static void SharePanel(Button first, params Button[] others)
+	{
+		Group(first.transform.parent.gameObject, others);
+	}
+
+	static void Group(GameObject group, params Button[] buttons)
+	{
+		foreach (Button button in buttons)
+			button.transform.parent = group.transform;
+		group.SetActive(false);
 	}
 
 	// The item guide on m_guideObject: a page for each item with the item's button, whose onClick the scene wires on
@@ -846,6 +923,7 @@ public class MainMenuArt : MonoBehaviour
 	static readonly string[] PRESETS = { "buttonPreset1", "buttonPreset2", "buttonPreset3", "buttonBackPresets" };
 	// the languages that the game names
 	static readonly SystemLanguage[] LANGUAGES = { SystemLanguage.English, SystemLanguage.Chinese, SystemLanguage.Korean };
+	readonly List<Transform> buttons = new List<Transform>();
 
 	void Awake()
 	{
@@ -892,6 +970,7 @@ public class MainMenuArt : MonoBehaviour
 		OnPanels(menu);
 		foreach (LanguageButton button in menu.languageButtons)
 			button.transform.parent = menu.buttonBackLanguages.transform.parent;
+		Scenes.Grid(buttons, menu.GetComponent<Camera>(), 10);
 	}
 
 	// NGUI's customize-controls menu on its own camera, which sees the UI layer: its buttons (a collider, a label, a
@@ -917,6 +996,8 @@ public class MainMenuArt : MonoBehaviour
 				button.UIButton = button.gameObject.AddComponent<UIButton>();
 				button.label.transform.parent = button.transform;
 			}
+		// hidden until its opener shows it
+		controls.gameObject.SetActive(false);
 	}
 
 	static void OnPanels(Component owner)
@@ -934,9 +1015,10 @@ public class MainMenuArt : MonoBehaviour
 		}
 	}
 
-	// A button: its renderer, its checkmark (with its tick) first, then its text.
-	static void Dress(Button button)
+	// A button: its renderer, its checkmark (with its tick) first, then its text; its place in front of the menu's camera.
+	void Dress(Button button)
 	{
+		buttons.Add(button.transform);
 		button.gameObject.AddComponent<MeshRenderer>();
 		GameObject checkmark = new GameObject("checkmark");
 		checkmark.AddComponent<MeshRenderer>();
@@ -946,7 +1028,7 @@ public class MainMenuArt : MonoBehaviour
 	}
 
 	// The buttons of a pool, named by their number; host buttons show only for the hosts found.
-	static void Pool(Transform pool, int count, Type type, bool active)
+	void Pool(Transform pool, int count, Type type, bool active)
 	{
 		for (int i = 0; i < count; i++)
 		{

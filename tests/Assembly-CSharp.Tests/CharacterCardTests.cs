@@ -12,6 +12,7 @@ public partial class CharacterTests
 		gc = GamePlayScene.Boot(2);
 		ToolsFun.GetInstance().SetGuideLifeState(0);
 		gc.pauseMenuController.buttonLevelUpCharacters.ButtonClicked();
+		Engine.Step();
 		return gc.pauseMenuController.characterUpgradeMenus[(int)type];
 	}
 

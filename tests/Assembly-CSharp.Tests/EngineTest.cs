@@ -51,6 +51,17 @@ public abstract class EngineTest : IDisposable
 			exceptions.Add(condition + "\n" + stackTrace);
 	}
 
+	// a click: the mouse moved to a point of the screen, pressed and released there
+	protected static void Click(Vector3 at)
+	{
+		Engine.SetMouse(at, -1, false);
+		Engine.Step();
+		Engine.SetMouse(at, 0, true);
+		Engine.Step();
+		Engine.SetMouse(at, 0, false);
+		Engine.Step();
+	}
+
 	protected void NoExceptions()
 	{
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));

@@ -450,6 +450,7 @@ public class GameplayTests : EngineTest
 		Engine.Run(200);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(gc.m_changeRoleButton.activeInHierarchy && gc.m_stopRodamButton.activeInHierarchy && gc.m_dianmingButton.activeInHierarchy);
+		Assert.False(gc.m_panel.activeInHierarchy);
 
 		// each use takes one; at zero the purchase screen opens, and nothing is bought
 		for (int left = 2; left >= 0; left--)
@@ -466,7 +467,8 @@ public class GameplayTests : EngineTest
 		Engine.Run(60);
 		Assert.Equal(0, gc.GetItemCount(1));
 
-		gc.CloseItemPurchase();
+		// its close button resumes the game
+		Tap(gc.m_panel.transform.Find("close").gameObject);
 		Engine.Run(200);
 		Assert.False(gc.m_panel.activeSelf);
 		Assert.Equal(1f, Time.timeScale);

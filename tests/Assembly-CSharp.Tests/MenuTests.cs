@@ -52,11 +52,15 @@ public class MenuTests : EngineTest
 	// A click on an NGUI button: the mouse pressed and released where the customize-controls camera sees it.
 	static void Click(MainMenuView menu, GameButton button)
 	{
-		Vector3 at = menu.NGUICamera.WorldToScreenPoint(button.transform.position);
-		Engine.SetMouse(at, 0, true);
+		Click(menu.NGUICamera.WorldToScreenPoint(button.transform.position));
+	}
+
+	// the key menu, opened by its handler (no button of this build opens it)
+	static CustomizeControlsMenu OpenControls(MainMenuView menu)
+	{
+		Call(menu, "OnButtonCustomizeKeysClicked", null, EventArgs.Empty);
 		Engine.Step();
-		Engine.SetMouse(at, 0, false);
-		Engine.Step();
+		return menu.customizeControlsMenu;
 	}
 
 	// Keys typed one a frame ('\b' the backspace).
@@ -106,6 +110,9 @@ public class MenuTests : EngineTest
 	{
 		MainMenuView menu = Boot();
 		CustomizeControlsMenu controls = menu.customizeControlsMenu;
+		// hidden until its opener shows it
+		Assert.False(controls.gameObject.activeInHierarchy);
+		OpenControls(menu);
 		Click(menu, controls.buttonPresets);
 		Assert.True(controls.parentPresetControls.activeSelf);
 		Assert.False(controls.parentCustomizeControls.activeSelf);
@@ -130,10 +137,10 @@ public class MenuTests : EngineTest
 
 		// kept in the save: another one has its own controls, a restart on this one has the rebinding
 		string save = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-		Assert.NotEqual("W", Boot().customizeControlsMenu.customizeKeyJump.label.text);
-		menu = Boot(save: save);
-		Assert.Equal("W", menu.customizeControlsMenu.customizeKeyJump.label.text);
-		Assert.Equal("JoystickButton0", menu.customizeControlsMenu.customizeKeyJumpSecondary.label.text);
+		Assert.NotEqual("W", OpenControls(Boot()).customizeKeyJump.label.text);
+		controls = OpenControls(Boot(save: save));
+		Assert.Equal("W", controls.customizeKeyJump.label.text);
+		Assert.Equal("JoystickButton0", controls.customizeKeyJumpSecondary.label.text);
 		Engine.SetKey(KeyCode.W, true);
 		Engine.Step();
 		JoyStickInputHelper.UpdateGamePlayInput();
@@ -181,7 +188,15 @@ public class MenuTests : EngineTest
 	public void ButtonsShowTheirPanelAndBackReturns()
 	{
 		MainMenuView menu = Boot();
-		menu.buttonOptions.ButtonClicked();
+		// the mouse: beside the Options button it presses nothing, on it it opens the options
+		Vector3 options = menu.GetComponent<Camera>().WorldToScreenPoint(menu.buttonOptions.transform.position);
+		int pressedAt = Button.lastButtonPressedAt;
+		Click(options + new Vector3(menu.buttonOptions.ButtonPixelBoundaries.width, 0));
+		Engine.Run(30);
+		Assert.Equal(pressedAt, Button.lastButtonPressedAt);
+		Assert.True(MainMenuShown(menu));
+		Click(options);
+		Engine.Run(30);
 		Assert.True(PanelShown(menu.buttonBackOptions));
 		Assert.False(MainMenuShown(menu));
 		menu.buttonCredits.ButtonClicked();

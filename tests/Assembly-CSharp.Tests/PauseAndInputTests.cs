@@ -185,8 +185,9 @@ public class PauseAndInputTests : EngineTest
 		pause.buttonOptionsBack.ButtonClicked();
 		Assert.True(menu.activeInHierarchy);
 
-		// Resume: the menu goes, the HUD comes back and after the count down the game runs
-		pause.buttonResumeGame.ButtonClicked();
+		// Resume, clicked: the menu goes, the HUD comes back and after the count down the game runs
+		Click(pause.pauseCamera.WorldToScreenPoint(pause.buttonResumeGame.transform.position));
+		Engine.Run(30);
 		Assert.False(menu.activeInHierarchy);
 		Assert.False(gc.InPauseMenu);
 		Assert.True(gc.inputController.buttonLeft.gameObject.activeInHierarchy);
