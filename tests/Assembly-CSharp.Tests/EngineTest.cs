@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,7 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
 		Engine.Reset();
 		PrefsWriter.prefValues.Clear();
+		typeof(Language).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		PrefsWriter.PlayMode = PlayMode.NotSet;
 		AudioUtils.SfxOn = VoiceManager.VfxOn = MusicManager.MusicOn = true;
 		GeneralPurposeVariables.skipToLevelSelectMenuInMainMenu = GeneralPurposeVariables.skipToPrestigeModeSelectInMainMenu = false;

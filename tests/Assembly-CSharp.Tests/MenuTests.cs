@@ -142,8 +142,9 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
-	public void ALanguagePickedIsKeptAfterARestart()
+	public void ALanguagePickedShowsTheTextsInItAndIsKeptAfterARestart()
 	{
+		const string KNIGHT = "Knight\n\nPlayer level\n1\n\nMuffins\n0", KNIGHT_CHINESE = "骑士\n\n玩家等级\n1\n\n松饼\n0";
 		MainMenuView menu = Boot();
 		menu.buttonOptions.ButtonClicked();
 		menu.buttonLanguage.ButtonClicked();
@@ -152,17 +153,26 @@ public class MenuTests : EngineTest
 		Assert.True(chinese.gameObject.activeInHierarchy);
 		chinese.ButtonClicked();
 		Assert.True(PanelShown(menu.buttonBackOptions));
+		// the options' character slots
+		Assert.Equal(KNIGHT_CHINESE, menu.characterSlotsPool.GetChild(0).GetComponent<Button>().buttonText.text);
+		Assert.Equal("存档 2", menu.characterSlotsPool.GetChild(1).GetComponent<Button>().buttonText.text);
 
 		// kept in the save: another one is in English, a restart on this one in Chinese
 		string save = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-		Boot();
+		Assert.Equal(KNIGHT, Boot().characterSlotsPool.GetChild(0).GetComponent<Button>().buttonText.text);
 		Assert.Equal(SystemLanguage.English, Language.Instance.CurrentLanguage);
 		menu = Boot(save: save);
 		Assert.Equal(SystemLanguage.Chinese, Language.Instance.CurrentLanguage);
+		Assert.Equal(KNIGHT_CHINESE, menu.characterSlotsPool.GetChild(0).GetComponent<Button>().buttonText.text);
 		Assert.True(menu.LogoMuffinKnightChinese.activeSelf);
 		menu.buttonOptions.ButtonClicked();
 		menu.buttonLanguage.ButtonClicked();
 		Assert.Equal(Color.gray, Array.Find(menu.languageButtons, button => button.language == SystemLanguage.Chinese).GetComponent<Renderer>().material.color);
+
+		// English brings English back
+		Array.Find(menu.languageButtons, button => button.language == SystemLanguage.English).ButtonClicked();
+		Assert.Equal(KNIGHT, menu.characterSlotsPool.GetChild(0).GetComponent<Button>().buttonText.text);
+		Assert.Equal("Slot 2", menu.characterSlotsPool.GetChild(1).GetComponent<Button>().buttonText.text);
 		NoExceptions();
 	}
 

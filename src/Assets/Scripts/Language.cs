@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The game's texts by key, read from Resources/Languages/English.txt (lines "KEY=text", \n for a line break).
+/// The game's texts by key in the current language, read from Resources/Languages/English.txt, Chinese.txt or Korean.txt
+/// (lines "KEY=text", \n for a line break).
 /// </summary>
 public class Language
 {
@@ -20,21 +21,30 @@ public class Language
 		}
 	}
 
-	// the language picked in the menu, kept in a pref (the texts stay English: no other strings file ships)
+	// the language picked in the menu, kept in a pref; its texts are read as it is set
 	public SystemLanguage CurrentLanguage
 	{
 		get { return (SystemLanguage)PrefsWriter.GetValue("LANGUAGE", (int)SystemLanguage.English); }
-		set { PrefsWriter.SetValue("LANGUAGE", (int)value); }
+		set { PrefsWriter.SetValue("LANGUAGE", (int)value); Read(); }
 	}
 
 	private Language()
 	{
-		TextAsset file = (TextAsset)Resources.Load("Languages/English", typeof(TextAsset));
-		foreach (string line in file.text.Split('\n'))
+		Read();
+	}
+
+	// English's texts, then the current language's over them (English stays for a key that file lacks)
+	private void Read()
+	{
+		foreach (string language in new string[] { "English", CurrentLanguage.ToString() })
 		{
-			int separator = line.IndexOf('=');
-			if (separator > 0)
-				texts[line.Substring(0, separator)] = line.Substring(separator + 1).TrimEnd('\r').Replace("\\n", "\n");
+			TextAsset file = (TextAsset)Resources.Load("Languages/" + language, typeof(TextAsset));
+			foreach (string line in file.text.Split('\n'))
+			{
+				int separator = line.IndexOf('=');
+				if (separator > 0)
+					texts[line.Substring(0, separator)] = line.Substring(separator + 1).TrimEnd('\r').Replace("\\n", "\n");
+			}
 		}
 	}
 

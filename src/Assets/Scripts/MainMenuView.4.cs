@@ -287,6 +287,10 @@ public partial class MainMenuView : MonoBehaviour
 		if (languageButton)
 		{
 			Language.Instance.CurrentLanguage = languageButton.language;
+			foreach (Button item in characterSlots.Items)
+			{
+				SetCharacterSlotText(item);
+			}
 		}
 		buttonBackLanguages.transform.parent.gameObject.SetActive(false);
 		ShowOptionsMenu(true);
