@@ -2928,7 +2928,7 @@ public class MultiPlayerGC : BaseGameMode
 
     }
 
-    private void OnPlayerDisconnectedGC(string data)
+    protected void OnPlayerDisconnectedGC(string data)
     {
         gc.popUpSystem.HidePopUpMessage();
         GoSolo(Language.Instance.GetText("PLAYER_DISCONNECTED_GOING_SOLO"));

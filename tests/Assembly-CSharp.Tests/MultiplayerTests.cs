@@ -363,6 +363,51 @@ public class MultiplayerTests : EngineTest
 	}
 
 	[Fact]
+	public void QuittingALanRoundFromThePauseMenuEndsItsSessionAndANewLanGameCanBeHosted()
+	{
+		foreach (PlayMode mode in new[] { PlayMode.MultiplayerVSLocal, PlayMode.MultiplayerCOOPLocal })
+		{
+			StartRound(StartMatch(mode, true));
+			PauseMenuController pause = GamePlayController.Instance.pauseMenuController;
+			Engine.SetKey(KeyCode.Escape, true);
+			Engine.Step();
+			Engine.SetKey(KeyCode.Escape, false);
+			pause.buttonQuitToMenu.ButtonClicked();
+			Assert.True(pause.buttonQuitYes.gameObject.activeInHierarchy);
+			pause.buttonQuitYes.ButtonClicked();
+			Engine.Run(2);
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+			Assert.False(Network.isServer);
+
+			MainMenuView menu = UnityEngine.Object.FindObjectOfType<MainMenuView>();
+			menu.buttonMultiplayer.ButtonClicked();
+			(mode == PlayMode.MultiplayerVSLocal ? menu.buttonLocalVersus : menu.buttonLocalCoop).ButtonClicked();
+			menu.buttonCreateWifiServer.ButtonClicked();
+			Engine.Run(3);
+			Assert.True(Network.isServer);
+			Assert.True(menu.buttonBackLevelSelectWL.transform.parent.gameObject.activeSelf);
+		}
+		NoExceptions();
+	}
+
+	[Fact]
+	public void ALanVersusRoundWhoseOtherPlayerLeavesGoesOnInSinglePlayerWithTheGoingSoloMessage()
+	{
+		MultiPlayerGC mp = StartMatch(PlayMode.MultiplayerVSLocal, true);
+		StartRound(mp);
+
+		// as Unity tells the server's scripts
+		mp.gameObject.SendMessage("OnPlayerDisconnected", Network.player, SendMessageOptions.RequireReceiver);
+		Engine.Run(3);
+
+		Assert.Equal(PlayMode.SinglePlayer, PrefsWriter.PlayMode);
+		Assert.IsType<SinglePlayer>(GamePlayController.Handler);
+		Assert.True(Popup("PLAYER_DISCONNECTED_GOING_SOLO"));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<PlayerController>());
+		NoExceptions();
+	}
+
+	[Fact]
 	public void LanDiscoveryDeliversTheAnnouncementToTheSearcherOnThisMachine()
 	{
 		int port;

@@ -22,6 +22,31 @@ public class MultiPlayerVersus : MultiPlayerGC
       Network.Disconnect();
    }
 
+   // the pause menu's quit and the force disconnect end the LAN session too (MultiPlayerGC's Disconnect is Game Center's)
+   // the quit ends it first, so that the main menu is the level it loads
+   public override void OnbuttonQuitYesPressed(object sender, System.EventArgs ea)
+   {
+      Disconnect();
+      base.OnbuttonQuitYesPressed(sender, ea);
+   }
+
+   public override void OnButtonForceDisconnectPressed(object sender, System.EventArgs ea)
+   {
+      base.OnButtonForceDisconnectPressed(sender, ea);
+      Disconnect();
+   }
+
+   // Unity tells the server that the other player left, the client that the server is gone: a lost peer, as online
+   private void OnPlayerDisconnected(NetworkPlayer player)
+   {
+      OnPlayerDisconnectedGC(string.Empty);
+   }
+
+   private void OnDisconnectedFromServer(NetworkDisconnection info)
+   {
+      OnPlayerDisconnectedGC(string.Empty);
+   }
+
    protected NetworkPlayer OtherNetworkPlayer
    {
       get { return Network.connections.Length > 0 ? Network.connections[0] : Network.player; }
