@@ -345,14 +345,16 @@ public class MultiplayerTests : EngineTest
 		NoExceptions();
 	}
 
-	[Fact]
-	public void ALostPeerEndsTheMatchAndGoingSoloSwapsInSinglePlayerWithItsMessage()
+	// Online, as the Game Center plugin tells the controller's object; on a LAN, as Unity tells the server's scripts.
+	[Theory]
+	[InlineData(PlayMode.MultiplayerVSOnline, "OnPlayerDisconnectedGC")]
+	[InlineData(PlayMode.MultiplayerVSLocal, "OnPlayerDisconnected")]
+	public void ALostPeerEndsTheMatchAndGoingSoloSwapsInSinglePlayerWithItsMessage(PlayMode mode, string message)
 	{
-		MultiPlayerGC mp = StartMatch(PlayMode.MultiplayerVSOnline);
+		MultiPlayerGC mp = StartMatch(mode, mode == PlayMode.MultiplayerVSLocal);
 		StartRound(mp);
 
-		// as the Game Center plugin tells the controller's object
-		mp.gameObject.SendMessage("OnPlayerDisconnectedGC", string.Empty, SendMessageOptions.RequireReceiver);
+		mp.gameObject.SendMessage(message, mode == PlayMode.MultiplayerVSLocal ? (object)Network.player : string.Empty, SendMessageOptions.RequireReceiver);
 		Engine.Run(3);
 
 		Assert.Equal(PlayMode.SinglePlayer, PrefsWriter.PlayMode);
@@ -387,23 +389,6 @@ public class MultiplayerTests : EngineTest
 			Assert.True(Network.isServer);
 			Assert.True(menu.buttonBackLevelSelectWL.transform.parent.gameObject.activeSelf);
 		}
-		NoExceptions();
-	}
-
-	[Fact]
-	public void ALanVersusRoundWhoseOtherPlayerLeavesGoesOnInSinglePlayerWithTheGoingSoloMessage()
-	{
-		MultiPlayerGC mp = StartMatch(PlayMode.MultiplayerVSLocal, true);
-		StartRound(mp);
-
-		// as Unity tells the server's scripts
-		mp.gameObject.SendMessage("OnPlayerDisconnected", Network.player, SendMessageOptions.RequireReceiver);
-		Engine.Run(3);
-
-		Assert.Equal(PlayMode.SinglePlayer, PrefsWriter.PlayMode);
-		Assert.IsType<SinglePlayer>(GamePlayController.Handler);
-		Assert.True(Popup("PLAYER_DISCONNECTED_GOING_SOLO"));
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<PlayerController>());
 		NoExceptions();
 	}
 
