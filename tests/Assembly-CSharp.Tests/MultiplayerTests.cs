@@ -18,7 +18,8 @@ public class MultiplayerTests : EngineTest
 	}
 
 	// the main menu, then the GamePlay scene in the given mode, as the menu leaves it for a two-player start: with the
-	// online games' messenger that the menu keeps, and the LAN server it hosts
+	// online games' messenger that the menu keeps, and the LAN server it hosts; the level loads as the server's start
+	// tells all players to, behind the loading screen
 	static GamePlayController Boot(PlayMode mode, int level = 2, int frames = 3, bool lanServer = false)
 	{
 		PrefsWriter.SetValue("FIRST_TIME_RUNNING_GAME", false);
@@ -28,11 +29,10 @@ public class MultiplayerTests : EngineTest
 		Engine.Run(2);
 		PrefsWriter.PlayMode = mode;
 		PrefsWriter.goingSoloMessage = string.Empty;
-		PrefsWriter.SetValue("LevelToLoad", level);
 		PrefsWriter.SetValueCSPM("LevelUnlockedBridge", true);
 		if (lanServer)
 			Network.InitializeServer(2, 25000, false);
-		Application.LoadLevel("GamePlay");
+		UnityEngine.Object.FindObjectOfType<MainMenuView>().LoadLevelAllPlayersRPC("GamePlay", level);
 		Engine.Run(frames);
 		return GamePlayController.Instance;
 	}
@@ -380,6 +380,7 @@ public class MultiplayerTests : EngineTest
 			Engine.Run(2);
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 			Assert.False(Network.isServer);
+			Assert.Equal(string.Empty, PrefsWriter.goingSoloMessage);
 
 			MainMenuView menu = UnityEngine.Object.FindObjectOfType<MainMenuView>();
 			menu.buttonMultiplayer.ButtonClicked();

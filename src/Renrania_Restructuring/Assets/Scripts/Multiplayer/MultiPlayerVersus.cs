@@ -23,9 +23,12 @@ public class MultiPlayerVersus : MultiPlayerGC
    }
 
    // the pause menu's quit and the force disconnect end the LAN session too (MultiPlayerGC's Disconnect is Game Center's)
-   // the quit ends it first, so that the main menu is the level it loads
+   // the quit ends it first, so that the main menu is the level it loads; its own disconnect is no lost peer
+   private bool quitting;
+
    public override void OnbuttonQuitYesPressed(object sender, System.EventArgs ea)
    {
+      quitting = true;
       Disconnect();
       base.OnbuttonQuitYesPressed(sender, ea);
    }
@@ -44,7 +47,10 @@ public class MultiPlayerVersus : MultiPlayerGC
 
    private void OnDisconnectedFromServer(NetworkDisconnection info)
    {
-      OnPlayerDisconnectedGC(string.Empty);
+      if (!quitting)
+      {
+         OnPlayerDisconnectedGC(string.Empty);
+      }
    }
 
    protected NetworkPlayer OtherNetworkPlayer
