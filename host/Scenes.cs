@@ -14,6 +14,8 @@ public static class Scenes
 
 	// the layer of the pause menu's panels, which only its camera sees
 	public const int GUI = 14;
+	// the pop-ups' layer, which only their camera sees
+	public const int POPUP = 15;
 
 	// the level's LevelSetUp.maxEnemiesAtATime
 	public static int MaxEnemies = 5;
@@ -32,6 +34,7 @@ public static class Scenes
 	// The GamePlay scene and the level scenes.
 	public static void Register()
 	{
+		Engine.NameLayer(POPUP, "GUI_UnlockPopUp");
 		var cards = Objects(CHARACTERS + 2, i => new SceneObject(CardName(i), null, i == CHARACTERS + 1 ? typeof(PerksCharacterCard) : typeof(CharacterCard)));
 		var characters = Objects(CHARACTERS + 3, i => new SceneObject(((PlayerType.CharacterType)i).ToString(), null, CharacterClass((PlayerType.CharacterType)i)));
 		characters = characters.Concat(Weapons());
@@ -456,6 +459,7 @@ public class GamePlayArt : MonoBehaviour
 				t.localPosition = Vector3.zero;
 			}
 		PauseMenu(pause);
+		PopUps(gc.popUpSystem, gc.m_choiceRoleLayer);
 		// the item purchase screen's close button
 		var close = new GameObject("close");
 		close.transform.parent = gc.m_panel.transform;
@@ -463,11 +467,6 @@ public class GamePlayArt : MonoBehaviour
 		// what the game shows only when it needs it
 		foreach (GameObject hidden in new[] { pause.m_levelUpGudieObj, pause.m_levelUpGudieObj1, gc.m_choiceRoleLayer, pause.m_itemPurchase, gc.m_panel })
 			hidden.SetActive(false);
-		foreach (CharacterCard card in cards)
-		{
-			card.m_levelUpTipObj.SetActive(false);
-			card.m_shopTipObj.SetActive(false);
-		}
 	}
 
 	// The pause menu's buttons, the death screen's among them, in front of its camera, the one camera that sees their
@@ -484,8 +483,16 @@ public class GamePlayArt : MonoBehaviour
 				places.Add(button.transform);
 			}
 		places.Add(pause.restartButtonRightTransform);
+		// the upgrade menu's cards: their buttons, their tips' after them
+		CharacterCard[] cards = pause.buttonsCharactersPool.GetComponentsInChildren<CharacterCard>(true);
+		foreach (CharacterCard card in cards)
+			foreach (Button button in new[] { card.buttonSlot, card.buttonUpgrade, card.m_buttonLevelUpOk, card.m_buttonLevelUpCancel, card.m_buttonLastLevelUpOk, card.m_buttonLastLevelUpCancel, card.m_buttonShopTipOk, card.m_buttonShopTipCancel })
+			{
+				button.gameObject.layer = Scenes.GUI;
+				places.Add(button.transform);
+			}
 		foreach (Camera c in FindObjectsOfType<Camera>())
-			c.cullingMask &= ~(1 << Scenes.GUI);
+			c.cullingMask &= ~(1 << Scenes.GUI | 1 << Scenes.POPUP);
 		pause.pauseCamera.cullingMask = 1 << Scenes.GUI;
 		pause.pauseCamera.orthographic = true;
 		pause.pauseCamera.transform.position = new Vector3(0, 1000, -10);
@@ -503,9 +510,53 @@ public class GamePlayArt : MonoBehaviour
 		Group(pause.groupBuyPointsMenu, pause.buttonBuyPoints5, pause.buttonBuyPoints15, pause.buttonBuyPoints25, pause.buttonBuyPoints50, pause.buttonBuyPoints100, pause.buttonGetPointsFREE, pause.buttonBuyPointsBack);
 		Group(pause.m_upcharactersObj, pause.buttonBackFromLvlUpCharacters, pause.buttonBuyPoints);
 		Group(pause.m_needMoreSonbging, pause.m_songBingTip);
+		// each card in the middle of the view, where it zooms in, its buttons on it and its tips' on the tips
+		foreach (CharacterCard card in cards)
+		{
+			card.transform.position = card.zoomedInTransform.position = pause.pauseCamera.transform.position + Vector3.forward * 10;
+			card.buttonSlot.transform.parent = card.buttonUpgrade.transform.parent = card.transform;
+			Group(card.m_levelUpTipObj, card.m_buttonLevelUpOk, card.m_buttonLevelUpCancel);
+			Group(card.m_lastLevelUpTipObj, card.m_buttonLastLevelUpOk, card.m_buttonLastLevelUpCancel);
+			Group(card.m_shopTipObj, card.m_buttonShopTipOk, card.m_buttonShopTipCancel);
+			foreach (GameObject tip in new[] { card.m_levelUpTipObj, card.m_lastLevelUpTipObj, card.m_shopTipObj })
+				tip.transform.parent = card.transform;
+		}
 		// and the buttons that it shows themselves
 		foreach (Button button in new[] { pause.buttonBuyPointsConnectionBack, pause.buttonFinishTransaction, pause.buttonBackToMainMenuFromMultiplayerGC, pause.buttonEveryPlayShareReplay, pause.buttonEveryPlayShareReplaySmall })
 			button.gameObject.SetActive(false);
+	}
+
+	// The pop-ups' windows, hidden until shown, in the middle of the view of a camera of their own, the one camera that
+	// sees their layer (the layer that Button lets through while a pop-up shows); each window's buttons on it, in rows
+	// with the cards of the role choice, which stands over the round as they do.
+	static void PopUps(PopUpSystem popUps, GameObject roleChoice)
+	{
+		Camera camera = new GameObject("popUpCamera").AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.cullingMask = 1 << Scenes.POPUP;
+		camera.transform.position = new Vector3(0, 2000, -10);
+		// the three buttons' pop-up holds three (a versus match's end: rematch, new stage, quit)
+		popUps.popupWithThreeButtons.buttons = Scenes.Blanks(3, i => new GameObject("button" + i).AddComponent<Button>());
+		var places = new List<Transform>();
+		foreach (FieldInfo f in typeof(PopUpSystem).GetFields())
+			if (f.GetValue(popUps) is Component window && (window is PopUpWindow || window is PopUpStatusWindow))
+			{
+				window.transform.position = new Vector3(0, 2000, 0);
+				foreach (FieldInfo b in window.GetType().GetFields())
+					foreach (Button button in b.GetValue(window) as Button[] ?? new[] { b.GetValue(window) as Button })
+						if (button)
+						{
+							button.transform.parent = window.transform;
+							places.Add(button.transform);
+						}
+				window.gameObject.SetActive(false);
+			}
+		roleChoice.transform.position = new Vector3(0, 2000, 0);
+		foreach (Transform card in roleChoice.transform)
+			places.Add(card);
+		foreach (Transform place in places)
+			place.gameObject.layer = Scenes.POPUP;
+		Scenes.Grid(places, camera, 10);
 	}
 
 	// the buttons on the first one's panel, hidden

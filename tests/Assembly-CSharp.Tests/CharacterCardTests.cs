@@ -38,16 +38,20 @@ public partial class CharacterTests
 	{
 		CharacterCard card = Card(PlayerType.CharacterType.Gnome);
 		ToolsFun tools = ToolsFun.GetInstance();
+		// a click on the card zooms it in, with its upgrade button
+		Click(card.buttonSlot);
+		Engine.Run(60);
+		Assert.Equal(CharacterCard.UpgradeMenuState.ZoomedIn, card.CurrentState);
 
 		tools.SetSongBing(0);
-		card.buttonUpgrade.ButtonClicked();
+		Click(card.buttonUpgrade);
 		Assert.Equal(0, tools.GetSongBing());
 		Assert.Equal(0, tools.GetCurrentLevelUpState(card.name));
 		Assert.True(gc.pauseMenuController.ShowSongBingTipEnable);
 		gc.pauseMenuController.ShowSongBingTipEnable = false;
 
 		tools.SetSongBing(5);
-		card.buttonUpgrade.ButtonClicked();
+		Click(card.buttonUpgrade);
 		Assert.Equal(4, tools.GetSongBing());
 		Assert.Equal(1, tools.GetCurrentLevelUpState(card.name));
 		Assert.Matches("^(1:00:00|0:59:5[0-9])$", card.m_levelUpTimeText.text);

@@ -64,6 +64,15 @@ public abstract class EngineTest : IDisposable
 		Engine.Step();
 	}
 
+	// a click on a button where the camera that sees its layer shows it (the camera that the button measures itself by),
+	// then the frames that its press takes
+	protected static void Click(Component button)
+	{
+		Camera camera = Array.Find(Camera.allCameras, c => (c.cullingMask & 1 << button.gameObject.layer) != 0);
+		Click(camera.WorldToScreenPoint(button.transform.position));
+		Engine.Run(20);
+	}
+
 	protected void NoExceptions()
 	{
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));

@@ -421,8 +421,9 @@ public class GameplayTests : EngineTest
 		Assert.True(Instantiator.Instance.StartedSpawningEnemies);
 		Engine.Run(120);
 		Assert.Equal(Language.Instance.GetText("TUTORIAL_GO_GET_MY_MUFFINS_BACK"), gc.popUpSystem.popupSimple.description.text);
-		gc.popUpSystem.popupSimple.backgroundButton.ButtonClicked();
-		Engine.Run(60);
+		Click(gc.popUpSystem.popupSimple.backgroundButton);
+		Engine.Run(40);
+		Assert.False(gc.popUpSystem.popupSimple.gameObject.activeSelf);
 
 		// page 1, the change-role item: free, then on to page 2, the stop item, then page 0, the pick-role item
 		GameObject[] pages = gc.m_guideObject.GetComponent<ItemGuideLayer>().guides;
@@ -444,7 +445,7 @@ public class GameplayTests : EngineTest
 
 		// a role card ends the guide: the game runs on as that character, with the items shown
 		PlayerType.CharacterType chosen = before == PlayerType.CharacterType.Gnome ? PlayerType.CharacterType.Knight : PlayerType.CharacterType.Gnome;
-		gc.m_choiceRoleLayer.transform.GetChild((int)chosen).GetComponent<Button>().ButtonClicked();
+		Click(gc.m_choiceRoleLayer.transform.GetChild((int)chosen));
 		Assert.Equal(chosen, pc.CurrentPlayerCharacterType);
 		Assert.False(gc.m_guideObject.activeInHierarchy || gc.m_choiceRoleLayer.activeInHierarchy);
 		Engine.Run(200);
