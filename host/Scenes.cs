@@ -919,7 +919,42 @@ public class LevelArt : MonoBehaviour
 // before them, gives them the parts the menu reaches into and puts each on a panel of a group.
 public class MainMenuArt : MonoBehaviour
 {
-	static readonly string[] HIDDEN = { "m_qqLoginObj", "m_firstLoginTip", "m_exchangeCodeUI", "confirmGraphicsSettingsParent", "groupBuyPointsMenu", "checkmarkLoadingAnimation" };
+	// hidden until the game shows them itself: the purchase status's message and finish button (the status panel shows
+	// with all it holds), the intruder message, and the Korean full version's button, which nothing shows
+	static readonly string[] HIDDEN = { "m_qqLoginObj", "m_firstLoginTip", "m_exchangeCodeUI", "checkmarkLoadingAnimation", "purchaseStatusMessage", "buttonPurchaseFinish", "UnauthorizedUserMsg", "buttonPurchaseFullVersionKorean" };
+	// Each screen: the buttons, pools and groups that its Show method shows and hides with the first's panel (a Back's,
+	// Single player's for the main menu) or with the first itself (a group of the menu's).
+	static readonly string[][] SCREENS = {
+		new[] { "buttonSinglePlayer", "buttonMultiplayer", "buttonMultiplayerLocal", "buttonMultiplayerOnline", "buttonOptions", "buttonOptionsLowerRight", "buttonOptionsTopLeft", "buttonOptionsTopRight", "buttonQuit", "buttonGameCenter", "buttonAchievements", "buttonLeaderboards", "buttonNearMe", "buttonTheApps", "buttonFacebook", "buttonYouTube", "buttonTwitter", "buttonMoreGames", "buttonMoreGamesChinaMobile", "buttonCustomerChinaMobile" },
+		new[] { "buttonBackOptions", "buttonSoundToggle", "buttonMusicToggle", "buttonVfxToggle", "buttonJoystickUpToggle", "buttonJoystickUpToggleMac", "buttonBluetoothToggle", "buttonBluetoothHelp", "buttonRestorePurchases", "buttonCredits", "buttonCharacterSlots", "buttonLanguage", "buttonEveryPlayRecordingMode", "buttonEveryPlayWatchVideos", "buttonCustomizeButtonPositions", "buttonAwesomeGames", "qualityOptionsParent", "steamMultiOptionsParent" },
+		// the options' groups that the Steam build shows, and the graphics question that replaces the options
+		new[] { "qualityOptionsParent", "qualityLowButton", "qualityMediumButton", "qualityHighButton" },
+		new[] { "steamMultiOptionsParent", "multiPublicButton", "multiFriendsButton" },
+		new[] { "confirmGraphicsSettingsParent", "confirmGraphicsYES", "confirmGraqphicsNO" },
+		new[] { "buttonBackCredits" },
+		new[] { "buttonBackCustomer" },
+		new[] { "buttonBackCharacterSlots", "characterSlotsPool" },
+		new[] { "buttonBackPlayerModes", "playerModesPool" },
+		new[] { "buttonBackLanguages" },
+		new[] { "buttonBluetoothHelpBack" },
+		new[] { "buttonBackButtonPositions", "buttonResetButtonPositions" },
+		new[] { "buttonBackMoga" },
+		new[] { "buttonBackMogaPro" },
+		new[] { "buttonBackAwesomeGames", "buttonPredators", "buttonAVP", "buttonGB", "buttonPocketRPG" },
+		new[] { "buttonBackLevelSelect", "buttonPlayLevelSelect", "buttonForceUnlockLevel", "buttonGCFindMatch", "buttonBuyMorePoints" },
+		new[] { "buttonBackLevelSelectWL", "buttonPlayLevelSelectWL" },
+		new[] { "buttonBackLevelSelectGC", "buttonPlayLevelSelectGC", "buttonOtherPlayerLevel" },
+		new[] { "buttonBackLevelSelectSTEAM", "buttonPlayLevelSelectSTEAM", "buttonOtherPlayerLevelSTEAM" },
+		new[] { "groupBuyPointsMenu", "buttonBuyPoints5", "buttonBuyPoints15", "buttonBuyPoints25", "buttonBuyPoints50", "buttonBuyPoints100", "buttonBuyPoints100add1", "buttonBuyPoints100add2", "buttonBuyPoints100add3", "buttonBackFromBuyPointsMenu" },
+		new[] { "buttonBackLocalModeMenu", "buttonLocalVersus", "buttonLocalCoop" },
+		new[] { "buttonBackOnlineModeMenu", "buttonOnlineVersus", "buttonOnlineCoop" },
+		new[] { "buttonBackSteamModeMenu", "buttonSteamVersus", "buttonSteamCoop" },
+		new[] { "buttonBackLocalMultiplayer", "buttonCreateWifiServer", "buttonJoin", "butonAboutMultiplyer" },
+		new[] { "buttonBackMultiplayerHelp" },
+		new[] { "buttonBackLobby", "buttonManualConnect", "buttonManualConnectEstablishConnection", "hostButtonPool" },
+		new[] { "buttonBackSteamMultiplayer", "buttonJoinSteam", "buttonCreateSteamServer" },
+		new[] { "buttonBackSTEAMLobby", "hostButtonPoolSteam" }
+	};
 	static readonly string[] PRESETS = { "buttonPreset1", "buttonPreset2", "buttonPreset3", "buttonBackPresets" };
 	// the languages that the game names
 	static readonly SystemLanguage[] LANGUAGES = { SystemLanguage.English, SystemLanguage.Chinese, SystemLanguage.Korean };
@@ -964,12 +999,37 @@ public class MainMenuArt : MonoBehaviour
 		Pool(menu.hostButtonPool, 4, typeof(HostButton), false);
 		Pool(menu.hostButtonPoolSteam, 4, typeof(SteamHostButton), false);
 		foreach (string name in HIDDEN)
-			((GameObject)typeof(MainMenuView).GetField(name).GetValue(menu)).SetActive(false);
+			Part(menu, name).SetActive(false);
+		// the pop-ups, hidden until shown, hold their buttons, each on a panel of its own (the Korean store's buy-levels
+		// pop-up hides its unlock button's); the buy-levels prefabs, active themselves, out of the scene under a hidden holder
+		Transform prefabs = new GameObject("prefabs").transform;
+		prefabs.gameObject.SetActive(false);
+		foreach (Component popup in new Component[] { menu.popUpWindow, menu.popupSignIntoFacebook, menu.popupQuit, menu.popupWithDescriptionAndConfirmButtons, menu.popupStatusMessage, menu.popupBuyAllLevelsPrefab, menu.popupBuyAllLevelsOuyaPrefab, menu.popupBuyAllLevelsAmazonPrefab })
+		{
+			if (popup is PopUpScreenshotsLevels)
+				popup.transform.parent = prefabs;
+			else
+				popup.gameObject.SetActive(false);
+			foreach (FieldInfo f in popup.GetType().GetFields())
+				if (f.GetValue(popup) is Button button)
+					button.transform.parent = Scenes.Under(f.Name + "Panel", popup.transform, Vector3.zero);
+		}
 		// last, as putting a blank on a panel wakes it
 		OnPanels(menu.popupBuyAllLevelsPrefab);
 		OnPanels(menu);
 		foreach (LanguageButton button in menu.languageButtons)
 			button.transform.parent = menu.buttonBackLanguages.transform.parent;
+		// the purchase status's finish button on its message's panel
+		menu.buttonPurchaseFinish.transform.parent = menu.purchaseStatusMessage.transform.parent;
+		foreach (string[] screen in SCREENS)
+		{
+			GameObject first = Part(menu, screen[0]);
+			Transform panel = first.GetComponent<Button>() ? first.transform.parent : first.transform;
+			for (int i = 1; i < screen.Length; i++)
+				Part(menu, screen[i]).transform.parent = panel;
+			// hidden until shown, but the main menu
+			panel.gameObject.SetActive(screen == SCREENS[0]);
+		}
 		Scenes.Grid(buttons, menu.GetComponent<Camera>(), 10);
 	}
 
@@ -1013,6 +1073,13 @@ public class MainMenuArt : MonoBehaviour
 				g.transform.parent = panel;
 			}
 		}
+	}
+
+	// the object of the menu's field named
+	static GameObject Part(MainMenuView menu, string name)
+	{
+		object v = typeof(MainMenuView).GetField(name).GetValue(menu);
+		return v as GameObject ?? ((Component)v).gameObject;
 	}
 
 	// A button: its renderer, its checkmark (with its tick) first, then its text; its place in front of the menu's camera.

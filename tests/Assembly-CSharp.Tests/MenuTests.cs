@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -30,6 +31,12 @@ public class MenuTests : EngineTest
 	static bool MainMenuShown(MainMenuView menu)
 	{
 		return menu.buttonSinglePlayer.transform.parent.parent.gameObject.activeSelf;
+	}
+
+	// every button of the menu that is shown is one of the part's
+	static void OnlyShown(Transform part)
+	{
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Button>().Except(part.GetComponentsInChildren<Button>()).Select(button => button.name));
 	}
 
 	// Scrolls the list until the item sits in its focus zone, as a drag does.
@@ -198,6 +205,7 @@ public class MenuTests : EngineTest
 	public void ButtonsShowTheirPanelAndBackReturns()
 	{
 		MainMenuView menu = Boot();
+		OnlyShown(menu.buttonSinglePlayer.transform.parent.parent);
 		// the mouse: beside the Options button it presses nothing, on it it opens the options
 		Vector3 options = menu.GetComponent<Camera>().WorldToScreenPoint(menu.buttonOptions.transform.position);
 		int pressedAt = Button.lastButtonPressedAt;
@@ -209,6 +217,8 @@ public class MenuTests : EngineTest
 		Engine.Run(30);
 		Assert.True(PanelShown(menu.buttonBackOptions));
 		Assert.False(MainMenuShown(menu));
+		OnlyShown(menu.buttonBackOptions.transform.parent);
+		Assert.All(new[] { menu.buttonBackOptions, menu.buttonSoundToggle, menu.buttonMusicToggle, menu.buttonVfxToggle, menu.buttonJoystickUpToggle, menu.buttonBluetoothToggle, menu.buttonCredits, menu.buttonCharacterSlots, menu.buttonLanguage, menu.buttonCustomizeButtonPositions }, button => Assert.True(button.gameObject.activeInHierarchy, button.name));
 		menu.buttonCredits.ButtonClicked();
 		Assert.True(PanelShown(menu.buttonBackCredits));
 		Assert.False(PanelShown(menu.buttonBackOptions));
