@@ -478,19 +478,15 @@ public class GamePlayArt : MonoBehaviour
 		var places = new List<Transform>();
 		foreach (FieldInfo f in typeof(PauseMenuController).GetFields())
 			if (f.GetValue(pause) is Button button)
-			{
-				button.gameObject.layer = Scenes.GUI;
 				places.Add(button.transform);
-			}
 		places.Add(pause.restartButtonRightTransform);
 		// the upgrade menu's cards: their buttons, their tips' after them
 		CharacterCard[] cards = pause.buttonsCharactersPool.GetComponentsInChildren<CharacterCard>(true);
 		foreach (CharacterCard card in cards)
 			foreach (Button button in new[] { card.buttonSlot, card.buttonUpgrade, card.m_buttonLevelUpOk, card.m_buttonLevelUpCancel, card.m_buttonLastLevelUpOk, card.m_buttonLastLevelUpCancel, card.m_buttonShopTipOk, card.m_buttonShopTipCancel })
-			{
-				button.gameObject.layer = Scenes.GUI;
 				places.Add(button.transform);
-			}
+		foreach (Transform place in places)
+			place.gameObject.layer = Scenes.GUI;
 		foreach (Camera c in FindObjectsOfType<Camera>())
 			c.cullingMask &= ~(1 << Scenes.GUI | 1 << Scenes.POPUP);
 		pause.pauseCamera.cullingMask = 1 << Scenes.GUI;
@@ -531,17 +527,18 @@ public class GamePlayArt : MonoBehaviour
 	// with the cards of the role choice, which stands over the round as they do.
 	static void PopUps(PopUpSystem popUps, GameObject roleChoice)
 	{
+		Vector3 middle = new Vector3(0, 2000, 0);
 		Camera camera = new GameObject("popUpCamera").AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.cullingMask = 1 << Scenes.POPUP;
-		camera.transform.position = new Vector3(0, 2000, -10);
+		camera.transform.position = middle - Vector3.forward * 10;
 		// the three buttons' pop-up holds three (a versus match's end: rematch, new stage, quit)
 		popUps.popupWithThreeButtons.buttons = Scenes.Blanks(3, i => new GameObject("button" + i).AddComponent<Button>());
 		var places = new List<Transform>();
 		foreach (FieldInfo f in typeof(PopUpSystem).GetFields())
 			if (f.GetValue(popUps) is Component window && (window is PopUpWindow || window is PopUpStatusWindow))
 			{
-				window.transform.position = new Vector3(0, 2000, 0);
+				window.transform.position = middle;
 				foreach (FieldInfo b in window.GetType().GetFields())
 					foreach (Button button in b.GetValue(window) as Button[] ?? new[] { b.GetValue(window) as Button })
 						if (button)
@@ -551,7 +548,7 @@ public class GamePlayArt : MonoBehaviour
 						}
 				window.gameObject.SetActive(false);
 			}
-		roleChoice.transform.position = new Vector3(0, 2000, 0);
+		roleChoice.transform.position = middle;
 		foreach (Transform card in roleChoice.transform)
 			places.Add(card);
 		foreach (Transform place in places)

@@ -186,8 +186,8 @@ public class PauseAndInputTests : EngineTest
 		Assert.True(menu.activeInHierarchy);
 
 		// Resume, clicked: the menu goes, the HUD comes back and after the count down the game runs
-		Click(pause.pauseCamera.WorldToScreenPoint(pause.buttonResumeGame.transform.position));
-		Engine.Run(30);
+		Click(pause.buttonResumeGame);
+		Engine.Run(10);
 		Assert.False(menu.activeInHierarchy);
 		Assert.False(gc.InPauseMenu);
 		Assert.True(gc.inputController.buttonLeft.gameObject.activeInHierarchy);
