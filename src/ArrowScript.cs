@@ -68,7 +68,7 @@ public class ArrowScript : BaseWeapon
 
 	public override void  LoadWeaponProperties()
 	{
-		if ( arrowType == ArrowType.KnightArrow ) {
+		if ( arrowType == ArrowType.KnightArrow && owner != null ) {
 			SPEED = owner.characters[0].WeaponSpeed;
 			DAMAGE = owner.characters[0].WeaponDamage;
 		}
