@@ -237,9 +237,12 @@ public static class Scenes
 		layout.jumpButton = Box("Jump", temp, new Vector3(5, -3.5f, 0)).transform;
 		layout.perkButton = Box("Perk", temp, new Vector3(7, -1, 0)).transform;
 		layout.pauseButton = Box("Pause", temp, new Vector3(8, 3.5f, 0)).transform;
+		layout.buttonDianming = Box("Dianming", temp, new Vector3(-3, 3.5f, 0)).transform;
+		layout.buttonChangeRole = Box("ChangeRole", temp, new Vector3(0, 3.5f, 0)).transform;
+		layout.buttonStop = Box("Stop", temp, new Vector3(3, 3.5f, 0)).transform;
 		layout.topLeftUI = Under("TopLeft", temp, Vector3.zero);
 		layout.rageMeter = Under("RageMeter", temp, Vector3.zero);
-		foreach (Transform t in new[] { layout.arrowLeft, layout.arrowRight, layout.attackButton, layout.jumpButton, layout.perkButton, layout.pauseButton })
+		foreach (Transform t in new[] { layout.arrowLeft, layout.arrowRight, layout.attackButton, layout.jumpButton, layout.perkButton, layout.pauseButton, layout.buttonDianming, layout.buttonChangeRole, layout.buttonStop })
 		{
 			t.localScale = Vector3.one * scale;
 			t.GetComponent<BoxCollider>().size = new Vector3(2, 2, 1);

@@ -463,6 +463,21 @@ public class MainGUILayout : MonoBehaviour
 		pauseButtonLocalScale = pauseButton.localScale;
 		pauseButtonColliderCenter = ((BoxCollider)pauseButton.GetComponent<Collider>()).center;
 		pauseButtonColliderSize = ((BoxCollider)pauseButton.GetComponent<Collider>()).size;
+		
+		dianmingButtonLocalPosition = buttonDianming.localPosition;
+		dianmingButtonLocalScale = buttonDianming.localScale;
+		dianmingButtonColliderCenter = ((BoxCollider)buttonDianming.GetComponent<Collider>()).center;
+		dianmingButtonColliderSize = ((BoxCollider)buttonDianming.GetComponent<Collider>()).size;
+		
+		changeRoleButtonLocalPosition = buttonChangeRole.localPosition;
+		changeRoleButtonLocalScale = buttonChangeRole.localScale;
+		changeRoleButtonColliderCenter = ((BoxCollider)buttonChangeRole.GetComponent<Collider>()).center;
+		changeRoleButtonColliderSize = ((BoxCollider)buttonChangeRole.GetComponent<Collider>()).size;
+		
+		stopButtonLocalPosition = buttonStop.localPosition;
+		stopButtonLocalScale = buttonStop.localScale;
+		stopButtonColliderCenter = ((BoxCollider)buttonStop.GetComponent<Collider>()).center;
+		stopButtonColliderSize = ((BoxCollider)buttonStop.GetComponent<Collider>()).size;
 
 		rageMeterLocalPosition = rageMeter.localPosition;
 		rageMeterLocalScale = rageMeter.localScale;
