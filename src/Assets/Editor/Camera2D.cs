@@ -514,7 +514,7 @@ public class Camera2D : MonoBehaviour
                     }
 
                     ZoomInPercent = (xForm.position.z - initialZoomInZPosition) /
-                            (maxZoomOutPosition.z - initialZoomInZPosition);
+                            (Mathf.Max(maxZoomOutZPositionForYLimits, maxZoomOutZPositionForXLimits) - initialZoomInZPosition);
 
                     return true;
                 }
