@@ -821,6 +821,7 @@ public class LevelArt : MonoBehaviour
 				enemy.gameObject.layer = 9;
 				enemy.GetComponent<EnemyModel>().gravity = 40;
 				enemy.GetComponent<EnemyModel>().transformTween.AddComponent<Animation>();
+				enemy.GetComponent<EnemyModel>().monsterRenderer.sharedMaterial = Scenes.NewMaterial();
 			}
 		level.enemySpawnPositionsPool = GameObject.Find("enemySpawnPositions").transform;
 		level.enemySpawnPositionsPool.GetChild(0).position = new Vector3(-8, 8, 0);

@@ -80,6 +80,11 @@ public partial class CharacterTests
 		Engine.Run(30);
 		Assert.True(x - enemy.XForm.position.x > walked * 1.2f);
 
+		// one angry from its first spawn has its own colour again out of rage
+		ObjectPool<EnemyModel> pool = Instantiator.Instance.enemyPools[0];
+		EnemyModel angry = Instantiator.Instance.SpawnEnemySimple(0, pool.Items.FindIndex(e => !e.gameObject.activeSelf), 0, -1, true);
+		angry.IsInRageMode = false;
+		Assert.NotEqual(angry.angryColor, angry.monsterRenderer.sharedMaterial.color);
 	}
 
 	[Fact]
@@ -100,8 +105,8 @@ public partial class CharacterTests
 		Assert.Same(formations[0], pool.GetNextFormation());
 		// a formation's groups in turn, the last one (timeout -1) ending it
 		EnemyFormation first = formations[0];
-		Assert.Equal(-1, first.GetNextGroup().spawnPointIndex);
-		Assert.Equal(-2, first.GetNextGroup().spawnPointIndex);
+		Assert.Equal(1, first.GetNextGroup().spawnPointIndex);
+		Assert.Equal(2, first.GetNextGroup().spawnPointIndex);
 		Assert.Equal(0.5f, first.GetNextGroup().spawnTimeout);
 
 		EnemyFormation last = pool.GetNextRandomFormation();

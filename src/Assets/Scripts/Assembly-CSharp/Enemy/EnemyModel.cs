@@ -149,6 +149,7 @@ public class EnemyModel:IndexedPoolItem
 				if (GamePlayController.Instance.eventsHandler is SinglePlayer) {
 					Instantiator.Instance.SpawnFireTrail (transform, 0.2f);
 				}
+				sharedMaterial = SharedMaterial;
 				monsterRenderer.material.SetColor ("_Color", angryColor);
 			} else {
 				monsterRenderer.sharedMaterial = SharedMaterial;
@@ -780,7 +781,7 @@ public struct EnemyFormationElement
 	{
 		enemyType = enemyT;
 		spawnTimeout = spawnT;
-		spawnPointIndex = -spawnP;
+		spawnPointIndex = spawnP;
 	}
 	public int enemyType;
 	public float spawnTimeout;
