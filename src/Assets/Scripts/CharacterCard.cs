@@ -352,7 +352,9 @@ public class CharacterCard : MonoBehaviour {
 			m_lastUpTimeText1Bkg.SetActive(true);
 			m_lastUpTimeText1.gameObject.SetActive(true);
 			updateLastTime ();
-			updateTexdtByOneSecond();
+			if(ToolsFun.GetInstance().GetCurrentLevelUpState(m_levelUpStateName[m_levelUpIndex]) == 1) {
+				updateTexdtByOneSecond();
+			}
 		} else {
 			m_lastUpTimeText1Bkg.SetActive(false);
 			m_lastUpTimeText1.gameObject.SetActive(false);
