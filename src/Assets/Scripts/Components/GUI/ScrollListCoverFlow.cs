@@ -131,7 +131,9 @@ public class ScrollListCoverFlow : MonoBehaviour {
         }else{
             newPos.y = smoothValue * scrollSpeed;
         }
-        initialPos.y = xForm.localPosition.y;
+        if(orientation == ScrollListOrientation.Horizontal){
+            initialPos.y = xForm.localPosition.y;
+        }
         xForm.localPosition = initialPos - newPos;
         touched = false;
         foreach (TouchGUI touch in InputGUI.touches) {
@@ -166,7 +168,7 @@ public class ScrollListCoverFlow : MonoBehaviour {
                     }
                 }
                 
-                for (int i=1;i<prevSmoothValue.Length;++i){
+                for (int i=prevSmoothValue.Length-1;i>0;--i){
                     prevSmoothValue[i] = prevSmoothValue[i-1];
                 }
                 prevSmoothValue[0] = smoothValue;
