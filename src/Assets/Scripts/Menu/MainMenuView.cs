@@ -125,7 +125,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
         if (buttonOptionsTopLeft) {
             buttonOptionsTopLeft.clicked 			+= OnButtonOptionsClicked;
         }
-        if (buttonMultiplayer)
+        if (buttonMultiplayer && GConst.SteamBuild)
         {
             buttonMultiplayer.clicked 				+= ShowMultiplayerLocalModeMenu;
         }
@@ -375,7 +375,6 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
         }
         foreach (Button button in characterSlots.Items)
         {
-            button.clicked += OnCharacterSlotPressed;
             SetCharacterSlotText(button);
         }
         foreach (HostButton hostArrayItem in hostArray.Items)
