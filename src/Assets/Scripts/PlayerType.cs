@@ -430,6 +430,7 @@ public class PlayerType : MonoBehaviour
 
                 AnimateShoot();
 
+                StopCoroutine("AutomaticShootEffectsCR");
                 StartCoroutine("AutomaticShootEffectsCR");
                 ShootAmmo();
                 
@@ -549,7 +550,7 @@ public class PlayerType : MonoBehaviour
                 break;
         }
 
-        StopCoroutine("AutomaticShootCR");
+        StopCoroutine("AutomaticShootEffectsCR");
 
         if (shootLoopSound)
         {
