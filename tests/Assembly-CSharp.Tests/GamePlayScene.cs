@@ -57,6 +57,12 @@ public static class GamePlayScene
 		Engine.Step();
 	}
 
+	// A finger on the layout editor's plane at a point, in a phase of its touch.
+	public static Touch TouchAt(GUILayoutCreator editor, float x, float y, TouchPhase phase)
+	{
+		return new Touch { position = Camera.main.WorldToScreenPoint(editor.transform.TransformPoint(new Vector3(x, y, 0f))), phase = phase };
+	}
+
 	public static void Near(Vector3 expected, Vector3 actual)
 	{
 		Assert.True((expected - actual).magnitude < 0.001f, expected + " != " + actual);

@@ -110,6 +110,13 @@ public class PauseAndInputTests : EngineTest
 		// dragged: the button follows the finger, but not off the screen
 		GamePlayScene.Drag(editor, 5.3f, -3.2f);
 		GamePlayScene.Near(new Vector3(5.3f, -3.2f, 0f), editor.jump.transform.localPosition);
+		// a finger put on it and moved takes it along (then back)
+		Engine.SetTouches(GamePlayScene.TouchAt(editor, 5.3f, -3.2f, TouchPhase.Began));
+		Engine.Step();
+		Engine.SetTouches(GamePlayScene.TouchAt(editor, 5.6f, -2.9f, TouchPhase.Moved));
+		Engine.Step();
+		GamePlayScene.Near(new Vector3(5.6f, -2.9f, 0f), editor.jump.transform.localPosition);
+		GamePlayScene.Drag(editor, 5.3f, -3.2f);
 		GamePlayScene.Drag(editor, -9.8f, -3.5f);
 		GamePlayScene.Near(new Vector3(-9f, -3.5f, 0f), editor.arrowLeft.transform.localPosition);
 

@@ -68,9 +68,9 @@ public class DraggButton :MonoBehaviour
 			}
 			foreach (var touch in InputGUI.touches) {
 				
-				if(touch.phase==TouchPhase.Began){
+				if(touch.phase==TouchPhase.Began || touch.phase==TouchPhase.Moved){
 					//is button hit
-					if(draggCollider==null){
+					if(draggCollider==null && touch.phase==TouchPhase.Began){
 						draggCollider=InputGUI.GetHitCollider(touch.position,cameraUsed);	
 					}
 					
