@@ -265,6 +265,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
                     aHostArray.Items[hostButtonCount].HostInfoProperty = hostInfoMessagesReceived[hostButtonCount];
                     aHostArray.Items[hostButtonCount].buttonText.SetText(hostInfoMessagesReceived[hostButtonCount].serverName + "\n" + Language.Instance.GetText("MAX_LEVEL_UNLOCKED") + ": " + Language.Instance.GetText(hostInfoMessagesReceived[hostButtonCount].maxLevelUnlockedName));
                 }
+                for (int hostButtonCount = Mathf.Min(hostInfoMessagesReceivedCount, aHostArray.Items.Count); hostButtonCount < aHostArray.Items.Count; hostButtonCount++)
+                {
+                    aHostArray.Items[hostButtonCount].gameObject.SetActive(false);
+                }
             }
             
             aStatusTextMesh.gameObject.SetActive(hostInfoMessagesReceivedCount == 0);
