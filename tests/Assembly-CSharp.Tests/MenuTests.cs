@@ -127,6 +127,7 @@ public class MenuTests : EngineTest
 		Assert.True(controls.parentCustomizeControls.activeSelf);
 		Assert.Equal("UpArrow", controls.customizeKeyJump.label.text);
 		Assert.Equal("JoystickButton0", controls.customizeKeyJumpSecondary.label.text);
+		Assert.Equal("UpArrow", controls.customizeKeyUpNAV.label.text);
 
 		// the jump: chosen, it waits for a key while the others are off
 		Click(menu, controls.customizeKeyJump);

@@ -56,8 +56,8 @@ public class CustomizeControlsMenu : MonoBehaviour
 		dictionary.Add(customizeKeyRightSecondary, new ButtonStruct("Right", 2));
 		dictionary.Add(customizeKeyRightNAV, new ButtonStruct("RightNAV", 1));
 		dictionary.Add(customizeKeyLeftNAV, new ButtonStruct("LeftNAV", 1));
-		dictionary.Add(customizeKeyUpNAV, new ButtonStruct("DownNAV", 1));
-		dictionary.Add(customizeKeyDownNAV, new ButtonStruct("UpNAV", 1));
+		dictionary.Add(customizeKeyUpNAV, new ButtonStruct("UpNAV", 1));
+		dictionary.Add(customizeKeyDownNAV, new ButtonStruct("DownNAV", 1));
 		dictionary.Add(customizeKeyPerk, new ButtonStruct("Perk", 1));
 		dictionary.Add(customizeKeySelectNAV, new ButtonStruct("SelectNAV", 1));
 		buttonToInputKey = dictionary;
