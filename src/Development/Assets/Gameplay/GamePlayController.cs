@@ -323,8 +323,8 @@ public class GamePlayController : MonoBehaviour {
                 && GConst.UNLOCK_ORDER[i] != PlayerType.CharacterType.PerkSlots
                 && GConst.UNLOCK_ORDER[i] != PlayerType.CharacterType.Unknown)
             {
-                string key_identifier = "CharacterUnlocked" + (PlayerType.CharacterType)i;
-                PrefKeeper.SetValueCSPM("CharacterUnlocked" + (PlayerType.CharacterType)i, true);
+                string key_identifier = "CharacterUnlocked" + GConst.UNLOCK_ORDER[i];
+                PrefKeeper.SetValueCSPM("CharacterUnlocked" + GConst.UNLOCK_ORDER[i], true);
                 PrefKeeper.SetCharacterUnlock(key_identifier, true);
                 playerController.unlockedCharacters.Add(GConst.UNLOCK_ORDER[i]);
             }
