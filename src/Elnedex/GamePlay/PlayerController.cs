@@ -725,7 +725,7 @@ public class PlayerController : MonoBehaviour {
     public void DeactivatePlayerControllerGC(int id) {
         if (playerID.Equals(id)) {
             DeactivateCharactersChilds();
-            gameObject.SetActive(true);
+            gameObject.SetActive(false);
         }
     }
 
