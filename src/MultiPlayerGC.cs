@@ -1331,7 +1331,10 @@ public class MultiPlayerGC : BaseGameMode
     public override void OnMuffinFallThroughHole(MuffinScript muffinScript)
     {
         DebugMuffin.LogError("a muffin felt into the pit");
-        OnPlayerTouchedMuffin(RemotePlayerController, muffinScript);
+        if (isOnlineMultiplayerServer)
+        {
+            PlayerTouchedMuffin(muffinScript, RemotePlayerController);
+        }
     }
 
     public override void OnFinishedUpdatingXPBar(PauseMenuController pauseMenuController, int displayPlayerLevel)

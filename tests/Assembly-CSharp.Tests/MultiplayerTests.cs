@@ -173,6 +173,13 @@ public class MultiplayerTests : EngineTest
 		mp.PlayerTouchedMuffinGC(Bytes(1, 2, 0f, 2f, 0f, 0, (int)PlayerType.CharacterType.Gnome));
 		Assert.Equal("1\n2", MuffinCount());
 
+		// a muffin that falls into the pit, far from both, is taken for him by the server
+		Engine.Run(60);
+		muffin = Instantiator.Instance.muffinPools[0][0];
+		mp.OnMuffinFallThroughHole(muffin);
+		Assert.False(muffin.gameObject.activeSelf);
+		Assert.Equal("1\n3", MuffinCount());
+
 		// dying behind loses the round
 		mp.OnPlayerDied(local);
 		Engine.Run(2);
