@@ -61,6 +61,7 @@ public class PopUpSystem : MonoBehaviour
 	private List<PopUpMessage> messageList;
 	private List<PopUpMessage> messageAchievementsList;
 	private List<int> shownMessageIndexes;
+	private Dictionary<PopUpMessage, int> popupDataByMessage = new Dictionary<PopUpMessage, int>();
 
 	private int messageIndex = 0;
 	private bool showingMessage = false;
@@ -154,6 +155,7 @@ public class PopUpSystem : MonoBehaviour
 		thumbMessage.soundAppear = sound;
 		thumbMessage.fadeToColor = fadeToColor;
 		window.PopupData = characterNr;
+		popupDataByMessage[thumbMessage] = characterNr;
 		
 		messageList.Add(thumbMessage);
 	}
@@ -208,6 +210,7 @@ public class PopUpSystem : MonoBehaviour
 		simpleMessage.onMessageShow = onMessageShow;
 		simpleMessage.soundAppear = sound;
 		window.PopupData = unlockedLevelNr;
+		popupDataByMessage[simpleMessage] = unlockedLevelNr;
 		messageList.Add(simpleMessage);
 	}
 
@@ -223,6 +226,7 @@ public class PopUpSystem : MonoBehaviour
 		simpleMessage.thumbTexture = ColorTexture;
 		simpleMessage.soundAppear = sound;
 		window.PopupData = unlockedLevelNr;
+		popupDataByMessage[simpleMessage] = unlockedLevelNr;
 		
 		string doNotHidePanel = Language.Instance.GetText("TUTORIAL_FOREST_UNLOCKED_POPUP");
 		if (message.Equals(doNotHidePanel))
@@ -290,6 +294,10 @@ public class PopUpSystem : MonoBehaviour
 			tutorialGranny.SetActive(true);
 		}
 		
+		if (popupDataByMessage.ContainsKey(message))
+		{
+			message.popUpWindow.PopupData = popupDataByMessage[message];
+		}
 		message.Show();
 		BlockButtons = true;
 		if (!GamePlayController.Instance.InPauseMenu)
