@@ -269,14 +269,14 @@ public class AchievementManager {
 					PostAchivement(achId, achName, 100, highscore);
 					PopUpPostedAchivements();
 				} else {
-					PostAchivement(achId, achName, (Mathf.Clamp01((float)highscore / (float)50) * 100), highscore);
+					Achievements.PostAchievement(achId, Mathf.Clamp01((float)highscore / (float)50) * 100, highscore);
 				}
 			} else {
 				if (highscore >= 1000) {
 					PostAchivement(achId, achName, 100, highscore);
 					PopUpPostedAchivements();
 				} else {
-					PostAchivement(achId, achName, (Mathf.Clamp01((float)highscore / (float)1000) * 100), highscore);
+					Achievements.PostAchievement(achId, Mathf.Clamp01((float)highscore / (float)1000) * 100, highscore);
 				}
 			}
 		}
@@ -654,7 +654,7 @@ public class AchievementManager {
 				PopUpPostedAchivements();
 			} else {
 				PrefsWriter.SetValue<int>(achId, calcCounter);
-				PostAchivement(achId, achName, calcCounter);
+				Achievements.PostAchievement(achId, Mathf.Clamp01((float)calcCounter / (float)10) * 100, calcCounter);
 			}
 		}
 	}

@@ -206,6 +206,9 @@ public class MultiplayerTests : EngineTest
 		Assert.True(Popup("YOU_WIN_THIS_ROUND"));
 		Assert.True(Popup("YOU_WIN"));
 		Assert.Equal(1, PrefsWriter.GetValue<int>("1196852", 0));
+		// and is one of the ten in a row that "Hard to Kill" needs, not yet that achievement
+		Assert.Equal(1, PrefsWriter.GetValue<int>("0", 0));
+		Assert.False(PrefsWriter.GetValue("0_POSTED", false));
 		NoExceptions();
 	}
 
