@@ -164,6 +164,8 @@ public class LevelModuleController : MonoBehaviour
   private void UpdateHeightReached (PlayerController pc)
   {
     if (pc.Alive) {
+      if (playerInitialPosition == -Vector3.one)
+        playerInitialPosition = pc.XForm.position;
       float height = pc.XForm.position.y - playerInitialPosition.y;
       if (height > GamePlayController.Handler.HeightReached && playerInitialPosition != -Vector3.one) {
         GamePlayController.Handler.HeightReached = height;
