@@ -1118,6 +1118,8 @@ public class UIScrollList : MonoBehaviour, IUIObject
 				items[i].Index = i;
 			}
 		}
+
+		if(spacingAtEnds > 0) contentExtents += spacingAtEnds - itemSpacing;
 	}
 
     protected void ClipItems()
@@ -1199,7 +1201,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
             {
                 itemxpos = items[test].transform.localPosition.x;
 
-                if (items[test].TopLeftEdge.x - itemxpos <= clipMax)
+                if (items[test].TopLeftEdge.x + itemxpos <= clipMax)
                 {
                     --test;
 
@@ -1207,7 +1209,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
                     {
                         itemxpos = items[test].transform.localPosition.x;
 
-                        if (items[test].TopLeftEdge.x - itemxpos > clipMax)
+                        if (items[test].TopLeftEdge.x + itemxpos > clipMax)
                             break;
                     }
 
@@ -1219,7 +1221,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
                     {
                         itemxpos = items[test].transform.localPosition.x;
 
-                        if (items[test].TopLeftEdge.x - itemxpos <= clipMax)
+                        if (items[test].TopLeftEdge.x + itemxpos <= clipMax)
                         {
                             firstVisItem = items[test];
                             break;
@@ -1233,7 +1235,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
                     firstVisItem.Show();
 
 				    itemxpos = firstVisItem.transform.localPosition.x;
-				    if (firstVisItem.TopLeftEdge.x - itemxpos > clipMin)
+				    if (firstVisItem.TopLeftEdge.x + itemxpos > clipMin)
 				    {
 				    	
 					    test = firstVisItem.Index + 1;
@@ -1241,7 +1243,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
 					    {
 						    itemxpos = items[test].transform.localPosition.x;
 						    
-						    if (items[test].TopLeftEdge.x - itemxpos <= clipMin)
+						    if (items[test].TopLeftEdge.x + itemxpos <= clipMin)
 						    {
 							    items[test].Show();
 							    tempVisItems.Add(items[test]);
@@ -1522,7 +1524,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
 			{
 				itemxpos = items[testIndex].transform.localPosition.x;
 				
-				if (items[testIndex].TopLeftEdge.x - itemxpos <= viewableClipMax)
+				if (items[testIndex].TopLeftEdge.x + itemxpos <= viewableClipMax)
 				{
 					--testIndex;
 					
@@ -1530,7 +1532,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
 					{
 						itemxpos = items[testIndex].transform.localPosition.x;
 						
-						if (items[testIndex].TopLeftEdge.x - itemxpos > viewableClipMax)
+						if (items[testIndex].TopLeftEdge.x + itemxpos > viewableClipMax)
 							break;
 					}
 					
@@ -1542,7 +1544,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
 					{
 						itemxpos = items[testIndex].transform.localPosition.x;
 						
-						if (items[testIndex].TopLeftEdge.x - itemxpos <= viewableClipMax)
+						if (items[testIndex].TopLeftEdge.x + itemxpos <= viewableClipMax)
 						{
 							focusedItem = items[testIndex];
 							break;
