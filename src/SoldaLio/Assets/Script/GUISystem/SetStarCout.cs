@@ -71,6 +71,7 @@ public class SetStarCout : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{	      
+		buttonUpgrade.clicked -= OnButtonUpgradeClicked;
 		buttonUpgrade.clicked += OnButtonUpgradeClicked;
 	}
 	
@@ -83,6 +84,8 @@ public class SetStarCout : MonoBehaviour
 		if (bUnlock)
 		{
 			characterStatus = CharacterStatus.Unlocked;
+			buttonUpgrade.m_enabled = true;
+			buttonUpgrade.clicked -= OnButtonUpgradeClicked;
 			buttonUpgrade.clicked += OnButtonUpgradeClicked;
         }
 		else
@@ -105,6 +108,9 @@ public class SetStarCout : MonoBehaviour
 		}
 		else
 		{
+		    star1.gameObject.SetActive(true);
+		    star2.gameObject.SetActive(true);
+		    star3.gameObject.SetActive(true);
 		    SetStarsLevel(currentLevel + 1);
 		}
 	}
