@@ -167,6 +167,8 @@ public class GamePlayButton : MonoBehaviour {
 	void OnEnable()
 	{
 		realTimeWithBillMaher = Time.realtimeSinceStartup;
+		if (beginScale == Vector3.zero)
+			beginScale = transform.localScale;
 	}
 
 	#endregion
