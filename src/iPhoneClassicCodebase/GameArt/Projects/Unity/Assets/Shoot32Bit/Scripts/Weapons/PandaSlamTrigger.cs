@@ -136,7 +136,7 @@ public class PandaSlamTrigger : BaseWeapon {
 					EnemyModel victim = hit.transform.GetComponent<EnemyModel>();
 					if(victim && !victim.isDead && owner.Alive) {
 						victim.ForcePushback(new Vector2(50, dir));
-						victim.ApplyDamage(new WeaponTable.AttackInfo(DAMAGE, owner, dir, PlayerType.CharacterType.Panda));
+						victim.ApplyDamage(new WeaponTable.AttackInfo(DAMAGE * (range - hit.distance) / range, owner, dir, PlayerType.CharacterType.Panda));
 					}
 				}
 			}
