@@ -26,7 +26,8 @@ public class ShotgunEmitter : BaseWeaponEmitter {
 			for(int i = 0; i < particles.Length; i++) {
 				Collider[] colls = Physics.OverlapSphere(particles[i].position, 0.4f);
 				foreach(Collider col in colls) {
-					if(col.gameObject.layer == 9) {
+					if(col.gameObject.layer == 9 && !enemiesHit.Contains(col.gameObject)) {
+						enemiesHit.Add(col.gameObject);
 						float dir = 0;
 						if(col.transform.position.x < xForm.position.x) {
 							dir = -1;
@@ -45,6 +46,7 @@ public class ShotgunEmitter : BaseWeaponEmitter {
 	public override void StartEmitting()
 	{
 		StopCoroutine("EnemyCollisionTest");
+		enemiesHit.Clear();
 		StartCoroutine("EnemyCollisionTest");
 		if(GetComponent<ParticleEmitter>())
 			GetComponent<ParticleEmitter>().Emit();
