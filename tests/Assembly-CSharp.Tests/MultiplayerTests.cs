@@ -173,6 +173,13 @@ public class MultiplayerTests : EngineTest
 		mp.PlayerTouchedMuffinGC(Bytes(1, 2, 0f, 2f, 0f, 0, (int)PlayerType.CharacterType.Gnome));
 		Assert.Equal("1\n2", MuffinCount());
 
+		// a muffin that falls into the pit, far from both, is taken for him by the server
+		Engine.Run(60);
+		muffin = Instantiator.Instance.muffinPools[0][0];
+		mp.OnMuffinFallThroughHole(muffin);
+		Assert.False(muffin.gameObject.activeSelf);
+		Assert.Equal("1\n3", MuffinCount());
+
 		// dying behind loses the round
 		mp.OnPlayerDied(local);
 		Engine.Run(2);
@@ -199,6 +206,9 @@ public class MultiplayerTests : EngineTest
 		Assert.True(Popup("YOU_WIN_THIS_ROUND"));
 		Assert.True(Popup("YOU_WIN"));
 		Assert.Equal(1, PrefsWriter.GetValue<int>("1196852", 0));
+		// and is one of the ten in a row that "Hard to Kill" needs, not yet that achievement
+		Assert.Equal(1, PrefsWriter.GetValue<int>("0", 0));
+		Assert.False(PrefsWriter.GetValue("0_POSTED", false));
 		NoExceptions();
 	}
 
