@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The enemies of the level's pools (issue 7): flying, the lava ball, kills, rage, the waves.
+// The enemies of the level's pools: flying, the lava ball, kills, rage, the waves.
 public partial class CharacterTests
 {
 	[Fact]

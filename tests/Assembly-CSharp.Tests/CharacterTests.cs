@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// The characters (issue 7), played in a round of level 2 as the host's GamePlay scene starts it, with no enemy waves:
+// The characters, played in a round of level 2 as the host's GamePlay scene starts it, with no enemy waves:
 // the player on the level's floor, facing left (the first muffin is down to the right), each test placing its own
 // enemies and playing by the keys.
 public partial class CharacterTests : EngineTest

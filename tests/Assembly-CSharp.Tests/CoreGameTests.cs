@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The core files' jobs that run in the GamePlay scene (issue 4): the saved progress the game reads, achievements,
+// The core files' jobs that run in the GamePlay scene: the saved progress the game reads, achievements,
 // the loading screen's statistics.
 public class CoreGameTests : EngineTest
 {

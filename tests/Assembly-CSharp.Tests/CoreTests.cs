@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The game's core classes (issue 4): saved progress, sound options, scene changes, texts and input.
+// The game's core classes: saved progress, sound options, scene changes, texts and input.
 public class CoreTests : EngineTest
 {
 	[Fact]

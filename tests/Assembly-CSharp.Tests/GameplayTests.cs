@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The gameplay's jobs (issue 6), run in the GamePlay scene and a level scene through the engine stand-in.
+// The gameplay's jobs, run in the GamePlay scene and a level scene through the engine stand-in.
 public class GameplayTests : EngineTest
 {
 	static SinglePlayer Mode

@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The two-player modes (issue 9). There is one engine and no peer: the test plays the other player's side by calling
+// The two-player modes. There is one engine and no peer: the test plays the other player's side by calling
 // the receiving methods with what the other side's sending methods make.
 public class MultiplayerTests : EngineTest
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Pause menu, gameplay input, touch-button layout, tutorial and camera (issue 8).
+// Pause menu, gameplay input, touch-button layout, tutorial and camera.
 public class PauseAndInputTests : EngineTest
 {
 	public override void Dispose()

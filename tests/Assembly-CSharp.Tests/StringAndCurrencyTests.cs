@@ -1,6 +1,6 @@
 using Xunit;
 
-// The message encoding the network modes share, and the store's currency symbols (issue 2).
+// The message encoding the network modes share, and the store's currency symbols.
 public class StringAndCurrencyTests
 {
 	[Fact]
