@@ -87,8 +87,8 @@ public class MultiPlayerGC : BaseGameMode
     private double pingRequestTime = 0;
     private double pingResponseTime = 0;
     private float lastNetworkLag = 0;
-    private List<object> l = new List<object>();
-    private List<object> list = new List<object>();
+    private List<object> enemyValues = new List<object>();
+    private List<object> playerValues = new List<object>();
     public float updateInterval = 0.5F;
     static float averageNetworkLag = 0;
     protected bool isOnlineMultiplayerServer = false;
@@ -455,7 +455,7 @@ public class MultiPlayerGC : BaseGameMode
     [RPC]
     public void ActivatePlayerRPC(int playerID)
     {
-        Vector3 spawnPosition = gc.playerSpawnPositions[(int)playerID].position;
+        Vector3 spawnPosition = gc.playerSpawnPositions[playerID].position;
         playerControllers[playerID].SetPosition(spawnPosition);
         playerControllers[playerID].ActivateGO();
         bool allPlayersAreActive = true;
@@ -675,7 +675,7 @@ public class MultiPlayerGC : BaseGameMode
     [RPC]
     public void InitPlayerRPC(int playerId)
     {
-        PlayerController pc = playerControllers[(int)playerId];
+        PlayerController pc = playerControllers[playerId];
         if (!pc.IsLocal)
         {
             StartCoroutine(WaitToTouchGroundInitPlayers(pc));
@@ -795,13 +795,13 @@ public class MultiPlayerGC : BaseGameMode
     [RPC]
     void ExplodeLavaBallRPC(int aType, int aIndex)
     {
-        EnemyLavaBall ell = (EnemyLavaBall)Instantiator.Instance.enemyPools[aType][aIndex];
-        if (!ell.IsDead && ell.fragmentsBouncer)
+        EnemyLavaBall lavaBall = (EnemyLavaBall)Instantiator.Instance.enemyPools[aType][aIndex];
+        if (!lavaBall.IsDead && lavaBall.fragmentsBouncer)
         {
-            ell.fragmentsBouncer.transform.position = ell.XForm.position;
-            ell.fragmentsBouncer.transform.rotation = ell.XForm.rotation;
-            ell.fragmentsBouncer.gameObject.SetActive(true);
-            ell.fragmentsBouncer.ExplodeFragments(ell.CharacterController.velocity);
+            lavaBall.fragmentsBouncer.transform.position = lavaBall.XForm.position;
+            lavaBall.fragmentsBouncer.transform.rotation = lavaBall.XForm.rotation;
+            lavaBall.fragmentsBouncer.gameObject.SetActive(true);
+            lavaBall.fragmentsBouncer.ExplodeFragments(lavaBall.CharacterController.velocity);
         }
     }
 
@@ -1484,7 +1484,7 @@ public class MultiPlayerGC : BaseGameMode
         //We have a threshold defining whether players are too close together
         //Then it doesn't matter which of the two touched the muffin, but we should
         //still pick the object on this client.
-        if (distSqr <= DIST_THRESHOLD_SQR * (float)Time.deltaTime)
+        if (distSqr <= DIST_THRESHOLD_SQR * Time.deltaTime)
         {
             if (isOnlineMultiplayerServer)
             {
@@ -1502,7 +1502,7 @@ public class MultiPlayerGC : BaseGameMode
         aMuffin.gameObject.SetActive(false);
         Vector3 validSpawnPosition = GetValidMuffinSpawnPosition();
         int newPlayerCharacter = (int)GetNewRandomCharacterType(aPC);
-        int newMuffinToActivate = (int)inst.muffinPools[0].GetNextObject().PoolIndex;
+        int newMuffinToActivate = inst.muffinPools[0].GetNextObject().PoolIndex;
         TestGCWithRPC.Instance.SendMessageToAllPeersWithBytes("PlayerTouchedMuffinGC", StringUtils.GetBytesFromParams(aPC.PlayerID, aMuffin.PoolIndex, validSpawnPosition.x, validSpawnPosition.y, validSpawnPosition.z, newMuffinToActivate, newPlayerCharacter));
         PlayerTouchedMuffinRPC(aPC.PlayerID, aMuffin.PoolIndex, validSpawnPosition.x, validSpawnPosition.y, validSpawnPosition.z, newMuffinToActivate, newPlayerCharacter);
     }
@@ -1982,19 +1982,19 @@ public class MultiPlayerGC : BaseGameMode
         for (int i = 0; i < inst.activeEnemies.Count; i++)
         {
             EnemyModel enemy = inst.activeEnemies[i];
-            l.Clear();
+            enemyValues.Clear();
             if (enemy != null)
             {
                 thereAreActiveEnemies = true;
                 int poolIndex = enemy.PoolIndex;
                 int enemyType = enemy.EnemyType();
                 Vector2 position = enemy.Position;
-                l.Add(poolIndex);
-                l.Add(enemyType);
-                l.Add(position.x);
-                l.Add(position.y);
-                l.Add(enemy.MovementDirectionSign);
-                enemyWritter.Write(l);
+                enemyValues.Add(poolIndex);
+                enemyValues.Add(enemyType);
+                enemyValues.Add(position.x);
+                enemyValues.Add(position.y);
+                enemyValues.Add(enemy.MovementDirectionSign);
+                enemyWritter.Write(enemyValues);
             }
         }
         if (thereAreActiveEnemies)
@@ -2015,14 +2015,14 @@ public class MultiPlayerGC : BaseGameMode
             Vector2 movement = gc.playerController.movementVector;
             playerMemoryStream = new MemoryStream();
             playerWritter = new JsonWriter(playerMemoryStream);
-            list.Clear();
-            list.Add(position.x);
-            list.Add(position.y);
-            list.Add(movement.x);
-            list.Add(movement.y);
-            list.Add(gc.playerController.shootButton);
-            list.Add(gc.playerController.jumpStartButton);
-            playerWritter.Write(list);
+            playerValues.Clear();
+            playerValues.Add(position.x);
+            playerValues.Add(position.y);
+            playerValues.Add(movement.x);
+            playerValues.Add(movement.y);
+            playerValues.Add(gc.playerController.shootButton);
+            playerValues.Add(gc.playerController.jumpStartButton);
+            playerWritter.Write(playerValues);
             playerWritter.TextWriter.Flush();
             byte[] data = playerMemoryStream.GetBuffer();
             playerMemoryStream.Close();
@@ -3006,10 +3006,10 @@ public class MultiPlayerGC : BaseGameMode
 
     public void InstantiatePlayerController(string id)
     {
-        int ai = int.Parse(id);
-        PlayerController pc = (PlayerController)Instantiate(pcPrefab, gc.playerSpawnPositions[ai].position, Quaternion.identity);
+        int playerId = int.Parse(id);
+        PlayerController pc = (PlayerController)Instantiate(pcPrefab, gc.playerSpawnPositions[playerId].position, Quaternion.identity);
         pc.IsLocal = false;
-        pc.PlayerID = ai;
+        pc.PlayerID = playerId;
         playerRadarDots.Add(gc.AttachRadarDotToTransform(pc.gameObject.transform, gc.playerRadarDotTransform, gc.playerRadarDot));
         pc.Deactivate();
         pc.ShowAndSpawn();
@@ -3088,7 +3088,7 @@ public class MultiPlayerGC : BaseGameMode
         //We have a threshold defining whether players are too close together
         //Then it doesn't matter which of the two touched the gift, but we should
         //still pick the object on this client.
-        if (distSqr <= DIST_THRESHOLD_SQR * (float)Time.deltaTime)
+        if (distSqr <= DIST_THRESHOLD_SQR * Time.deltaTime)
         {
             if (isOnlineMultiplayerServer)
             {

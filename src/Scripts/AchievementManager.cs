@@ -1246,24 +1246,24 @@ public class AchievementManager {
 	
 	
 	public static void PlayerDeadLoadingTipsUpdate(PlayerType pt) {
-		int typeref = (int)pt.PlayerCharacterType;
+		int characterIndex = (int)pt.PlayerCharacterType;
 		
-		int oldval_knightDeadMan = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>("deadManWalking_" + GConst.CHARACTER_NAMES[typeref], 0);
-		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("deadManWalking_" + GConst.CHARACTER_NAMES[typeref], oldval_knightDeadMan + 1);
+		int previousCount = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>("deadManWalking_" + GConst.CHARACTER_NAMES[characterIndex], 0);
+		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("deadManWalking_" + GConst.CHARACTER_NAMES[characterIndex], previousCount + 1);
 	}
 
 	
 	public static void PlayerUsedLoadingTipsUpdate(PlayerType pt) {
-		int typeref = (int)pt.PlayerCharacterType;
+		int characterIndex = (int)pt.PlayerCharacterType;
 		
-		int oldval_knightDeadMan = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>("UserUsed_" + GConst.CHARACTER_NAMES[typeref], 0);
-		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("UserUsed_" + GConst.CHARACTER_NAMES[typeref], oldval_knightDeadMan + 1);
+		int previousCount = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>("UserUsed_" + GConst.CHARACTER_NAMES[characterIndex], 0);
+		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("UserUsed_" + GConst.CHARACTER_NAMES[characterIndex], previousCount + 1);
 	}
 	
 	public static void PlayerKillLoadingTipsUpdate(PlayerType pt) {
-		int typeref = (int)pt.PlayerCharacterType;
+		int characterIndex = (int)pt.PlayerCharacterType;
 		
-		int oldval_knightDeadMan = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>("KillerOnTheRoad_" + GConst.CHARACTER_NAMES[typeref], 0);
-		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("KillerOnTheRoad_" + GConst.CHARACTER_NAMES[typeref], oldval_knightDeadMan + pt.STATS_KILL_COUNT);
+		int previousCount = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>("KillerOnTheRoad_" + GConst.CHARACTER_NAMES[characterIndex], 0);
+		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("KillerOnTheRoad_" + GConst.CHARACTER_NAMES[characterIndex], previousCount + pt.STATS_KILL_COUNT);
 	}
 }

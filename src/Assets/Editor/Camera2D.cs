@@ -18,7 +18,7 @@ public class Camera2D : MonoBehaviour
     private Transform xForm;
     private Transform mainCameraTransform;
 
-    private Vector2 targetp;
+    private Vector2 targetPosition;
     private Camera mainCamera;
 
     private float originalSpringiness;
@@ -346,23 +346,23 @@ public class Camera2D : MonoBehaviour
         if (TargetTransform != null && TargetTransform.gameObject.activeInHierarchy)
         {
 
-            targetp = TargetTransform.position;
-            targetp.y += yOffset;
+            targetPosition = TargetTransform.position;
+            targetPosition.y += yOffset;
 
         }
         else
         {
-            targetp = Vector2.zero;
+            targetPosition = Vector2.zero;
         }
 
-        targetp.x = Mathf.Clamp(targetp.x, CameraLimitLeft(), CameraLimitRight());
-        targetp.y = Mathf.Clamp(targetp.y, CameraLimitDown(), CameraLimitUp());
+        targetPosition.x = Mathf.Clamp(targetPosition.x, CameraLimitLeft(), CameraLimitRight());
+        targetPosition.y = Mathf.Clamp(targetPosition.y, CameraLimitDown(), CameraLimitUp());
 
-        float distance = Vector2.Distance(targetp, posNoZ);
+        float distance = Vector2.Distance(targetPosition, posNoZ);
 
         if (distance > followHang)
         {
-            return new Vector3(targetp.x, targetp.y, xForm.position.z);
+            return new Vector3(targetPosition.x, targetPosition.y, xForm.position.z);
         }
         else
         {

@@ -532,12 +532,12 @@ public class CharacterCard : MonoBehaviour {
 
 
 	private void updateLastTime() {
-		int second = ToolsFun.GetInstance().GetLastSecond(gameObject.name.ToString(), currentLevel, m_levelUpIndex);
-		if(second <= 0) {
+		int secondsLeft = ToolsFun.GetInstance().GetLastSecond(gameObject.name.ToString(), currentLevel, m_levelUpIndex);
+		if(secondsLeft <= 0) {
 			levelUp ();
 		} else {
-			int hour = second / 3600;
-			int remain = second % 3600;
+			int hour = secondsLeft / 3600;
+			int remain = secondsLeft % 3600;
 			int minute = remain / 60;
 			int s = remain - minute * 60;
 			if(m_levelUpTimeText){

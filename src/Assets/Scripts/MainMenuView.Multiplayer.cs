@@ -39,9 +39,9 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
     }
 
     private IEnumerator ShutdownTimer() {
-        var T = 3f;
-        while (T > 0f) {
-            T -= Time.deltaTime;
+        var secondsLeft = 3f;
+        while (secondsLeft > 0f) {
+            secondsLeft -= Time.deltaTime;
             yield return null;
         }
         Application.OpenURL("http://www.studio.example/faq/");

@@ -535,11 +535,11 @@ internal class MultiPlayerCOOPGC : MultiPlayerGC {
 		MuffinSpawnPoint spawnPoint = GetValidMuffinSpawnPosition(aMuffin, pickUpItsOwn);
 		Vector3 position = GetSpawnPoint(spawnPoint);
 		int newCharacter = (int)GetNewRandomCharacterType(aPC);
-		int copy = inst.muffinPools[0].GetNextObject().PoolIndex;
+		int newMuffinIndex = inst.muffinPools[0].GetNextObject().PoolIndex;
 		int spawnPointIndex = inst.muffinSpawnPositions.Items.IndexOf(spawnPoint);
 
-		TestGCWithRPC.Instance.SendMessageToAllPeersWithBytes("PlayerTouchedMuffinGC", StringUtils.GetBytesFromParams(aPC.PlayerID, aMuffin.PoolIndex, position.x, position.y, position.z, copy, newCharacter, spawnPointIndex));
-		PlayerTouchedMuffinRPC(aPC.PlayerID, aMuffin.PoolIndex, position.x, position.y, position.z, copy, newCharacter, spawnPointIndex);
+		TestGCWithRPC.Instance.SendMessageToAllPeersWithBytes("PlayerTouchedMuffinGC", StringUtils.GetBytesFromParams(aPC.PlayerID, aMuffin.PoolIndex, position.x, position.y, position.z, newMuffinIndex, newCharacter, spawnPointIndex));
+		PlayerTouchedMuffinRPC(aPC.PlayerID, aMuffin.PoolIndex, position.x, position.y, position.z, newMuffinIndex, newCharacter, spawnPointIndex);
 
 	}
 

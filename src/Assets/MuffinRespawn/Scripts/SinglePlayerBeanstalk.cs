@@ -103,7 +103,7 @@ public class SinglePlayerBeanstalk : SinglePlayer
         DifficultyManager.LastRunMuffinsCollected = this.MuffinsGathered;
         this.gc.pauseMenuController.MuffinCountSet(Mathf.RoundToInt(this.heightReached));
 
-        bool isIt = ItsAnewHighScore(this.heightReached);
+        bool isNewHighScore = ItsAnewHighScore(this.heightReached);
 
         MuffinsGatheredWithoutEnemyKill = 0;
 
@@ -125,7 +125,7 @@ public class SinglePlayerBeanstalk : SinglePlayer
         ShowPerkSelectionMenu();
 
         
-        if (isIt)
+        if (isNewHighScore)
         {
             int level     = this.gc.LEVEL_ACTUALLY_LOADED;
             int highScore = prefsKeeper.LevelHighScore;

@@ -242,16 +242,16 @@ public class MultiPlayerCOOPLocal : MultiPlayerVersus
          if (aMuffin.Owner == aPC) {
             aMuffin.gameObject.SetActive(false);
             MuffinSpawnPoint validMuffinSpawnPosition = GetValidMuffinSpawnPosition(aMuffin, true);
-            Vector3 t = GetSpawnPoint(validMuffinSpawnPosition);
+            Vector3 spawnPosition = GetSpawnPoint(validMuffinSpawnPosition);
             int newRandomCharacterType = (int) GetNewRandomCharacterType(aPC);
             NView.RPC("PlayerTouchedMuffinRPC", RPCMode.All, 
                new object[] 
             {
                aPC.PlayerID, 
                aMuffin.PoolIndex, 
-               t.x, 
-               t.y, 
-               t.z, 
+               spawnPosition.x, 
+               spawnPosition.y, 
+               spawnPosition.z, 
                inst.muffinPools[0].GetNextObject().PoolIndex, 
                newRandomCharacterType, 
                inst.muffinSpawnPositions.Items.IndexOf(validMuffinSpawnPosition)
@@ -262,16 +262,16 @@ public class MultiPlayerCOOPLocal : MultiPlayerVersus
             Vector3 pos = aMuffin.transform.position + Vector3.up;
             aMuffin.gameObject.SetActive(false);
             MuffinSpawnPoint validMuffinSpawnPosition = GetValidMuffinSpawnPosition(aMuffin, false);
-            Vector3 z = GetSpawnPoint(validMuffinSpawnPosition);
+            Vector3 spawnPosition = GetSpawnPoint(validMuffinSpawnPosition);
             int newRandomCharacterType = (int) GetNewRandomCharacterType(aPC);
             NView.RPC("PlayerTouchedMuffinRPC", RPCMode.All, 
                new object[] 
                {
                   aMuffin.Owner.PlayerID, 
                   aMuffin.PoolIndex, 
-                  z.x, 
-                  z.y, 
-                  z.z, 
+                  spawnPosition.x, 
+                  spawnPosition.y, 
+                  spawnPosition.z, 
                   inst.muffinPools[0].GetNextObject().PoolIndex, 
                   newRandomCharacterType, 
                   inst.muffinSpawnPositions.Items.IndexOf(validMuffinSpawnPosition)
@@ -306,15 +306,15 @@ public class MultiPlayerCOOPLocal : MultiPlayerVersus
 
             Vector3 pos = gift.transform.position + Vector3.up;
             MuffinSpawnPoint validMuffinSpawnPosition = GetValidMuffinSpawnPositionWhenDie(muffin, false);
-            Vector3 z = GetSpawnPoint(validMuffinSpawnPosition);
+            Vector3 spawnPosition = GetSpawnPoint(validMuffinSpawnPosition);
             NView.RPC("SpawnMuffinRPC", RPCMode.All, 
                new object[] 
                {
                   inst.GetMuffinTypeForPlayerController(gift.Owner), 
                   muffin.PoolIndex, 
-                  z.x, 
-                  z.y, 
-                  z.z, 
+                  spawnPosition.x, 
+                  spawnPosition.y, 
+                  spawnPosition.z, 
                   inst.muffinSpawnPositions.Items.IndexOf(validMuffinSpawnPosition)
                });
 

@@ -312,7 +312,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
     {      
     }
 
-    private static void pj(object sender, EventArgs ea)
+    private static void OpenStorePage(object sender, EventArgs ea)
     {
         Application.OpenURL("market://details?id=com.zenvavo.muffinknight");
     }   

@@ -239,13 +239,13 @@ public class Button : MonoBehaviour  {
 
 	public virtual void UpdateAppearanceBasedOnSelected()
 	{
-		bool appdata = selected;
+		bool showHighlight = selected;
 		if (!JoyStickInputHelper.ControllerConnected && !MogaController.connected)
 		{
-			appdata = false;
+			showHighlight = false;
 		}
 		if (highlight)
-			highlight.enabled = appdata;
+			highlight.enabled = showHighlight;
 	}
 
 	protected bool selected = false;

@@ -510,11 +510,11 @@ public class GamePlayController : MonoBehaviour {
 
 		int dianming = ToolsFun.GetInstance().GetItemCount(0);
 		int changeRole = ToolsFun.GetInstance().GetItemCount(1);
-		int stopRadam = ToolsFun.GetInstance().GetItemCount(2);
+		int stopItemCount = ToolsFun.GetInstance().GetItemCount(2);
 		
 		updateText(0,dianming,m_dianmingText);
 		updateText(1,changeRole,m_changeRoleText);
-		updateText(2,stopRadam,m_stopRodamText);
+		updateText(2,stopItemCount,m_stopRodamText);
 
 		if ((int)DebugLoadLevel >= 2) {
 			LEVEL_ACTUALLY_LOADED = (int)DebugLoadLevel;
@@ -627,9 +627,9 @@ public class GamePlayController : MonoBehaviour {
 			PrefKeeper.LevelUpPoints = debugPoints;
 		}
 		
-		debugPlayerLevel = PrefKeeper.GetValueCSPM("PLAYER_LEVEL", (int)(1));
-		debugMuffinCount = PrefKeeper.GetValueCSPM("TOTAL_COUNT", (int)(0));
-		debugPoints = PrefKeeper.GetValueCS("L.U.P.", (int)(0));
+		debugPlayerLevel = PrefKeeper.GetValueCSPM("PLAYER_LEVEL", 1);
+		debugMuffinCount = PrefKeeper.GetValueCSPM("TOTAL_COUNT", 0);
+		debugPoints = PrefKeeper.GetValueCS("L.U.P.", 0);
 
         if (playerLivesUI[0])
         {
@@ -1912,7 +1912,7 @@ public class GamePlayController : MonoBehaviour {
 	}
 	
 	public int GetCharacterLevel(PlayerType.CharacterType charType) {
-		return PrefKeeper.GetValueCSPM(charType.ToString(), (int)(0));
+		return PrefKeeper.GetValueCSPM(charType.ToString(), 0);
 	}
 	
 	public void UpdateBossHealthBar(float healthPercent) {
@@ -2045,10 +2045,10 @@ public class GamePlayController : MonoBehaviour {
 	public void CheckIfBullUnlocked(int totalMuffinsGathered)
 	{
 		//if Bull is unlocked
-		if (totalMuffinsGathered >= pauseMenuController.characterUpgradeMenus[14].muffinsRequiredToUnlock && 
+		if (totalMuffinsGathered >= pauseMenuController.characterUpgradeMenus[(int)PlayerType.CharacterType.Bull].muffinsRequiredToUnlock && 
 			!GConst.DemoModeCharacters)
 		{
-			if (totalMuffinsGathered == pauseMenuController.characterUpgradeMenus[14].muffinsRequiredToUnlock)
+			if (totalMuffinsGathered == pauseMenuController.characterUpgradeMenus[(int)PlayerType.CharacterType.Bull].muffinsRequiredToUnlock)
 			{	
 				RageProgressBar.transform.parent.gameObject.SetActive(true);
 				RageProgressBar.Init();
@@ -2243,19 +2243,19 @@ Debug.Log ("CheckIfBullUnlocked");
         if (angryValue)
         {
 
-            int index3 = ToolsFun.GetInstance().GetAnagryType();
-            int pindex3 = ToolsFun.GetInstance().GetAnagryPoolIndex();
-            Handler.OnInstantiatorSpawnedEnemy(index3, pindex3, UnityEngine.Random.Range(-1, 2),angryValue);
+            int angryEnemyType = ToolsFun.GetInstance().GetAnagryType();
+            int angryEnemyPoolIndex = ToolsFun.GetInstance().GetAnagryPoolIndex();
+            Handler.OnInstantiatorSpawnedEnemy(angryEnemyType, angryEnemyPoolIndex, UnityEngine.Random.Range(-1, 2),angryValue);
 
             ToolsFun.GetInstance().SetAnagry(false, 0, 0);
         }
 
-        bool had = ToolsFun.GetInstance().HadFlyEnemy();
-        if (had)
+        bool hadFlyEnemy = ToolsFun.GetInstance().HadFlyEnemy();
+        if (hadFlyEnemy)
         {
             
-            int fpindex = ToolsFun.GetInstance().HadFlyEnemyIndex();
-            Handler.OnInstantiatorSpawnedEnemy(2, fpindex, UnityEngine.Random.Range(-1, 2),false);
+            int flyEnemyPoolIndex = ToolsFun.GetInstance().HadFlyEnemyIndex();
+            Handler.OnInstantiatorSpawnedEnemy(2, flyEnemyPoolIndex, UnityEngine.Random.Range(-1, 2),false);
         }
         
 

@@ -266,7 +266,7 @@ public class LevelModuleController : MonoBehaviour
     return nextModuleIndex;
   }
 
-  private void PositionbackgroundProps (int nextModule, int prepreModule)
+  private void PositionbackgroundProps (int nextModule, int previousModule)
   {
     int propIndex = Mathf.FloorToInt (spawnHeight / changePropsAtHeights);
 
@@ -274,7 +274,7 @@ public class LevelModuleController : MonoBehaviour
 
     GameObject group = propGroups [propIndex];
 
-    if (group.transform.position.y < modules [prepreModule].transform.position.y) {
+    if (group.transform.position.y < modules [previousModule].transform.position.y) {
       group.gameObject.SetActive (false);
       Vector3 temp = group.transform.position;
       temp.y = modules [nextModule].transform.position.y + modules [nextModule].height / 2;

@@ -227,18 +227,18 @@ public class PauseMenuController : MonoBehaviour
             "Character Upgrade Menu_19__ExtraLife",
             "Character Upgrade Menu_20__ExtraPerk"
         };
-        bool allUpgradeComplete = false;
+        bool upgradeInProgress = false;
 
         int characterNum = allCharactersUpgradeIds.Length;
-        for (int six = 0; six != characterNum; six++)
+        for (int i = 0; i != characterNum; i++)
         {
-            int upState = ToolsFun.GetInstance().GetCurrentLevelUpState(allCharactersUpgradeIds[six]);
-            if (upState == 1)//NOTE:1 means the upgrade can be purchased
+            int upState = ToolsFun.GetInstance().GetCurrentLevelUpState(allCharactersUpgradeIds[i]);
+            if (upState == 1)//NOTE:1 means an upgrade is under way
             {
-                allUpgradeComplete = true;
+                upgradeInProgress = true;
             }
         }
-        if (!allUpgradeComplete)
+        if (!upgradeInProgress)
         {
             ShowRedIcon(true);
         }
