@@ -60,8 +60,8 @@ public class DifficultyManager{
 	}
 	private static float MinutesRequiredToReachPlayerLevel(int playerLevel)
 	{
-		var exponent = (float)2.1;// THIS NR DETERMINES HOW STEEP THE LEVEL PROGRESSION CURVE IS (ACTUALLY  LEVELING SPEED)
-		return ((0.07f*Mathf.Pow((float)playerLevel, exponent)+7.82f)*1f);
+		var exponent = 2.1f;// THIS NR DETERMINES HOW STEEP THE LEVEL PROGRESSION CURVE IS (ACTUALLY  LEVELING SPEED)
+		return (0.07f*Mathf.Pow(playerLevel, exponent)+7.82f);
 	}
 	private static float FormationTimeOutMultiplier(int currentLevel, int muffinsPicked)
 	{

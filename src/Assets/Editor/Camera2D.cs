@@ -374,8 +374,7 @@ public class Camera2D : MonoBehaviour
     {
         float xdir = Random.Range(-1f, 1f);
         float ydir = Random.Range(-1f, 1f);
-        Vector3 offsetV = new Vector3(xdir, ydir, 0) * amount;
-        Vector3 targetpoz = offsetV;
+        Vector3 targetpoz = new Vector3(xdir, ydir, 0) * amount;
 
         while (Vector3.Distance(mainCameraTransform.localPosition, targetpoz) > 0.01f)
         {

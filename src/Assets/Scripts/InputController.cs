@@ -530,9 +530,8 @@ public class InputController : MonoBehaviour
 			buttonLeftHighlight.enabled = pressingLeftButton;
 		}
 
-		var _time = Time.time;
 		if (buttonDianmingHighlight != null) {
-			m_lastTime = _time;
+			m_lastTime = Time.time;
 		}
 	}
 

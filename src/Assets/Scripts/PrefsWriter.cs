@@ -144,14 +144,11 @@ public static class PrefsWriter
         } catch (System.Exception e) {
             UnityEngine.Debug.LogError("Error reading prefs: " + e.Message + " " + aPrefName + ": " + EPP.GetValue(aPrefName, aDefaultValue));
             if (typeof(T).Equals(typeof(bool))) {
-                object lol = false;
-                return (T)lol;
+                return (T)(object)false;
             } else if (typeof(T).Equals(typeof(float))) {
-                object lol = 0f;
-                return (T)lol;
+                return (T)(object)0f;
             } else {
-                object lol = 0;
-                return (T)lol;
+                return (T)(object)0;
             }
         }
     }
@@ -199,8 +196,7 @@ public static class PrefsWriter
     /// <returns></returns>
     public static bool ContainPref(string aPrefName)
     {
-        bool aValue = prefValues.ContainsKey(aPrefName);
-        return aValue;
+        return prefValues.ContainsKey(aPrefName);
     }
 
     #endregion

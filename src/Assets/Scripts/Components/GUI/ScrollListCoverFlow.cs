@@ -120,7 +120,7 @@ public class ScrollListCoverFlow : MonoBehaviour {
     void Update(){
         int prevIndexOfSelectedItem = intSmoothValue;
         
-        intSmoothValue = (int) Mathf.RoundToInt(smoothValue);
+        intSmoothValue = Mathf.RoundToInt(smoothValue);
         normalizedSmoothValue = Mathf.Abs(smoothValue - intSmoothValue);
         
         items[intSmoothValue].ChangeScaleTo(SELECTED_SCALE_PERCENT-normalizedSmoothValue);

@@ -2274,9 +2274,9 @@ public class PauseMenuController : MonoBehaviour
         {
             AnimateMultiplierMessage(xpGathered, "+" + xpGathered);
             AudioUtils.PlayClipAtPoint(xpMultiplierSound, transform.position);
-            AudioUtils.PlayLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+            AudioUtils.PlayLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
             yield return StartCoroutine(UpdateXPBar(displayPlayerLevel, xpGathered));
-            AudioUtils.StopLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+            AudioUtils.StopLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
             StopAnimateMultiplierMessage();
             if (!(GamePlayController.Handler is SinglePlayer))
             {
@@ -2289,9 +2289,9 @@ public class PauseMenuController : MonoBehaviour
             {
                 AudioUtils.PlayClipAtPoint(xpMultiplierSound, transform.position);
                 AnimateMultiplierMessage(multiplierXp, "+" + percent + Language.Instance.GetText("XP_BAR_MSG_LEVEL"));
-                AudioUtils.PlayLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+                AudioUtils.PlayLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
                 yield return StartCoroutine(UpdateXPBar(displayPlayerLevel, multiplierXp));
-                AudioUtils.StopLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+                AudioUtils.StopLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
                 StopAnimateMultiplierMessage();
                 yield return new WaitForSeconds(.1f);
             }
@@ -2303,9 +2303,9 @@ public class PauseMenuController : MonoBehaviour
                 {
                     AudioUtils.PlayClipAtPoint(xpMultiplierSound, transform.position);
                     AnimateMultiplierMessage(prestigeXp, "+" + percent + "% " + GamePlayController.Handler.CurrentPrestigeModeTitle() + " " + Language.Instance.GetText("MULTIPLIER"));
-                    AudioUtils.PlayLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+                    AudioUtils.PlayLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
                     yield return StartCoroutine(UpdateXPBar(displayPlayerLevel, prestigeXp));
-                    AudioUtils.StopLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+                    AudioUtils.StopLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
                     StopAnimateMultiplierMessage();
                     yield return new WaitForSeconds(.1f);
                 }
@@ -2318,9 +2318,9 @@ public class PauseMenuController : MonoBehaviour
                 {
                     AudioUtils.PlayClipAtPoint(xpMultiplierSound, transform.position);
                     AnimateMultiplierMessage(onlineXp, "+" + percent + Language.Instance.GetText("XP_BAR_MSG_ONLINE"));
-                    AudioUtils.PlayLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+                    AudioUtils.PlayLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
                     yield return StartCoroutine(UpdateXPBar(displayPlayerLevel, onlineXp));
-                    AudioUtils.StopLoopingSound(((AudioSource)GetComponent<AudioSource>()), xpLoopSound);
+                    AudioUtils.StopLoopingSound(GetComponent<AudioSource>(), xpLoopSound);
                     StopAnimateMultiplierMessage();
                     yield return new WaitForSeconds(.1f);
                 }

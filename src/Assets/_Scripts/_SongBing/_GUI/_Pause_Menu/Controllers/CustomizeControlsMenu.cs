@@ -69,10 +69,8 @@ public class CustomizeControlsMenu : MonoBehaviour
 	private void SetupNGUINavigation()
 	{
 		UICamera component = GetComponent<UICamera>();
-		KeyCode keyCode = (KeyCode)(int)Enum.Parse(typeof(KeyCode), cInput.GetText("SelectNAV"));
-		KeyCode keyCode2 = (KeyCode)(int)Enum.Parse(typeof(KeyCode), cInput.GetText("SelectNAV", 2));
-		component.submitKey0 = keyCode;
-		component.submitKey1 = keyCode2;
+		component.submitKey0 = (KeyCode)Enum.Parse(typeof(KeyCode), cInput.GetText("SelectNAV"));
+		component.submitKey1 = (KeyCode)Enum.Parse(typeof(KeyCode), cInput.GetText("SelectNAV", 2));
 		bool flag = false;
 		bool flag2 = false;
 		string text = cInput.GetText("LeftNAV");
