@@ -69,12 +69,12 @@ public class ArrowScript : BaseWeapon
 	public override void  LoadWeaponProperties()
 	{
 		if ( arrowType == ArrowType.KnightArrow && owner != null ) {
-			SPEED = owner.characters[0].WeaponSpeed;
-			DAMAGE = owner.characters[0].WeaponDamage;
+			SPEED = owner.characters[(int)PlayerType.CharacterType.Knight].WeaponSpeed;
+			DAMAGE = owner.characters[(int)PlayerType.CharacterType.Knight].WeaponDamage;
 		}
 		else if ( owner != null ) {
-			SPEED = owner.characters[3].WeaponSpeed;
-			DAMAGE = owner.characters[3].WeaponDamage;
+			SPEED = owner.characters[(int)PlayerType.CharacterType.Archer].WeaponSpeed;
+			DAMAGE = owner.characters[(int)PlayerType.CharacterType.Archer].WeaponDamage;
 		}
 		else {
 			SPEED = 25.0f;

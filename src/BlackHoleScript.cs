@@ -42,7 +42,7 @@ public class BlackHoleScript : BaseWeapon
 	public override void LoadWeaponProperties()
 	{
 		SPEED = 40.0f;
-		RANGE = owner.characters[4].WeaponRange;
+		RANGE = owner.characters[(int)PlayerType.CharacterType.Cyclops].WeaponRange;
 	}
 
 	void Awake()

@@ -723,7 +723,7 @@ public class MultiPlayerGC : BaseGameMode
     void OnBananaHitPlayerRPC(int aPID, int aBananaID)
     {
         PlayerController pc = playerControllers[aPID];
-        BoomerangScript boomerangScript = pc.characters[7].weaponProjectiles[aBananaID].GetComponent<BoomerangScript>();
+        BoomerangScript boomerangScript = pc.characters[(int)PlayerType.CharacterType.Monkey].weaponProjectiles[aBananaID].GetComponent<BoomerangScript>();
         AudioUtils.StopLoopingSound(boomerangScript.GetComponent<AudioSource>(), boomerangScript.spinSound);
         
         if (boomerangScript.transform.position.x - pc.XForm.position.x < 0)
@@ -737,7 +737,7 @@ public class MultiPlayerGC : BaseGameMode
     void OnPumpkinHitPlayerRPC(int aPID, int aPumpkinID)
     {
         PlayerController pc = playerControllers[aPID];
-        Pumpkin pumpkinScript = pc.characters[15].weaponProjectiles[aPumpkinID].GetComponent<Pumpkin>();
+        Pumpkin pumpkinScript = pc.characters[(int)PlayerType.CharacterType.PumpKing].weaponProjectiles[aPumpkinID].GetComponent<Pumpkin>();
         
         if (pumpkinScript.transform.position.x - pc.XForm.position.x < 0)
             Instantiator.Instance.SpawnStarsHitEffect(pc.XForm.position + 1f * Vector3.up, true);

@@ -18,8 +18,8 @@ public class Shuriken : ArrowScript
 	
 		public override void LoadWeaponProperties()
 		{
-				SPEED = owner.characters[5].WeaponSpeed;			
-				DAMAGE = owner.characters[5].WeaponDamage;
+				SPEED = owner.characters[(int)PlayerType.CharacterType.NinjaKitty].WeaponSpeed;			
+				DAMAGE = owner.characters[(int)PlayerType.CharacterType.NinjaKitty].WeaponDamage;
 	}
 	
 		public void SetSpeed(float newSpeed)

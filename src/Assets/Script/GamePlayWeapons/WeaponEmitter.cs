@@ -22,13 +22,13 @@ public class WeaponEmitter : BaseWeaponEmitter
 				switch (emitterType)
 				{
 						case EmitterType.ZombiePuke: 
-								DAMAGE = owner.characters[9].WeaponDamage;							
+								DAMAGE = owner.characters[(int)PlayerType.CharacterType.Zombie].WeaponDamage;							
 								break;
 						case EmitterType.MageElectricity: 
-								DAMAGE = owner.characters[2].WeaponDamage;
+								DAMAGE = owner.characters[(int)PlayerType.CharacterType.Mage].WeaponDamage;
 								break;
 						case EmitterType.Shotgun: 
-								DAMAGE = owner.characters[1].WeaponDamage;								
+								DAMAGE = owner.characters[(int)PlayerType.CharacterType.Gnome].WeaponDamage;								
 								break;
 				}
 	}

@@ -1036,9 +1036,9 @@ public void AdResult(string rCode)
 	public override void OnFreezeEnemy(EnemyModel enemy, float frostLength, PlayerController owner)
 	{
 		if (enemy is EnemyLarge) {
-			((SnowMan)owner.CurrentPlayerType).SpawnLargeIceCube(enemy, WeaponTable.FROST_LENGTH_YETI[owner.characters[17].CharacterLevel], owner);
+			((SnowMan)owner.CurrentPlayerType).SpawnLargeIceCube(enemy, WeaponTable.FROST_LENGTH_YETI[owner.characters[(int)PlayerType.CharacterType.Yeti].CharacterLevel], owner);
 		} else if (enemy is EnemySmall || enemy is EnemyFlying) {
-			((SnowMan)owner.CurrentPlayerType).SpawnSmallIceCube(enemy, WeaponTable.FROST_LENGTH_YETI[owner.characters[17].CharacterLevel], owner);
+			((SnowMan)owner.CurrentPlayerType).SpawnSmallIceCube(enemy, WeaponTable.FROST_LENGTH_YETI[owner.characters[(int)PlayerType.CharacterType.Yeti].CharacterLevel], owner);
 		}
 	}
 

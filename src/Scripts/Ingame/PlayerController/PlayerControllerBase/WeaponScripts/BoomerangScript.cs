@@ -18,7 +18,7 @@ public class BoomerangScript : BaseWeapon {
 	float ARME_WEAPON_TIMEOUT = 0.1f;
 
 	public override void LoadWeaponProperties(){
-		DAMAGE = owner.characters[7].WeaponDamage;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Monkey].WeaponDamage;
 		SPEED = 25f;
 	}
 	

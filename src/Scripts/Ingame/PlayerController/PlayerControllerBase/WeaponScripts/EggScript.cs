@@ -15,8 +15,8 @@ public class EggScript : BaseWeapon {
 	bool hadExploded;
 
 	public override void LoadWeaponProperties(){
-		DAMAGE = owner.characters[11].WeaponDamage;
-		RANGE = owner.characters[11].WeaponRange;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Bird].WeaponDamage;
+		RANGE = owner.characters[(int)PlayerType.CharacterType.Bird].WeaponRange;
 	}
 	
 	void Awake () {

@@ -11,8 +11,8 @@ public class ElectricityEmitter : BaseWeaponEmitter {
 	public override void LoadWeaponProperties(){
 		xForm = transform;
 		
-		DAMAGE = owner.characters[2].WeaponDamage;
-		EMISSION = owner.characters[2].WeaponEmissionRate;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Mage].WeaponDamage;
+		EMISSION = owner.characters[(int)PlayerType.CharacterType.Mage].WeaponEmissionRate;
 		GetComponent<ParticleEmitter>().maxEmission = EMISSION;
 		GetComponent<ParticleEmitter>().minEmission = EMISSION;
 	}

@@ -22,7 +22,7 @@ public class FlamethrowerEmitter : BaseWeaponEmitter {
 	public override void LoadWeaponProperties(){
 		xForm = transform;
 		
-		DAMAGE = owner.characters[6].WeaponDamage*AIR_FLAMES_DAMAGE_MULTIPLIER;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Dragon].WeaponDamage*AIR_FLAMES_DAMAGE_MULTIPLIER;
 	}
 	
 	public override void StartEmitting () {

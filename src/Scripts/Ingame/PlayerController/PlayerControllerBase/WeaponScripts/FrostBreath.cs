@@ -25,9 +25,9 @@ public class FrostBreath : BaseWeaponEmitter {
 	public override void LoadWeaponProperties(){
 		base.LoadWeaponProperties();
 		
-		range = owner.characters[17].WeaponRange;
-		DAMAGE = owner.characters[17].WeaponDamage;
-		speed = owner.characters[17].WeaponSpeed;
+		range = owner.characters[(int)PlayerType.CharacterType.Yeti].WeaponRange;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Yeti].WeaponDamage;
+		speed = owner.characters[(int)PlayerType.CharacterType.Yeti].WeaponSpeed;
 		
 		ParticleEmitter[] emitters = xForm.GetComponentsInChildren<ParticleEmitter>(true);
 		
@@ -58,9 +58,9 @@ public class FrostBreath : BaseWeaponEmitter {
 							}
 							
 							if(!enemiesFrozen.Contains(col.gameObject) && enemy.Frozen == false){
-								owner.characters[17].STATS_KILL_COUNT ++;
-								GamePlayController.Handler.OnFreezeEnemy(enemy, WeaponTable.FROST_LENGTH_YETI[owner.characters[17].CharacterLevel], owner);
-								enemy.ForcePushback(new Vector2(WeaponTable.PUSHBACK[17], dir));
+								owner.characters[(int)PlayerType.CharacterType.Yeti].STATS_KILL_COUNT ++;
+								GamePlayController.Handler.OnFreezeEnemy(enemy, WeaponTable.FROST_LENGTH_YETI[owner.characters[(int)PlayerType.CharacterType.Yeti].CharacterLevel], owner);
+								enemy.ForcePushback(new Vector2(WeaponTable.PUSHBACK[(int)PlayerType.CharacterType.Yeti], dir));
 								enemiesFrozen.Add(col.gameObject);
 							}else if(enemy.Frozen == true && !enemiesHit.Contains(col.gameObject) && !enemiesFrozen.Contains(col.gameObject)){
 								enemy.ApplyDamage(new WeaponTable.AttackInfo(DAMAGE, owner, dir, PlayerType.CharacterType.Yeti));

@@ -17,7 +17,7 @@ public class GroundFlames : BaseWeapon {
 	}
 	
 	public override void LoadWeaponProperties(){
-		DAMAGE = owner.characters[6].WeaponDamage*GROUND_FLAMES_DAMAGE_MULTIPLIER;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Dragon].WeaponDamage*GROUND_FLAMES_DAMAGE_MULTIPLIER;
 	}
 	
 	public void Activate () {

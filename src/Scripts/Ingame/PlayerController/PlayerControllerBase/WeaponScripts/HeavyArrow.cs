@@ -10,16 +10,16 @@ public class HeavyArrow : BaseWeapon {
 	}
 
 	public override void LoadWeaponProperties(){
-		switch(owner.characters[0].CharacterLevel){
+		switch(owner.characters[(int)PlayerType.CharacterType.Knight].CharacterLevel){
 		case 1:		//sergeant babboon: 50% weapon damage increase
-			DAMAGE = owner.characters[0].WeaponDamage*1.5f;
+			DAMAGE = owner.characters[(int)PlayerType.CharacterType.Knight].WeaponDamage*1.5f;
 			break;
 		case 2:		//general babboon: 100% weapon damage increase
-			DAMAGE = owner.characters[0].WeaponDamage*2f;
+			DAMAGE = owner.characters[(int)PlayerType.CharacterType.Knight].WeaponDamage*2f;
 			break;
 		}
 		
-		SPEED = owner.characters[0].WeaponSpeed;
+		SPEED = owner.characters[(int)PlayerType.CharacterType.Knight].WeaponSpeed;
 	}
 	
 	public void UpdateWeaponLevel(int level){

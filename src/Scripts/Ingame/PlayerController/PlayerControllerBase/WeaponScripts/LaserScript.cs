@@ -29,9 +29,9 @@ public class LaserScript : BaseWeapon {
 	int Stats_Kill_In_One;
 	
 	public override void LoadWeaponProperties(){
-		DAMAGE = owner.characters[12].WeaponDamage;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Frog].WeaponDamage;
 
-		TongueMaxLength = owner.characters[12].WeaponRange;
+		TongueMaxLength = owner.characters[(int)PlayerType.CharacterType.Frog].WeaponRange;
 	}
 	
 	void Awake () {

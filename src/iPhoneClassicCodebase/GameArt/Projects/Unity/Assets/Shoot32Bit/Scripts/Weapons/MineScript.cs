@@ -19,7 +19,7 @@ public class MineScript : BaseWeapon {
 	public override void LoadWeaponProperties() {
 		// 200 dmg default
 		DAMAGE = 200f;
-		RANGE = owner.characters[8].WeaponRange;
+		RANGE = owner.characters[(int)PlayerType.CharacterType.Unicorn].WeaponRange;
 	}
 
 	public void SetPlayerController(PlayerController aPC) {

@@ -8,8 +8,8 @@ public class PukeEmitter : BaseWeaponEmitter {
 	public override void LoadWeaponProperties() {
 		xForm = transform;
 
-		DAMAGE = owner.characters[9].WeaponDamage;
-		localVelocity = owner.characters[9].WeaponSpeed;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Zombie].WeaponDamage;
+		localVelocity = owner.characters[(int)PlayerType.CharacterType.Zombie].WeaponSpeed;
 		
 		// set the main velocity
 		GetComponent<ParticleEmitter>().localVelocity = new Vector3(0f, localVelocity, 0f);

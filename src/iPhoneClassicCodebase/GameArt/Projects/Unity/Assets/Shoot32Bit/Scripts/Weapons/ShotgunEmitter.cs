@@ -10,8 +10,8 @@ public class ShotgunEmitter : BaseWeaponEmitter {
 	public override void LoadWeaponProperties() {
 		xForm = transform;
 		
-		DAMAGE = owner.characters[1].WeaponDamage;
-		RANGE = owner.characters[1].WeaponRange;
+		DAMAGE = owner.characters[(int)PlayerType.CharacterType.Gnome].WeaponDamage;
+		RANGE = owner.characters[(int)PlayerType.CharacterType.Gnome].WeaponRange;
 		
 		// set the main velocity
 		GetComponent<ParticleEmitter>().localVelocity = new Vector3(0f, RANGE, 0f);
