@@ -614,7 +614,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			if (Network.connections.Length == maxNetworkPlayers)
 			{
 				PrefsWriter.SetValue("ConnectionIndex", 0);
-				LoadLevelAllPlayers("GamePlay", PrefsWriter.GetValue("LevelToLoad", 2));
+				LoadLevelAllPlayers("GamePlay", PrefsWriter.GetValue("LevelToLoad", PrefsWriter.DEFAULT_LEVEL));
 			}
 			else
 			{
@@ -654,9 +654,9 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			if (Network.connections.Length >= 0)
 			{
 				DebugConsole.LogAndrei(PrefsWriter.PlayMode.ToString());
-				string data = StringUtils.GetCommaSeparatedParams("GamePlay", PrefsWriter.GetValue("LevelToLoad", 2));
+				string data = StringUtils.GetCommaSeparatedParams("GamePlay", PrefsWriter.GetValue("LevelToLoad", PrefsWriter.DEFAULT_LEVEL));
 				TestGCWithRPC.Instance.SendMessageToAllPeersWithString("GamePlayController", "LoadLevelAllPlayersGC", data, true);
-				LoadLevelAllPlayersRPC("GamePlay", PrefsWriter.GetValue("LevelToLoad", 2));
+				LoadLevelAllPlayersRPC("GamePlay", PrefsWriter.GetValue("LevelToLoad", PrefsWriter.DEFAULT_LEVEL));
 			}
 			else
 			{
@@ -690,7 +690,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	private void SkipToPlaying()
 	{
 		PrefsWriter.SetValueCSPM("LevelUnlocked" + GConst.levelInfo[GConst.Level.Level_Bridge].sceneName, true);
-		PrefsWriter.SetValue("LevelToLoad", 2);
+		PrefsWriter.SetValue("LevelToLoad", PrefsWriter.DEFAULT_LEVEL);
 		PrefsWriter.SetValue("ConnectionIndex", 0);
 		ShowLoadingScreen(0);
 		ApplicationTools.LoadLevelGamePlay();

@@ -519,7 +519,7 @@ public class GamePlayController : MonoBehaviour {
 		if ((int)DebugLoadLevel >= 2) {
 			LEVEL_ACTUALLY_LOADED = (int)DebugLoadLevel;
 		} else {
-			LEVEL_ACTUALLY_LOADED = PrefsWriter.GetValue("LevelToLoad", 2);
+			LEVEL_ACTUALLY_LOADED = PrefsWriter.GetValue("LevelToLoad", PrefsWriter.DEFAULT_LEVEL);
 		}
 
 

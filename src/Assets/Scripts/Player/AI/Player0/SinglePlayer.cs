@@ -66,7 +66,7 @@ public class SinglePlayer : BaseGameMode
 	{
 		gc.popUpSystem.HidePopUpMessage();
 		gc.pauseMenuController.SaveCurrentXpandHighscore();
-		PrefsWriter.SetValue("LevelToLoad", 3);
+		PrefsWriter.SetValue("LevelToLoad", (int)GConst.Level.Level_Forest);
 		gc.pauseMenuController.WritePerksToPrefs();
 
 		if (gc.currCamera) {
