@@ -391,9 +391,12 @@ public class PauseAndInputTests : EngineTest
 		Engine.SetKey(KeyCode.C, false);
 		Assert.True(cam.transform.position.z < z);
 		z = cam.transform.position.z;
+		float outPercent = cam.ZoomInPercent;
 		Press(KeyCode.V, true);
 		Press(KeyCode.V, false);
 		Assert.True(cam.transform.position.z > z);
+		// out or in, the zoom kept is the camera's share of the way from the nearest view to the farthest
+		Assert.Equal((z - cam.MaxZoomInZPosition) / outPercent, (cam.transform.position.z - cam.MaxZoomInZPosition) / cam.ZoomInPercent, 2);
 		z = cam.transform.position.z;
 		Engine.SetTouches(new Touch { position = new Vector2(300f, 400f), deltaPosition = new Vector2(-20f, 0f), phase = TouchPhase.Moved },
 			new Touch { position = new Vector2(500f, 400f), deltaPosition = new Vector2(20f, 0f), phase = TouchPhase.Moved });
