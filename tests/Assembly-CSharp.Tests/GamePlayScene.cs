@@ -50,10 +50,9 @@ public static class GamePlayScene
 	// A finger put on the layout editor's button at a point of the editor's plane, held, then lifted.
 	public static void Drag(GUILayoutCreator editor, float x, float y)
 	{
-		Vector2 at = Camera.main.WorldToScreenPoint(editor.transform.TransformPoint(new Vector3(x, y, 0f)));
-		Engine.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+		Engine.SetTouches(TouchAt(editor, x, y, TouchPhase.Began));
 		Engine.Run(2);
-		Engine.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+		Engine.SetTouches(TouchAt(editor, x, y, TouchPhase.Ended));
 		Engine.Step();
 	}
 
