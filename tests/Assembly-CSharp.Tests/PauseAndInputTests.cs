@@ -402,7 +402,11 @@ public class PauseAndInputTests : EngineTest
 			new Touch { position = new Vector2(500f, 400f), deltaPosition = new Vector2(20f, 0f), phase = TouchPhase.Moved });
 		Engine.Step();
 		Assert.True(cam.transform.position.z > z);
+		// the fingers lifted, the zoom stays
 		Engine.SetTouches();
+		z = cam.transform.position.z;
+		Engine.Run(5);
+		Assert.Equal(z, cam.transform.position.z);
 
 		// a heavy weapon and a nuke shake it, then it settles
 		gc.eventsHandler.OnPlayerShootHeavyWeapon(gc.playerController, new Vector2(1f, WeaponTable.BIG_WEAPON_CAMERA_SHAKE_TIME));

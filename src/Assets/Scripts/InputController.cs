@@ -339,6 +339,7 @@ public class InputController : MonoBehaviour
 		pressingDianmingButton = false;
 		pressingChangeRoleButton = false;
 		pressingStopButton = false;
+		zoomDistance = 0.0f;
 		
 		for (int i = 0; i < windowsCount; i++)
 		{
@@ -419,8 +420,6 @@ public class InputController : MonoBehaviour
 		
         if (windowsCount == 2 && !uiClicked)
 		{
-			zoomDistance = 0.0f;
-
             // Store both touches.
 			touch1 = Input.GetTouch(0);
 			touch2 = Input.GetTouch(1);
