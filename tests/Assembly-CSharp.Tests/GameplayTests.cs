@@ -441,6 +441,9 @@ public class GameplayTests : EngineTest
 		Assert.True(pages[0].activeInHierarchy);
 		Tap(pages[0]);
 		Assert.True(gc.m_choiceRoleLayer.activeInHierarchy);
+		// a card shows a locked character's lock until the character is unlocked
+		SetStarCout kitty = gc.m_choiceRoleLayer.transform.GetChild((int)PlayerType.CharacterType.NinjaKitty).GetComponent<SetStarCout>();
+		Assert.Same(kitty.thumbLockedMaterial, kitty.thumbImageZoomedOut.sharedMaterial);
 		Assert.Equal(new[] { 3, 3, 3 }, new[] { gc.GetItemCount(0), gc.GetItemCount(1), gc.GetItemCount(2) });
 
 		// a role card ends the guide: the game runs on as that character, with the items shown
@@ -473,9 +476,14 @@ public class GameplayTests : EngineTest
 		Engine.Run(200);
 		Assert.False(gc.m_panel.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
+		Mode.MuffinsGathered = 9;
+		Touch(pc, GamePlayScene.ActiveMuffin());
+		Assert.True(ToolsFun.GetInstance().GetPlayerUnLock(PlayerType.CharacterType.NinjaKitty));
+		DismissPopUps(gc);
 		Tap(gc.m_dianmingButton);
 		Assert.Equal(2, gc.GetItemCount(0));
 		Assert.True(gc.m_choiceRoleLayer.activeInHierarchy);
+		Assert.Same(kitty.characterMaterial, kitty.thumbImageZoomedOut.sharedMaterial);
 		NoExceptions();
 	}
 

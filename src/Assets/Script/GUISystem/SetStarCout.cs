@@ -108,6 +108,7 @@ public class SetStarCout : MonoBehaviour
 		}
 		else
 		{
+		    thumbImageZoomedOut.sharedMaterial = characterMaterial;
 		    star1.gameObject.SetActive(true);
 		    star2.gameObject.SetActive(true);
 		    star3.gameObject.SetActive(true);
