@@ -328,8 +328,8 @@ public class PauseMenuController : MonoBehaviour
         if (buttonBluetoothToggle)
         {
             buttonBluetoothToggle.buttonText.SetText(PrefsWriter.GetValue<bool>("BluetoothArcadeOn", false) ? Language.Instance.GetText("BLUETOOTH") + "\n" + Language.Instance.GetText("ARCADE") : Language.Instance.GetText("BLUETOOTH") + "\n" + Language.Instance.GetText("OFF"));
-            AddEventHandlers();
         }
+        AddEventHandlers();
         textBelowXPBarInitialLocalScale = textBelowXPBar.transform.localScale;
         oldPerkSelectPoz = perkScrollList1.transform.localPosition;
         multiplierTextPoz = multiplierText.transform.position;
