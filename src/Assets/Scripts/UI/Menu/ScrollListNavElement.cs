@@ -103,7 +103,7 @@ public class ScrollListNavElement : Button
         if (this.selected)
         {
             KeyCode keyPressed = InputGUI.ArrowPressed;
-            if (keyPressed != KeyCode.None && keyPressed != KeyCode.Dollar)
+            if (keyPressed != KeyCode.None && keyPressed != KeyCode.Return)
             {
                 Button button = this.GetNeighbour(keyPressed);
                 switch (keyPressed)
