@@ -184,8 +184,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
     }
     private bool CacheLevelsAssetBundles()
     {
-        LoadAssetBundles.Download = WWW.LoadFromCacheOrDownload("http://www.zenvavo.com/assetbundles/MKCompiledScenes_u_3_5_3.unity3d", 13);
-        if (!Caching.IsVersionCached("http://www.zenvavo.com/assetbundles/MKCompiledScenes_u_3_5_3.unity3d", 13))
+        LoadAssetBundles.Download = WWW.LoadFromCacheOrDownload("https://www.zenvavo.com/assetbundles/MKCompiledScenes_u_3_5_3.unity3d", 13);
+        if (!Caching.IsVersionCached("https://www.zenvavo.com/assetbundles/MKCompiledScenes_u_3_5_3.unity3d", 13))
         {
             if (this.assetLoader)
             {
